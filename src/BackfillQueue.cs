@@ -1,0 +1,115 @@
+using System;
+
+/// <summary>
+/// Collects backfill requests on the caller's thread and hands them one at a time to a background
+/// worker, which raises them as Backfill events.
+/// </summary>
+internal sealed class BackfillQueue : DataProviderBase
+{
+	private ThreadHost _worker;
+	private bool _stop;
+
+	private System.Collections.Generic.List<QueuedEvent> _queue = new System.Collections.Generic.List<QueuedEvent>();
+
+	internal BackfillQueue()
+	{
+		if (_worker != null)
+		{
+			return;
+		}
+		// The worker starts as soon as the queue is built and keeps running until a Shutdown event
+		// sets _stop.
+		_worker = ThreadHost.Start(new ThreadHost.WorkerCallback(ProcessQueue));
+	}
+
+	public override object HandleEvent(EventKind kind, int action, object sender, object data)
+	{
+		object result = null;
+		string enterMessage = StringTable.Get(130659107);
+		object[] enterArgs = new object[1];
+		enterArgs[0] = kind;
+		Logger.Write(LogLevel.Debug, enterMessage, enterArgs);
+
+		if (kind != EventKind.Shutdown)
+		{
+			if (kind == EventKind.Backfill_Int)
+			{
+				Enqueue(kind, action, sender, data);
+			}
+		}
+		else
+		{
+			_stop = true;
+		}
+
+		string exitMessage = StringTable.Get(130659569);
+		object[] exitArgs = new object[1];
+		exitArgs[0] = kind;
+		Logger.Write(LogLevel.Debug, exitMessage, exitArgs);
+
+		return result;
+	}
+
+	private void Enqueue(EventKind kind, int action, object sender, object data)
+	{
+		// Adding a request first drops any queued request whose key has the same name, ignoring
+		// case, so each instrument keeps only its newest request.
+		lock (this)
+		{
+			try
+			{
+				QueuedEvent item = null;
+				for (int index = 0; index < _queue.Count; index++)
+				{
+					item = _queue[index];
+					object[] values = item.Data as object[];
+					ItemKey queuedKey = values[0] as ItemKey;
+					values = data as object[];
+					ItemKey newKey = values[0] as ItemKey;
+					if (string.Compare(newKey.GetName(), queuedKey.GetName(), true) == 0)
+					{
+						_queue.RemoveAt(index);
+					}
+				}
+				item = new QueuedEvent();
+				item.Kind = kind;
+				item.Action = action;
+				item.Sender = sender;
+				item.Data = data;
+				_queue.Add(item);
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+
+	private void ProcessQueue()
+	{
+		while (!_stop)
+		{
+			// The _stop check inside this loop lets shutdown stop the worker partway through a
+			// backlog, not only between sleeps.
+			while (_queue.Count > 0)
+			{
+				if (_stop)
+				{
+					break;
+				}
+				QueuedEvent item = _queue[0];
+				lock (this)
+				{
+					_queue.RemoveAt(0);
+				}
+				if (item != null)
+				{
+					EventRouter.Raise(EventKind.Backfill, item.Action,
+						item.Sender, item.Data);
+				}
+			}
+			// With nothing queued, the worker checks again every 500 ms.
+			System.Threading.Thread.Sleep(500);
+		}
+		_worker = null;
+	}
+}

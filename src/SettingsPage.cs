@@ -1,0 +1,40 @@
+/// <summary>
+/// Values are implicit, so inserting a member renumbers every later one. None stays last.
+/// </summary>
+internal enum SettingsPage
+{
+    GeneralSettings, 
+    DebugSettings,
+    ProxyServerSettings, 
+    AccountsSettings,
+    SymbolMappingSetting,
+    WorldIndicesSettings,
+    RTWatchlistYahoo,
+    RTWatchlistOdinDiet,
+    RTWatchlistOdinClient,
+    RTWatchlistAngelOdinDiet,
+    RTWatchlistTraderTerminal,
+    RTWatchlistTradeTiger,
+    RTWatchlistNow,
+    RTWatchlistNestTrader,
+    RTDataDirectoryPIB,
+    RTDataDirectoryTraderTerminal,
+    ChartingSWAmibrokerTickDB,
+    ChartingSWDroidTrader,
+    ChartingSWZenranix,
+    ChartingSWFCharts,
+    ChartingSWNinjaTrader,
+    ChartingSWExcel,
+    ChartingSWMetaTrader,
+    BackfillFolder,
+    MCXDirect,
+    FnODirect,
+    NCDEXDirect,
+    CurDerDirect,
+    Equity,
+    FX,
+    WO,
+    OdinToCsvSettings, 
+    YahooRelogin,
+    None
+};

@@ -1,0 +1,21 @@
+/// <summary>
+/// The window is inclusive at both ends, shifted earlier by leadMinutes. Example: offsets 0 and 30
+/// with a lead of 5 cover base−5 to base+25 minutes.
+/// </summary>
+internal sealed class TimeWindow
+{
+	private System.DateTime start;
+	private System.DateTime end;
+	internal TimeWindow(System.DateTime baseTime, int startOffset, int endOffset, int leadMinutes)
+	{
+		start = baseTime.AddMinutes((double)startOffset);
+		end = baseTime.AddMinutes((double)endOffset);
+		start = start.AddMinutes((double)(-1 * leadMinutes));
+		end = end.AddMinutes((double)(-1 * leadMinutes));
+	}
+	public bool IsInWindow(System.DateTime time)
+	{
+		bool inWindow = time >= start && time <= end;
+		return inWindow;
+	}
+}
