@@ -25,7 +25,7 @@ internal sealed class BackfillQueue : DataProviderBase
 	public override object HandleEvent(EventKind kind, int action, object sender, object data)
 	{
 		object result = null;
-		string enterMessage = StringTable.Get(130659107);
+		string enterMessage = StringTable.LookupString(130659107);
 		object[] enterArgs = new object[1];
 		enterArgs[0] = kind;
 		Logger.Write(LogLevel.Debug, enterMessage, enterArgs);
@@ -42,7 +42,7 @@ internal sealed class BackfillQueue : DataProviderBase
 			_stop = true;
 		}
 
-		string exitMessage = StringTable.Get(130659569);
+		string exitMessage = StringTable.LookupString(130659569);
 		object[] exitArgs = new object[1];
 		exitArgs[0] = kind;
 		Logger.Write(LogLevel.Debug, exitMessage, exitArgs);

@@ -32,33 +32,33 @@ internal sealed class ClientTag : ConfigStore2
     private static string systemKeyCache = null;
     private static string deviceKeyCache = null;
     private static string fingerprintCache = null;
-    private static string Alphabet = StringTable.Get(130649556);
+    private static string Alphabet = StringTable.LookupString(130649556);
     private static Dictionary<char, int> AlphabetIndex = null;
     public static Dictionary<int, bool> EnabledProductIds = null;
     public static string[] ProductNames = new string[]
     {
-        StringTable.Get(130649597), StringTable.Get(130649576), StringTable.Get(130649498), StringTable.Get(130649524),
-        StringTable.Get(130649516), StringTable.Get(130649435), StringTable.Get(130649462), StringTable.Get(130649450),
-        StringTable.Get(130649344), StringTable.Get(130649407), StringTable.Get(130649811), StringTable.Get(130649800),
-        StringTable.Get(130649855), StringTable.Get(130649834), StringTable.Get(130649731), StringTable.Get(130649776),
-        StringTable.Get(130649774), StringTable.Get(130649676), StringTable.Get(130649725), StringTable.Get(130649708),
-        StringTable.Get(130649606), StringTable.Get(130649657), StringTable.Get(130650064), StringTable.Get(130650101),
-        StringTable.Get(130650093), StringTable.Get(130650012), StringTable.Get(130650036), StringTable.Get(130650022),
-        StringTable.Get(130649936), StringTable.Get(130649923), StringTable.Get(130649974), StringTable.Get(130649954),
-        StringTable.Get(130649874), StringTable.Get(130649868), StringTable.Get(130649912), StringTable.Get(130649890),
-        StringTable.Get(130646212), StringTable.Get(130646270), StringTable.Get(130646249), StringTable.Get(130646169),
-        StringTable.Get(130646156), StringTable.Get(130646206), StringTable.Get(130646084), StringTable.Get(130646091),
-        StringTable.Get(130646112), StringTable.Get(130646034), StringTable.Get(130646028), StringTable.Get(130646075),
-        StringTable.Get(130646056), StringTable.Get(130646488), StringTable.Get(130646513), StringTable.Get(130646499),
-        StringTable.Get(130646075), StringTable.Get(130646430), StringTable.Get(130646408), StringTable.Get(130646459),
-        StringTable.Get(130646340), StringTable.Get(130646397), StringTable.Get(130646380), StringTable.Get(130646277),
-        StringTable.Get(130646282), StringTable.Get(130646741), StringTable.Get(130646722), StringTable.Get(130646782),
-        StringTable.Get(130646676), StringTable.Get(130646670), StringTable.Get(130646713), StringTable.Get(130646696),
-        StringTable.Get(130646622), StringTable.Get(130649800), StringTable.Get(130649923), StringTable.Get(130646601),
-        StringTable.Get(130649954), StringTable.Get(130646649), StringTable.Get(130646632), StringTable.Get(130646559),
-        StringTable.Get(130646537), StringTable.Get(130646590), StringTable.Get(130647002), StringTable.Get(130647031),
-        StringTable.Get(130647013), StringTable.Get(130646932), StringTable.Get(130646913), StringTable.Get(130646966),
-        StringTable.Get(130646948)
+        StringTable.LookupString(130649597), StringTable.LookupString(130649576), StringTable.LookupString(130649498), StringTable.LookupString(130649524),
+        StringTable.LookupString(130649516), StringTable.LookupString(130649435), StringTable.LookupString(130649462), StringTable.LookupString(130649450),
+        StringTable.LookupString(130649344), StringTable.LookupString(130649407), StringTable.LookupString(130649811), StringTable.LookupString(130649800),
+        StringTable.LookupString(130649855), StringTable.LookupString(130649834), StringTable.LookupString(130649731), StringTable.LookupString(130649776),
+        StringTable.LookupString(130649774), StringTable.LookupString(130649676), StringTable.LookupString(130649725), StringTable.LookupString(130649708),
+        StringTable.LookupString(130649606), StringTable.LookupString(130649657), StringTable.LookupString(130650064), StringTable.LookupString(130650101),
+        StringTable.LookupString(130650093), StringTable.LookupString(130650012), StringTable.LookupString(130650036), StringTable.LookupString(130650022),
+        StringTable.LookupString(130649936), StringTable.LookupString(130649923), StringTable.LookupString(130649974), StringTable.LookupString(130649954),
+        StringTable.LookupString(130649874), StringTable.LookupString(130649868), StringTable.LookupString(130649912), StringTable.LookupString(130649890),
+        StringTable.LookupString(130646212), StringTable.LookupString(130646270), StringTable.LookupString(130646249), StringTable.LookupString(130646169),
+        StringTable.LookupString(130646156), StringTable.LookupString(130646206), StringTable.LookupString(130646084), StringTable.LookupString(130646091),
+        StringTable.LookupString(130646112), StringTable.LookupString(130646034), StringTable.LookupString(130646028), StringTable.LookupString(130646075),
+        StringTable.LookupString(130646056), StringTable.LookupString(130646488), StringTable.LookupString(130646513), StringTable.LookupString(130646499),
+        StringTable.LookupString(130646075), StringTable.LookupString(130646430), StringTable.LookupString(130646408), StringTable.LookupString(130646459),
+        StringTable.LookupString(130646340), StringTable.LookupString(130646397), StringTable.LookupString(130646380), StringTable.LookupString(130646277),
+        StringTable.LookupString(130646282), StringTable.LookupString(130646741), StringTable.LookupString(130646722), StringTable.LookupString(130646782),
+        StringTable.LookupString(130646676), StringTable.LookupString(130646670), StringTable.LookupString(130646713), StringTable.LookupString(130646696),
+        StringTable.LookupString(130646622), StringTable.LookupString(130649800), StringTable.LookupString(130649923), StringTable.LookupString(130646601),
+        StringTable.LookupString(130649954), StringTable.LookupString(130646649), StringTable.LookupString(130646632), StringTable.LookupString(130646559),
+        StringTable.LookupString(130646537), StringTable.LookupString(130646590), StringTable.LookupString(130647002), StringTable.LookupString(130647031),
+        StringTable.LookupString(130647013), StringTable.LookupString(130646932), StringTable.LookupString(130646913), StringTable.LookupString(130646966),
+        StringTable.LookupString(130646948)
     };
 
     public static bool IsSubscriptionProduct()
@@ -99,13 +99,13 @@ internal sealed class ClientTag : ConfigStore2
         if (ProductId == 29 || ProductId == 70)
         {
             string[] alternate = new string[2];
-            alternate[0] = StringTable.Get(130646871);
-            alternate[1] = StringTable.Get(130646851);
+            alternate[0] = StringTable.LookupString(130646871);
+            alternate[1] = StringTable.LookupString(130646851);
             return alternate;
         }
         string[] endpoints = new string[2];
-        endpoints[0] = StringTable.Get(130646896);
-        endpoints[1] = StringTable.Get(130646888);
+        endpoints[0] = StringTable.LookupString(130646896);
+        endpoints[1] = StringTable.LookupString(130646888);
         return endpoints;
     }
 
@@ -240,7 +240,7 @@ internal sealed class ClientTag : ConfigStore2
     {
         if (ProductId == 84)
         {
-            return StringTable.Get(130646814);
+            return StringTable.LookupString(130646814);
         }
         return ProductNames[ProductId];
     }
@@ -253,7 +253,7 @@ internal sealed class ClientTag : ConfigStore2
     public static string GetDataFilePath()
     {
         string path = IntegrityChecker.GetInstallDirectory();
-        string fileName = GetProductFolder() + StringTable.Get(130647245);
+        string fileName = GetProductFolder() + StringTable.LookupString(130647245);
         path = Path.Combine(path, fileName);
         return path;
     }
@@ -284,7 +284,7 @@ internal sealed class ClientTag : ConfigStore2
     {
         Icon icon = null;
         string path = IntegrityChecker.GetInstallDirectory();
-        string fileName = GetProductFolder() + StringTable.Get(130647293);
+        string fileName = GetProductFolder() + StringTable.LookupString(130647293);
         path = Path.Combine(path, fileName);
         if (File.Exists(path))
         {
@@ -297,7 +297,7 @@ internal sealed class ClientTag : ConfigStore2
     {
         Image image = null;
         string path = IntegrityChecker.GetInstallDirectory();
-        string fileName = GetProductFolder() + StringTable.Get(130647293);
+        string fileName = GetProductFolder() + StringTable.LookupString(130647293);
         path = Path.Combine(path, fileName);
         if (File.Exists(path))
         {
@@ -314,10 +314,10 @@ internal sealed class ClientTag : ConfigStore2
     public static Image LoadLogoImage()
     {
         string path = IntegrityChecker.GetInstallDirectory();
-        path = Path.Combine(path, StringTable.Get(130647270));
+        path = Path.Combine(path, StringTable.LookupString(130647270));
         if (!File.Exists(path))
         {
-            Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130647196), new object[] { path });
+            Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130647196), new object[] { path });
             return null;
         }
         Image image = null;
@@ -337,7 +337,7 @@ internal sealed class ClientTag : ConfigStore2
         string signature = null;
         string publicKey = null;
         LicenseStatus status = LicenseStatus.Invalid;
-        bool blocked = IntegrityChecker.IsFlagged(StringTable.Get(130614342));
+        bool blocked = IntegrityChecker.IsFlagged(StringTable.LookupString(130614342));
         string storedKey = null;
         clientId = null;
         expiryDate = DateTime.Now.AddDays(-1d);
@@ -357,20 +357,20 @@ internal sealed class ClientTag : ConfigStore2
         // Invalid.
         if (blocked)
         {
-            Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647200), new object[0]);
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647200), new object[0]);
         }
         else
         {
             bool tryFallback = true;
             // A download that is empty or ends with the given marker falls back to the copy stored
             // in the registry. CheckLicenseStatus falls back only on an empty download.
-            if (string.IsNullOrEmpty(response) || response.EndsWith(StringTable.Get(130647117)))
+            if (string.IsNullOrEmpty(response) || response.EndsWith(StringTable.LookupString(130647117)))
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647505), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647505), new object[0]);
                 response = RegistryLicense.LoadLicense(out storedKey);
                 if (string.IsNullOrEmpty(response))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647525), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647525), new object[0]);
                 }
                 else
                 {
@@ -386,12 +386,12 @@ internal sealed class ClientTag : ConfigStore2
                 string[] parts = response.Split(';');
                 if (parts.Length >= 5)
                 {
-                    string separator = StringTable.Get(130640069);
+                    string separator = StringTable.LookupString(130640069);
                     // RefreshLicenseKey splits this on ';' and requires exactly four fields, so
                     // the joined parts must produce that.
                     licenseData = string.Concat(new string[] { parts[0], separator, parts[1], separator, parts[2], separator, parts[3] });
                     signature = parts[4];
-                    publicKey = StringTable.Get(130647437);
+                    publicKey = StringTable.LookupString(130647437);
                     status = RefreshLicenseKey(out clientId, out expiryDate, out systemKey, out registeredKey, out packageType, licenseData, signature, publicKey, true);
                     if (status == LicenseStatus.Valid)
                     {
@@ -406,7 +406,7 @@ internal sealed class ClientTag : ConfigStore2
                                 string message = parts[5];
                                 if (!string.IsNullOrEmpty(message))
                                 {
-                                    MessageBox.Show(message, StringTable.Get(130647670));
+                                    MessageBox.Show(message, StringTable.LookupString(130647670));
                                 }
                             }
                         }
@@ -426,7 +426,7 @@ internal sealed class ClientTag : ConfigStore2
                         string message = parts[5];
                         if (!string.IsNullOrEmpty(message))
                         {
-                            MessageBox.Show(message, StringTable.Get(130647670));
+                            MessageBox.Show(message, StringTable.LookupString(130647670));
                         }
                         tryFallback = false;
                     }
@@ -443,12 +443,12 @@ internal sealed class ClientTag : ConfigStore2
                 try
                 {
                     string assemblyPath = IntegrityChecker.GetInstallDirectory();
-                    assemblyPath = Path.Combine(assemblyPath, StringTable.Get(130647661));
+                    assemblyPath = Path.Combine(assemblyPath, StringTable.LookupString(130647661));
                     Assembly licenseAssembly = Assembly.LoadFile(assemblyPath);
-                    Type licenseType = licenseAssembly.GetType(StringTable.Get(130647577), true, true);
-                    PropertyInfo property = licenseType.GetProperty(StringTable.Get(130647594), BindingFlags.Static | BindingFlags.Public);
+                    Type licenseType = licenseAssembly.GetType(StringTable.LookupString(130647577), true, true);
+                    PropertyInfo property = licenseType.GetProperty(StringTable.LookupString(130647594), BindingFlags.Static | BindingFlags.Public);
                     licenseData = property.GetValue(licenseType, null).ToString();
-                    property = licenseType.GetProperty(StringTable.Get(130648003), BindingFlags.Static | BindingFlags.Public);
+                    property = licenseType.GetProperty(StringTable.LookupString(130648003), BindingFlags.Static | BindingFlags.Public);
                     signature = property.GetValue(licenseType, null).ToString();
                     loaded = true;
                 }
@@ -457,7 +457,7 @@ internal sealed class ClientTag : ConfigStore2
                 }
                 if (loaded)
                 {
-                    publicKey = StringTable.Get(130648051);
+                    publicKey = StringTable.LookupString(130648051);
                     status = RefreshLicenseKey(out clientId, out expiryDate, out systemKey, out registeredKey, out packageType, licenseData, signature, publicKey, true);
                 }
             }
@@ -491,7 +491,7 @@ internal sealed class ClientTag : ConfigStore2
         try
         {
             bool valid = true;
-            Logger.WriteMessage(LogLevel.Debug, StringTable.Get(130652556), new object[] { licenseData });
+            Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130652556), new object[] { licenseData });
             // With verify false, the signature is not checked, and the fields are trusted as
             // given.
             if (verify)
@@ -500,7 +500,7 @@ internal sealed class ClientTag : ConfigStore2
             }
             if (!valid)
             {
-                Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130652603), new object[] { signature, publicKey });
+                Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130652603), new object[] { signature, publicKey });
                 return status;
             }
 
@@ -508,7 +508,7 @@ internal sealed class ClientTag : ConfigStore2
             string[] fields = licenseData.Split(';');
             if (fields == null || fields.Length != 4)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652487), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652487), new object[0]);
                 return status;
             }
             string keyField = fields[0];
@@ -518,28 +518,28 @@ internal sealed class ClientTag : ConfigStore2
             int kindValue = -1;
             if (!int.TryParse(kindField, out kindValue))
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652513), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652513), new object[0]);
                 return status;
             }
             // The package kind must lie in 0 to 1073741823 (below 2^30) before it is cast to
             // EntryKind.
             if (kindValue < 0 || kindValue >= 1073741824)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652513), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652513), new object[0]);
                 return status;
             }
             packageType = (EntryKind)kindValue;
             registeredKey = systemKey;
             // A key field equal to this table value always yields Invalid here, before any machine
             // comparison. ValidateLicenseKey handles the same value differently.
-            if (keyField == StringTable.Get(130652431))
+            if (keyField == StringTable.LookupString(130652431))
             {
                 return status;
             }
             // The machine key match ignores case.
             if (string.Compare(systemKey, keyField, true) != 0)
             {
-                Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130652452), new object[] { systemKey, keyField });
+                Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130652452), new object[] { systemKey, keyField });
                 registeredKey = systemKey;
                 return status;
             }
@@ -550,9 +550,9 @@ internal sealed class ClientTag : ConfigStore2
             {
                 if (CurrentLevel != LicenseLevel.Lifetime)
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652868), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652868), new object[0]);
                     registeredKey = systemKey;
-                    MessageBox.Show(StringTable.Get(130652806), StringTable.Get(130620167));
+                    MessageBox.Show(StringTable.LookupString(130652806), StringTable.LookupString(130620167));
                     return status;
                 }
                 clientId = clientField;
@@ -562,9 +562,9 @@ internal sealed class ClientTag : ConfigStore2
             // A Lifetime edition accepts only lifetime packages.
             if (CurrentLevel == LicenseLevel.Lifetime)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652766), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652766), new object[0]);
                 registeredKey = systemKey;
-                MessageBox.Show(StringTable.Get(130652696), StringTable.Get(130620167));
+                MessageBox.Show(StringTable.LookupString(130652696), StringTable.LookupString(130620167));
                 return status;
             }
 
@@ -581,17 +581,17 @@ internal sealed class ClientTag : ConfigStore2
                 int day = 0;
                 if (!int.TryParse(dateParts[0], out year))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648922), new object[] { dateParts[2] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648922), new object[] { dateParts[2] });
                     return status;
                 }
                 if (!int.TryParse(dateParts[1], out month))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648964), new object[] { dateParts[0] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648964), new object[] { dateParts[0] });
                     return status;
                 }
                 if (!int.TryParse(dateParts[2], out day))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648996), new object[] { dateParts[1] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648996), new object[] { dateParts[1] });
                     return status;
                 }
                 DateTime expiry = new DateTime(year, month, day);
@@ -618,13 +618,13 @@ internal sealed class ClientTag : ConfigStore2
             }
             catch (Exception ex)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652729), new object[0]);
-                Logger.LogExceptionWithMessage(StringTable.Get(130653138), ex);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652729), new object[0]);
+                Logger.LogExceptionWithMessage(StringTable.LookupString(130653138), ex);
             }
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653138), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653138), ex);
         }
         return status;
     }
@@ -639,10 +639,10 @@ internal sealed class ClientTag : ConfigStore2
         string tempFile = Path.GetTempFileName();
         FileStream tempStream = new FileStream(tempFile, FileMode.OpenOrCreate);
         bool valid = false;
-        string publicKey = StringTable.Get(130648051);
+        string publicKey = StringTable.LookupString(130648051);
         if (!string.IsNullOrEmpty(publicKey))
         {
-            string[] values = ReadAttributes(StringTable.Get(130653135), StringTable.Get(130653158), new string[] { StringTable.Get(130653076), StringTable.Get(130653081) });
+            string[] values = ReadAttributes(StringTable.LookupString(130653135), StringTable.LookupString(130653158), new string[] { StringTable.LookupString(130653076), StringTable.LookupString(130653081) });
             if (values != null && values.Length == 2 && !string.IsNullOrEmpty(values[0]) && !string.IsNullOrEmpty(values[1]))
             {
                 // The same RSA/SHA1 check as VerifySignature, but bad Base64 or key XML here is
@@ -666,17 +666,17 @@ internal sealed class ClientTag : ConfigStore2
                         int day = 0;
                         if (!int.TryParse(dateParts[0], out month))
                         {
-                            Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648964), new object[] { dateParts[0] });
+                            Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648964), new object[] { dateParts[0] });
                             return false;
                         }
                         if (!int.TryParse(dateParts[1], out day))
                         {
-                            Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648996), new object[] { dateParts[1] });
+                            Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648996), new object[] { dateParts[1] });
                             return false;
                         }
                         if (!int.TryParse(dateParts[2], out year))
                         {
-                            Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648922), new object[] { dateParts[2] });
+                            Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648922), new object[] { dateParts[2] });
                             return false;
                         }
                         DateTime expiry = new DateTime(year, month, day);
@@ -687,8 +687,8 @@ internal sealed class ClientTag : ConfigStore2
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652729), new object[0]);
-                        Logger.LogExceptionWithMessage(StringTable.Get(130653059), ex);
+                        Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652729), new object[0]);
+                        Logger.LogExceptionWithMessage(StringTable.LookupString(130653059), ex);
                     }
                     tempStream.Dispose();
                     valid = true;
@@ -698,7 +698,7 @@ internal sealed class ClientTag : ConfigStore2
                     }
                     catch (Exception ex)
                     {
-                        Logger.LogExceptionWithMessage(StringTable.Get(130653059), ex);
+                        Logger.LogExceptionWithMessage(StringTable.LookupString(130653059), ex);
                     }
                 }
             }
@@ -717,7 +717,7 @@ internal sealed class ClientTag : ConfigStore2
         string signature = null;
         string publicKey = null;
         LicenseStatus status = LicenseStatus.Invalid;
-        bool blocked = IntegrityChecker.IsFlagged(StringTable.Get(130614342));
+        bool blocked = IntegrityChecker.IsFlagged(StringTable.LookupString(130614342));
         clientId = null;
         expiryDate = DateTime.Now.AddDays(-1d);
         systemKey = null;
@@ -732,18 +732,18 @@ internal sealed class ClientTag : ConfigStore2
 
         if (blocked)
         {
-            Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647200), new object[0]);
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647200), new object[0]);
         }
         else
         {
             bool tryFallback = true;
             if (string.IsNullOrEmpty(response))
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647505), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647505), new object[0]);
                 response = RegistryLicense.LoadLicense(out storedKey);
                 if (string.IsNullOrEmpty(response))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130647525), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130647525), new object[0]);
                 }
                 else
                 {
@@ -756,10 +756,10 @@ internal sealed class ClientTag : ConfigStore2
                 string[] parts = response.Split(';');
                 if (parts.Length >= 5)
                 {
-                    string separator = StringTable.Get(130640069);
+                    string separator = StringTable.LookupString(130640069);
                     licenseData = string.Concat(new string[] { parts[0], separator, parts[1], separator, parts[2], separator, parts[3] });
                     signature = parts[4];
-                    publicKey = StringTable.Get(130647437);
+                    publicKey = StringTable.LookupString(130647437);
                     status = ValidateLicenseKey(out clientId, out expiryDate, out systemKey, out registeredKey, out packageType, licenseData, signature, publicKey);
                     if (status == LicenseStatus.Valid)
                     {
@@ -774,7 +774,7 @@ internal sealed class ClientTag : ConfigStore2
                         string message = parts[5];
                         if (!string.IsNullOrEmpty(message))
                         {
-                            MessageBox.Show(message, StringTable.Get(130647670));
+                            MessageBox.Show(message, StringTable.LookupString(130647670));
                         }
                         tryFallback = false;
                     }
@@ -787,12 +787,12 @@ internal sealed class ClientTag : ConfigStore2
                 try
                 {
                     string assemblyPath = IntegrityChecker.GetInstallDirectory();
-                    assemblyPath = Path.Combine(assemblyPath, StringTable.Get(130647661));
+                    assemblyPath = Path.Combine(assemblyPath, StringTable.LookupString(130647661));
                     Assembly licenseAssembly = Assembly.LoadFile(assemblyPath);
-                    Type licenseType = licenseAssembly.GetType(StringTable.Get(130647577), true, true);
-                    PropertyInfo property = licenseType.GetProperty(StringTable.Get(130647594), BindingFlags.Static | BindingFlags.Public);
+                    Type licenseType = licenseAssembly.GetType(StringTable.LookupString(130647577), true, true);
+                    PropertyInfo property = licenseType.GetProperty(StringTable.LookupString(130647594), BindingFlags.Static | BindingFlags.Public);
                     licenseData = property.GetValue(licenseType, null).ToString();
-                    property = licenseType.GetProperty(StringTable.Get(130648003), BindingFlags.Static | BindingFlags.Public);
+                    property = licenseType.GetProperty(StringTable.LookupString(130648003), BindingFlags.Static | BindingFlags.Public);
                     signature = property.GetValue(licenseType, null).ToString();
                     loaded = true;
                 }
@@ -801,7 +801,7 @@ internal sealed class ClientTag : ConfigStore2
                 }
                 if (loaded)
                 {
-                    publicKey = StringTable.Get(130648051);
+                    publicKey = StringTable.LookupString(130648051);
                     status = ValidateLicenseKey(out clientId, out expiryDate, out systemKey, out registeredKey, out packageType, licenseData, signature, publicKey);
                 }
             }
@@ -833,18 +833,18 @@ internal sealed class ClientTag : ConfigStore2
         packageType = EntryKind.Invalid;
         try
         {
-            Logger.WriteMessage(LogLevel.Debug, StringTable.Get(130652556), new object[] { licenseData });
+            Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130652556), new object[] { licenseData });
             bool valid = VerifySignature(licenseData, signature, publicKey);
             if (!valid)
             {
-                Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130652603), new object[] { signature, publicKey });
+                Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130652603), new object[] { signature, publicKey });
                 return status;
             }
 
             string[] fields = licenseData.Split(';');
             if (fields == null || fields.Length != 4)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652487), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652487), new object[0]);
                 return status;
             }
             string keyField = fields[0];
@@ -854,28 +854,28 @@ internal sealed class ClientTag : ConfigStore2
             int kindValue = -1;
             if (!int.TryParse(kindField, out kindValue))
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652513), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652513), new object[0]);
                 return status;
             }
             if (kindValue < 0 || kindValue >= 1073741824)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652513), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652513), new object[0]);
                 return status;
             }
             packageType = (EntryKind)kindValue;
             registeredKey = systemKey;
-            if (keyField != StringTable.Get(130652431))
+            if (keyField != StringTable.LookupString(130652431))
             {
                 if (string.Compare(systemKey, keyField, true) != 0)
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130652452), new object[] { systemKey, keyField });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130652452), new object[] { systemKey, keyField });
                     registeredKey = systemKey;
                     return status;
                 }
             }
             else if ((packageType & EntryKind.LifeTimePackage) == EntryKind.LifeTimePackage)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130653104), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130653104), new object[0]);
                 registeredKey = systemKey;
                 return status;
             }
@@ -884,9 +884,9 @@ internal sealed class ClientTag : ConfigStore2
             {
                 if (CurrentLevel != LicenseLevel.Lifetime)
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652868), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652868), new object[0]);
                     registeredKey = systemKey;
-                    MessageBox.Show(StringTable.Get(130653022), StringTable.Get(130620167));
+                    MessageBox.Show(StringTable.LookupString(130653022), StringTable.LookupString(130620167));
                     return status;
                 }
                 clientId = clientField;
@@ -895,9 +895,9 @@ internal sealed class ClientTag : ConfigStore2
             }
             if (CurrentLevel == LicenseLevel.Lifetime)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652766), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652766), new object[0]);
                 registeredKey = systemKey;
-                MessageBox.Show(StringTable.Get(130652696), StringTable.Get(130620167));
+                MessageBox.Show(StringTable.LookupString(130652696), StringTable.LookupString(130620167));
                 return status;
             }
 
@@ -910,17 +910,17 @@ internal sealed class ClientTag : ConfigStore2
                 int day = 0;
                 if (!int.TryParse(dateParts[0], out year))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648922), new object[] { dateParts[2] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648922), new object[] { dateParts[2] });
                     return status;
                 }
                 if (!int.TryParse(dateParts[1], out month))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648964), new object[] { dateParts[0] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648964), new object[] { dateParts[0] });
                     return status;
                 }
                 if (!int.TryParse(dateParts[2], out day))
                 {
-                    Logger.WriteMessage(LogLevel.Warning, StringTable.Get(130648996), new object[] { dateParts[1] });
+                    Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648996), new object[] { dateParts[1] });
                     return status;
                 }
                 DateTime expiry = new DateTime(year, month, day);
@@ -943,13 +943,13 @@ internal sealed class ClientTag : ConfigStore2
             }
             catch (Exception ex)
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130652729), new object[0]);
-                Logger.LogExceptionWithMessage(StringTable.Get(130653138), ex);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130652729), new object[0]);
+                Logger.LogExceptionWithMessage(StringTable.LookupString(130653138), ex);
             }
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653138), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653138), ex);
         }
         return status;
     }
@@ -964,12 +964,12 @@ internal sealed class ClientTag : ConfigStore2
         response = null;
         string url = AppPaths2.GetVerifyUrl();
         // Including the current ticks makes every payload differ between calls.
-        string payload = string.Format(StringTable.Get(130653051), requestKey, DateTime.Now.Ticks);
-        byte[] encrypted = SymmetricDecryptor.EncryptToBytes(payload, StringTable.Get(130653033), StringTable.Get(130652929), StringTable.Get(130619195), 2, StringTable.Get(130652985), 256);
+        string payload = string.Format(StringTable.LookupString(130653051), requestKey, DateTime.Now.Ticks);
+        byte[] encrypted = SymmetricDecryptor.EncryptToBytes(payload, StringTable.LookupString(130653033), StringTable.LookupString(130652929), StringTable.LookupString(130619195), 2, StringTable.LookupString(130652985), 256);
         string reply = PostRequest(url, encrypted);
         response = reply;
         // A failed post returns null, which never compares equal, so it gives false.
-        if (string.Compare(reply, StringTable.Get(130653398), true) == 0)
+        if (string.Compare(reply, StringTable.LookupString(130653398), true) == 0)
         {
             matched = true;
         }
@@ -1032,7 +1032,7 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
         }
         return ToKeyString(value, Alphabet);
     }
@@ -1058,10 +1058,10 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
             value = SumDirectoryTicks(new string[] { Environment.SystemDirectory, Environment.GetFolderPath(Environment.SpecialFolder.System) });
         }
-        string key = ToKeyString(value, StringTable.Get(130649556));
+        string key = ToKeyString(value, StringTable.LookupString(130649556));
         systemKeyCache = key;
         return key;
     }
@@ -1086,14 +1086,14 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
             value = 0L;
         }
         if (value <= 0L)
         {
             value = SumDirectoryTicks(GetFallbackFolders());
         }
-        string key = ToKeyString(value, StringTable.Get(130649556));
+        string key = ToKeyString(value, StringTable.LookupString(130649556));
         deviceKeyCache = key;
         return key;
     }
@@ -1117,14 +1117,14 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
             value = 0L;
         }
         if (value <= 0L)
         {
             value = SumDirectoryTicks(GetFallbackFolders());
         }
-        string key = ToKeyString(value, StringTable.Get(130649556));
+        string key = ToKeyString(value, StringTable.LookupString(130649556));
         fingerprintCache = key;
         return key;
     }
@@ -1148,7 +1148,7 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
             value = 0L;
         }
         if (value <= 0L)
@@ -1168,7 +1168,7 @@ internal sealed class ClientTag : ConfigStore2
             {
             }
         }
-        string key = ToKeyString(value, StringTable.Get(130649556));
+        string key = ToKeyString(value, StringTable.LookupString(130649556));
         if (!refresh)
         {
             fingerprintCache = key;
@@ -1196,7 +1196,7 @@ internal sealed class ClientTag : ConfigStore2
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653380), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653380), ex);
             value = 0L;
         }
         if (value <= 0L)
@@ -1213,7 +1213,7 @@ internal sealed class ClientTag : ConfigStore2
             {
             }
         }
-        string key = ToKeyString(value, StringTable.Get(130649556));
+        string key = ToKeyString(value, StringTable.LookupString(130649556));
         fingerprintCache = key;
         return key;
     }
@@ -1235,13 +1235,13 @@ internal sealed class ClientTag : ConfigStore2
             byte[] dataBytes = Encoding.ASCII.GetBytes(data);
             RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
             rsa.FromXmlString(publicKey);
-            Logger.WriteMessage(LogLevel.Info, StringTable.Get(130653428), new object[0]);
+            Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130653428), new object[0]);
             valid = rsa.VerifyData(dataBytes, new SHA1CryptoServiceProvider(), signatureBytes);
-            Logger.WriteMessage(LogLevel.Info, StringTable.Get(130653422), new object[0]);
+            Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130653422), new object[0]);
         }
         catch (Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130653322), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130653322), ex);
             valid = false;
         }
         return valid;
@@ -1255,8 +1255,8 @@ internal sealed class ClientTag : ConfigStore2
         try
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = StringTable.Get(130633415);
-            request.ContentType = StringTable.Get(130632308);
+            request.Method = StringTable.LookupString(130633415);
+            request.ContentType = StringTable.LookupString(130632308);
             request.ContentLength = data.Length;
             Stream requestStream = request.GetRequestStream();
             requestStream.Write(data, 0, data.Length);

@@ -118,7 +118,7 @@ internal sealed class CookieLoginForm : FormBase
 		{
 			valid = false;
 			MessageBox.Show(this, message,
-				StringTable.Get(130554364),
+				StringTable.LookupString(130554364),
 				MessageBoxButtons.OK);
 		}
 		return valid;
@@ -153,14 +153,14 @@ internal sealed class CookieLoginForm : FormBase
 		if (String.IsNullOrEmpty(userBox.Text) ||
 			String.IsNullOrEmpty(passwordBox.Text))
 		{
-			statusLabel.Text = StringTable.Get(130564648);
+			statusLabel.Text = StringTable.LookupString(130564648);
 			return;
 		}
 
 		bool signedIn = LoginService.Login(userBox.Text, passwordBox.Text, rememberCheck.Checked);
 		if (!signedIn)
 		{
-			statusLabel.Text = StringTable.Get(130565105);
+			statusLabel.Text = StringTable.LookupString(130565105);
 			// This failure path also makes sign-in pending again before the web form fallback
 			// starts.
 			OnChanged(this, new EventArgs());
@@ -168,11 +168,11 @@ internal sealed class CookieLoginForm : FormBase
 			_formSubmitted = false;
 			_browser = new WebBrowser();
 			_browser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(OnDocumentCompleted);
-			_browser.Navigate(StringTable.Get(130565008));
+			_browser.Navigate(StringTable.LookupString(130565008));
 			return;
 		}
 
-		statusLabel.Text = StringTable.Get(130565037);
+		statusLabel.Text = StringTable.LookupString(130565037);
 		signInButton.Enabled = false;
 		_signInPending = false;
 	}
@@ -188,21 +188,21 @@ internal sealed class CookieLoginForm : FormBase
 		object[] stateArgs = new object[2];
 		stateArgs[0] = _signedIn;
 		stateArgs[1] = _formSubmitted;
-		Logger.Write(LogLevel.Debug, StringTable.Get(130564932), stateArgs);
+		Logger.Write(LogLevel.Debug, StringTable.LookupString(130564932), stateArgs);
 
 		// Once cookies have been captured, the next page load only disposes the browser.
 		if (_signedIn)
 		{
-			Logger.Write(LogLevel.Info, StringTable.Get(130564891), new object[0]);
+			Logger.Write(LogLevel.Info, StringTable.LookupString(130564891), new object[0]);
 			_browser.Dispose();
 			_browser = null;
 			return;
 		}
 
-		userField = _browser.Document.GetElementById(StringTable.Get(130625560));
-		passwordField = _browser.Document.GetElementById(StringTable.Get(130564924));
-		loginForm = _browser.Document.GetElementById(StringTable.Get(130564899));
-		_browser.Document.GetElementById(StringTable.Get(130565335));
+		userField = _browser.Document.GetElementById(StringTable.LookupString(130625560));
+		passwordField = _browser.Document.GetElementById(StringTable.LookupString(130564924));
+		loginForm = _browser.Document.GetElementById(StringTable.LookupString(130564899));
+		_browser.Document.GetElementById(StringTable.LookupString(130565335));
 
 		// After the form has been submitted, a page without the sign-in fields is taken as the
 		// signed-in page.
@@ -220,18 +220,18 @@ internal sealed class CookieLoginForm : FormBase
 				object[] cookieArgs = new object[2];
 				cookieArgs[0] = cookieParts.Length;
 				cookieArgs[1] = domain;
-				Logger.Write(LogLevel.Debug, StringTable.Get(130565318), cookieArgs);
+				Logger.Write(LogLevel.Debug, StringTable.LookupString(130565318), cookieArgs);
 			}
 			else
 			{
-				Logger.Write(LogLevel.Info, StringTable.Get(130565347), new object[0]);
+				Logger.Write(LogLevel.Info, StringTable.LookupString(130565347), new object[0]);
 			}
 			// At least five cookies are required to count this as a successful sign-in. With
 			// fewer, the status shows a failure message.
 			if (cookieParts != null && cookieParts.Length >= 5)
 			{
 				_signedIn = true;
-				statusLabel.Text = StringTable.Get(130565037);
+				statusLabel.Text = StringTable.LookupString(130565037);
 				signInButton.Enabled = false;
 				_signInPending = false;
 
@@ -241,7 +241,7 @@ internal sealed class CookieLoginForm : FormBase
 					// Each part is split at the first separator only, so any later separators stay
 					// in the value. Parts whose separator is at position 0 or missing are skipped,
 					// and cookies the Cookie class rejects are dropped.
-					int separator = part.IndexOf(StringTable.Get(130565266));
+					int separator = part.IndexOf(StringTable.LookupString(130565266));
 					if (separator > 0)
 					{
 						try
@@ -264,7 +264,7 @@ internal sealed class CookieLoginForm : FormBase
 			}
 			else
 			{
-				statusLabel.Text = StringTable.Get(130565274);
+				statusLabel.Text = StringTable.LookupString(130565274);
 			}
 		}
 		// The form is filled and submitted only once per fallback attempt, and only when all three
@@ -273,9 +273,9 @@ internal sealed class CookieLoginForm : FormBase
 		{
 			string username = userBox.Text;
 			string password = passwordBox.Text;
-			userField.SetAttribute(StringTable.Get(130565302), username);
-			passwordField.SetAttribute(StringTable.Get(130565302), password);
-			loginForm.InvokeMember(StringTable.Get(130565306));
+			userField.SetAttribute(StringTable.LookupString(130565302), username);
+			passwordField.SetAttribute(StringTable.LookupString(130565302), password);
+			loginForm.InvokeMember(StringTable.LookupString(130565306));
 			_formSubmitted = true;
 		}
 	}
@@ -304,56 +304,56 @@ internal sealed class CookieLoginForm : FormBase
 		this.rememberCheck = new System.Windows.Forms.CheckBox();
 		this.SuspendLayout();
 		this.passwordBox.Location = new System.Drawing.Point(79, 29);
-		this.passwordBox.Name = StringTable.Get(130567789);
+		this.passwordBox.Name = StringTable.LookupString(130567789);
 		this.passwordBox.PasswordChar = '*';
 		this.passwordBox.Size = new System.Drawing.Size(148, 20);
 		this.passwordBox.TabIndex = 5;
 		this.passwordBox.TextChanged += new
 			System.EventHandler(this.OnChanged);
 		this.userBox.Location = new System.Drawing.Point(79, 6);
-		this.userBox.Name = StringTable.Get(130567681);
+		this.userBox.Name = StringTable.LookupString(130567681);
 		this.userBox.Size = new System.Drawing.Size(148, 20);
 		this.userBox.TabIndex = 4;
 		this.userBox.TextChanged += new System.EventHandler(this.OnChanged);
 		this.passwordLabel.AutoSize = true;
 		this.passwordLabel.Location = new System.Drawing.Point(8, 32);
-		this.passwordLabel.Name = StringTable.Get(130615258);
+		this.passwordLabel.Name = StringTable.LookupString(130615258);
 		this.passwordLabel.Size = new System.Drawing.Size(53, 13);
 		this.passwordLabel.TabIndex = 2;
-		this.passwordLabel.Text = StringTable.Get(130636375);
+		this.passwordLabel.Text = StringTable.LookupString(130636375);
 		this.userLabel.AutoSize = true;
 		this.userLabel.Location = new System.Drawing.Point(8, 9);
-		this.userLabel.Name = StringTable.Get(130622425);
+		this.userLabel.Name = StringTable.LookupString(130622425);
 		this.userLabel.Size = new System.Drawing.Size(47, 13);
 		this.userLabel.TabIndex = 3;
-		this.userLabel.Text = StringTable.Get(130564210);
+		this.userLabel.Text = StringTable.LookupString(130564210);
 		this.signInButton.Location = new System.Drawing.Point(233, 4);
-		this.signInButton.Name = StringTable.Get(130565294);
+		this.signInButton.Name = StringTable.LookupString(130565294);
 		this.signInButton.Size = new System.Drawing.Size(75, 23);
 		this.signInButton.TabIndex = 6;
-		this.signInButton.Text = StringTable.Get(130625681);
+		this.signInButton.Text = StringTable.LookupString(130625681);
 		this.signInButton.UseVisualStyleBackColor = true;
 		this.signInButton.Click += new System.EventHandler(this.OnSignInClick);
 		this.statusLabel.ForeColor = System.Drawing.Color.Red;
 		this.statusLabel.Location = new System.Drawing.Point(8, 73);
-		this.statusLabel.Name = StringTable.Get(130640487);
+		this.statusLabel.Name = StringTable.LookupString(130640487);
 		this.statusLabel.Size = new System.Drawing.Size(300, 29);
 		this.statusLabel.TabIndex = 3;
-		this.statusLabel.Text = StringTable.Get(130625681);
+		this.statusLabel.Text = StringTable.LookupString(130625681);
 		this.infoLabel.ForeColor = System.Drawing.Color.Blue;
 		this.infoLabel.Location = new System.Drawing.Point(8, 109);
-		this.infoLabel.Name = StringTable.Get(130640515);
+		this.infoLabel.Name = StringTable.LookupString(130640515);
 		this.infoLabel.Size = new System.Drawing.Size(342, 78);
 		this.infoLabel.TabIndex = 3;
-		this.infoLabel.Text = resources.GetString(StringTable.Get(130565215));
+		this.infoLabel.Text = resources.GetString(StringTable.LookupString(130565215));
 		this.rememberCheck.AutoSize = true;
 		this.rememberCheck.Location = new System.Drawing.Point(6, 52);
-		this.rememberCheck.Name = StringTable.Get(130565193);
+		this.rememberCheck.Name = StringTable.LookupString(130565193);
 		this.rememberCheck.RightToLeft =
 			System.Windows.Forms.RightToLeft.Yes;
 		this.rememberCheck.Size = new System.Drawing.Size(83, 17);
 		this.rememberCheck.TabIndex = 7;
-		this.rememberCheck.Text = StringTable.Get(130565221);
+		this.rememberCheck.Text = StringTable.LookupString(130565221);
 		this.rememberCheck.UseVisualStyleBackColor = true;
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 		this.AutoScaleMode =
@@ -367,7 +367,7 @@ internal sealed class CookieLoginForm : FormBase
 		this.Controls.Add(this.infoLabel);
 		this.Controls.Add(this.statusLabel);
 		this.Controls.Add(this.userLabel);
-		this.Name = StringTable.Get(130565142);
+		this.Name = StringTable.LookupString(130565142);
 		this.Size = new System.Drawing.Size(406, 266);
 		this.ResumeLayout(false);
 		this.PerformLayout();

@@ -22,8 +22,8 @@ internal enum InstrumentType
 }
 
 /// <summary>
-/// Explicit values run contiguously from 0 to 58 with None last. Give new members new values rather
-/// than renumbering existing ones.
+/// Explicit values run contiguously from 0 to 60. Give new members new values rather than
+/// renumbering existing ones.
 /// </summary>
 public enum EventKind
 {
@@ -86,6 +86,8 @@ public enum EventKind
     GetPluginDbList = 56,
     GetData = 57,
     None = 58,
+    StatusMessage = 59,
+    ExportProgress = 60,
 }
 
 internal enum ReferenceDataKind
@@ -217,6 +219,13 @@ internal enum MessageType : byte
     PeriodicityUpdate = 11,
     DBPathExchangeMap = 12,
     UpdateCurrentPrices = 13,
+    Acknowledge = 14,
+    NewDataChannelFailure = 15,
+    History = 16,
+    Login = 17,
+    Subscribe = 18,
+    Ticks = 19,
+    Spot = 20,
     ControlData = 224,
     CommandSuccess = 240,
     CommandError = 241,
@@ -259,4 +268,118 @@ internal enum EntryKind
     Trial = 16777216,
     Disabled = 33554432,
     Invalid = 1073741824,
+}
+
+/// <summary>
+/// The settings-page protocol. Host to page: 0 and 2 save, 1 asks whether the page may be left
+/// (always true), 4 validates. Page to host: 3 reports a change. Each page names these numbers in
+/// its own words, so several names share one value.
+/// </summary>
+internal enum ActionKind
+{
+    Ok = 0,
+    OK = 0,
+    Save = 0,
+    Commit = 0,
+    Close = 0,
+    Enable = 0,
+    Init = 0,
+    IsDiscardable = 0,
+    STCAPTURECHANGES = 0,
+    sdMessInitial = 0,
+    Cancel = 1,
+    CanClose = 1,
+    CanLeave = 1,
+    PromptHelp = 1,
+    SaveSettings = 1,
+    CheckOK = 1,
+    HasCheckImg = 1,
+    CanNavigateIn = 1,
+    STISREGISTERED = 1,
+    sdMessLost = 1,
+    Apply = 2,
+    ApplyChanges = 2,
+    CanNavigateOut = 2,
+    OpenCodeDialog = 2,
+    STSAVECHANGES = 2,
+    sdMessWork = 2,
+    Modified = 3,
+    Changed = 3,
+    ContentChanged = 3,
+    DataChanged = 3,
+    HandleChangeEvent = 3,
+    OptionsModified = 3,
+    SettingsModified = 3,
+    STRELOADCONNECTIONS = 3,
+    Validate = 4,
+    CancelSettings = 4,
+    DoWork = 4,
+    Activate = 4,
+    WriteBytes = 4,
+    STVALIDATE = 4,
+    sdMessFinally = 4,
+}
+
+/// <summary>
+/// The wizard protocol between SetupWizardForm and its steps.
+/// </summary>
+internal enum ActionCode
+{
+    Next = 0,
+    Back = 1,
+    SetSteps = 2,
+    GetSteps = 3,
+    GetButtons = 4,
+    Show = 5,
+    ShowInstallerOptions = 5,
+    RefreshButtons = 5,
+    couldnotfindNCDEXCodesCsv = 5,
+    Finish = 6,
+}
+
+/// <summary>
+/// The buttons a wizard host offers a step, by the ActionCode each button sends back. Steps name
+/// them in their own words.
+/// </summary>
+internal enum ButtonFlag
+{
+    Next = 0,
+    Install = 0,
+    Save = 0,
+    SaveButton = 0,
+    Back = 1,
+    Previous = 1,
+    UpgradeAvailable = 1,
+    Manual = 1,
+    BrowseButton = 1,
+    Finish = 6,
+    Uninstall = 6,
+    ValidateButton = 6,
+}
+
+internal enum CommandArgs
+{
+    Backfill = 0,
+    Work = 1,
+}
+
+/// <summary>
+/// Stored in one byte, at byte 1 of a HistoryPacket: whether more packets of the same reply follow.
+/// </summary>
+internal enum PacketFlag : byte
+{
+    None = 0,
+    Partial = 1,
+    Complete = 2,
+}
+
+/// <summary>
+/// The LZMA coder settings that its five property bytes carry.
+/// </summary>
+public enum CoderPropId
+{
+    DictionarySize = 0,
+    PosStateBits = 1,
+    LitContextBits = 2,
+    LitPosBits = 3,
 }

@@ -45,37 +45,37 @@ internal sealed class WatchlistService : DataProviderBase
         exchSegment = exchSeg;
         if (exchSeg == EntryKind.FnODirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130629612));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
             return;
         }
         else if (exchSeg == EntryKind.MCXDirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130620576));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130620576));
             return;
         }
         else if (exchSeg == EntryKind.NCDEXDirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130621495));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130621495));
             return;
         }
         else if (exchSeg == EntryKind.CurrencyDer)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130619053));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130619053));
             return;
         }
         else if (exchSeg == EntryKind.Equity)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130629612));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
             return;
         }
         else if (exchSeg == EntryKind.Forex)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130624236));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130624236));
             return;
         }
         else if (exchSeg == EntryKind.Yahoo)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.Get(130629612));
+            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
             return;
         }
     }
@@ -99,7 +99,7 @@ internal sealed class WatchlistService : DataProviderBase
         {
             try
             {
-                Logger.WriteMessage(LogLevel.Debug, StringTable.Get(130670097), new object[] { exchSegment });
+                Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130670097), new object[] { exchSegment });
                 List<string> availableSyms = DataFeedHelper.GetDataLines(exchSegment);
                 result = availableSyms;
             }
@@ -192,56 +192,56 @@ internal sealed class WatchlistService : DataProviderBase
                 // baseUrl is taken before the feed suffixes are appended, so it gets only its own
                 // suffix further down.
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.MCXDirect)
             {
                 this.feedUrl = SettingsCache.GetPrimaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.NCDEXDirect)
             {
                 this.feedUrl = SettingsCache.GetTertiaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.CurrencyDer)
             {
                 this.feedUrl = SettingsCache.GetQuaternaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.Equity)
             {
                 this.feedUrl = SettingsCache.GetQuinaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.Forex)
             {
                 this.feedUrl = SettingsCache.GetSenaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else if (this.exchSegment == EntryKind.Yahoo)
             {
                 this.feedUrl = SettingsCache.GetSeptenaryKey();
                 this.baseUrl = this.feedUrl;
-                this.feedUrl += StringTable.Get(130670088);
-                this.feedUrl += StringTable.Get(130670116);
+                this.feedUrl += StringTable.LookupString(130670088);
+                this.feedUrl += StringTable.LookupString(130670116);
             }
             else
             {
-                throw new Exception(StringTable.Get(130670549));
+                throw new Exception(StringTable.LookupString(130670549));
             }
-            this.baseUrl += StringTable.Get(130670585);
+            this.baseUrl += StringTable.LookupString(130670585);
             this.message.GetItems().Clear();
             var index = 0;
             foreach (string current in list)
@@ -259,37 +259,37 @@ internal sealed class WatchlistService : DataProviderBase
                 }
                 else
                 {
-                    text = text + StringTable.Get(130640332) + item.ToUpper();
+                    text = text + StringTable.LookupString(130640332) + item.ToUpper();
                 }
                 TrackRecord element = new TrackRecord();
                 element.Title(SymbolMap.GetDisplayName(item.ToUpper()));
                 if (this.exchSegment == EntryKind.FnODirect)
                 {
-                    element.ShortTitle(StringTable.Get(130629612));
+                    element.ShortTitle(StringTable.LookupString(130629612));
                 }
                 else if (this.exchSegment == EntryKind.MCXDirect)
                 {
-                    element.ShortTitle(StringTable.Get(130620576));
+                    element.ShortTitle(StringTable.LookupString(130620576));
                 }
                 else if (this.exchSegment == EntryKind.NCDEXDirect)
                 {
-                    element.ShortTitle(StringTable.Get(130621495));
+                    element.ShortTitle(StringTable.LookupString(130621495));
                 }
                 else if (this.exchSegment == EntryKind.CurrencyDer)
                 {
-                    element.ShortTitle(StringTable.Get(130619053));
+                    element.ShortTitle(StringTable.LookupString(130619053));
                 }
                 else if (this.exchSegment == EntryKind.Equity)
                 {
-                    element.ShortTitle(StringTable.Get(130629612));
+                    element.ShortTitle(StringTable.LookupString(130629612));
                 }
                 else if (this.exchSegment == EntryKind.Forex)
                 {
-                    element.ShortTitle(StringTable.Get(130624236));
+                    element.ShortTitle(StringTable.LookupString(130624236));
                 }
                 else if (this.exchSegment == EntryKind.Yahoo)
                 {
-                    element.ShortTitle(StringTable.Get(130629612));
+                    element.ShortTitle(StringTable.LookupString(130629612));
                 }
                 element.Notes(item);
                 element.IsActive(false);
@@ -298,17 +298,17 @@ internal sealed class WatchlistService : DataProviderBase
             }
             if (text != null)
             {
-                text = text.Replace(StringTable.Get(130631139), StringTable.Get(130631147));
-                text = text.Replace(StringTable.Get(130638751), string.Empty);
-                text = text.Replace(StringTable.Get(130638743), string.Empty);
+                text = text.Replace(StringTable.LookupString(130631139), StringTable.LookupString(130631147));
+                text = text.Replace(StringTable.LookupString(130638751), string.Empty);
+                text = text.Replace(StringTable.LookupString(130638743), string.Empty);
             }
-            this.feedUrl = this.feedUrl.Replace(StringTable.Get(130640948), text);
+            this.feedUrl = this.feedUrl.Replace(StringTable.LookupString(130640948), text);
             this.symbolText = text;
             // The database address carries an MD5 hex of the exact joined symbol text, so any
             // change in symbols, their order, case or the replacements above gives a different
             // address.
             this.symbolCode = ValueEncoder.ComputeMd5Hex(this.symbolText);
-            this.baseUrl = this.baseUrl.Replace(StringTable.Get(130670485), this.symbolCode);
+            this.baseUrl = this.baseUrl.Replace(StringTable.LookupString(130670485), this.symbolCode);
         }
         finally
         {
@@ -383,7 +383,7 @@ internal sealed class WatchlistService : DataProviderBase
             }
             catch (Exception ex)
             {
-                Logger.LogExceptionWithMessage(StringTable.Get(130670468), ex);
+                Logger.LogExceptionWithMessage(StringTable.LookupString(130670468), ex);
             }
         }
     }
@@ -401,7 +401,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.COMMODITY);
             foreach (string current in list2)
             {
-                ItemKey key = new ItemKey(current, current, StringTable.Get(130620576));
+                ItemKey key = new ItemKey(current, current, StringTable.LookupString(130620576));
                 list.Add(key);
             }
             return list;
@@ -411,7 +411,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.FNO);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130629612));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130629612));
                 list.Add(key2);
             }
             return list;
@@ -421,7 +421,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.NCDEX);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130621495));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130621495));
                 list.Add(key2);
             }
             return list;
@@ -431,7 +431,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.CD);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130619053));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130619053));
                 list.Add(key2);
             }
             return list;
@@ -441,7 +441,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.EQUITY);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130629612));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130629612));
                 list.Add(key2);
             }
             return list;
@@ -451,7 +451,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.FX);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130624236));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130624236));
                 list.Add(key2);
             }
             return list;
@@ -461,7 +461,7 @@ internal sealed class WatchlistService : DataProviderBase
             list2 = SymbolStore.GetSymbolsBySegment(InstrumentType.WO);
             foreach (string current2 in list2)
             {
-                ItemKey key2 = new ItemKey(current2, current2, StringTable.Get(130629612));
+                ItemKey key2 = new ItemKey(current2, current2, StringTable.LookupString(130629612));
                 list.Add(key2);
             }
             return list;
@@ -496,12 +496,12 @@ internal sealed class WatchlistService : DataProviderBase
         {
             if (!this.feedClient.Authenticate())
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
             }
             return false;
         }
         text = this.feedUrl;
-        List<string> list = this.feedClient.FetchLinesWithIndex(this.feedUrl, StringTable.Get(130642759), out num);
+        List<string> list = this.feedClient.FetchLinesWithIndex(this.feedUrl, StringTable.LookupString(130642759), out num);
         // If refreshConfiguration rebuilt the address while the fetch ran, these lines belong to
         // the old symbol list and would land on the wrong entries, so the cycle is dropped.
         if (text != this.feedUrl)
@@ -516,28 +516,28 @@ internal sealed class WatchlistService : DataProviderBase
         // onto the wrong symbols.
         if (list.Count != this.message.GetItems().Count)
         {
-            Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670428), new object[0]);
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670428), new object[0]);
             // A single line equal to this text makes the client clear its cookies, wait one second
             // and authenticate again.
-            if (list.Count == 1 && string.Compare(StringTable.Get(130670451), list[0], true) == 0)
+            if (list.Count == 1 && string.Compare(StringTable.LookupString(130670451), list[0], true) == 0)
             {
                 this.feedClient.ClearCookiesUnless(false);
                 Thread.Sleep(1000);
                 if (!this.feedClient.Authenticate())
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
                 }
             }
             return false;
         }
         // A watchlist with exactly one symbol passes the count check above, so a one-line reply
         // equal to this text has to be tested again here.
-        if (list.Count == 1 && string.Compare(StringTable.Get(130670451), list[0], true) == 0)
+        if (list.Count == 1 && string.Compare(StringTable.LookupString(130670451), list[0], true) == 0)
         {
             Thread.Sleep(1000);
             if (!this.feedClient.Authenticate())
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
             }
             return false;
         }
@@ -553,10 +553,10 @@ internal sealed class WatchlistService : DataProviderBase
             string text4 = list[i];
             text4 = text4.Trim();
             Logger.WriteMessage(LogLevel.Info, text4, new object[0]);
-            string[] array2 = text4.Split(StringTable.Get(130629322).ToCharArray());
+            string[] array2 = text4.Split(StringTable.LookupString(130629322).ToCharArray());
             if (array2 == null || array2.Length < 2)
             {
-                Logger.WriteMessage(LogLevel.Info, StringTable.Get(130641348), new object[0]);
+                Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130641348), new object[0]);
                 index++;
             }
             else
@@ -578,21 +578,21 @@ internal sealed class WatchlistService : DataProviderBase
                     s2 = array2[2].Trim();
                     // The third field is optional. A missing or unparsable value stays 0 and does
                     // not reject the line.
-                    if (!float.TryParse(s2, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num4))
+                    if (!float.TryParse(s2, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num4))
                     {
                         num4 = 0f;
                     }
                 }
                 // A fixed culture keeps the decimal separator independent of the machine settings.
                 // No leading-sign flag is set, so a value with a minus sign fails to parse.
-                if (!float.TryParse(s, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num2))
+                if (!float.TryParse(s, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num2))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670443), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670443), new object[0]);
                     index++;
                 }
-                else if (!float.TryParse(text5, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num3))
+                else if (!float.TryParse(text5, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num3))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670348), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670348), new object[0]);
                     index++;
                 }
                 else
@@ -611,7 +611,7 @@ internal sealed class WatchlistService : DataProviderBase
                         }
                         else
                         {
-                            Logger.WriteMessage(LogLevel.System, StringTable.Get(130670368), new object[]
+                            Logger.WriteMessage(LogLevel.System, StringTable.LookupString(130670368), new object[]
                             {
                                 watchListElement2.CurrentPrice(),
                                 num2
@@ -661,7 +661,7 @@ internal sealed class WatchlistService : DataProviderBase
         {
             if (!this.feedClient.Authenticate())
             {
-                Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
             }
             return false;
         }
@@ -679,8 +679,8 @@ internal sealed class WatchlistService : DataProviderBase
         }
         if (list.Count != this.message.GetItems().Count)
         {
-            Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670428), new object[0]);
-            if (list.Count == 1 && string.Compare(StringTable.Get(130670451), list[0], true) == 0)
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670428), new object[0]);
+            if (list.Count == 1 && string.Compare(StringTable.LookupString(130670451), list[0], true) == 0)
             {
                 // Clearing cookies and re-authenticating happen under the same lock
                 // refreshConfiguration holds, so the two never overlap.
@@ -690,44 +690,44 @@ internal sealed class WatchlistService : DataProviderBase
                     Thread.Sleep(600);
                     if (!this.feedClient.Authenticate())
                     {
-                        Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                        Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
                     }
                 }
             }
-            else if (list.Count == 1 && string.Compare(StringTable.Get(130666702), list[0], true) == 0)
+            else if (list.Count == 1 && string.Compare(StringTable.LookupString(130666702), list[0], true) == 0)
             {
                 lock (this)
                 {
                     Thread.Sleep(600);
                     if (!this.feedClient.IsSymbolValid(this.baseUrl, this.symbolText))
                     {
-                        Logger.WriteMessage(LogLevel.Error, StringTable.Get(130666745), new object[0]);
+                        Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130666745), new object[0]);
                     }
                 }
                 return false;
             }
             return false;
         }
-        if (list.Count == 1 && string.Compare(StringTable.Get(130670451), list[0], true) == 0)
+        if (list.Count == 1 && string.Compare(StringTable.LookupString(130670451), list[0], true) == 0)
         {
             lock (this)
             {
                 Thread.Sleep(600);
                 if (!this.feedClient.Authenticate())
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670503), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670503), new object[0]);
                 }
             }
             return false;
         }
-        if (list.Count == 1 && string.Compare(StringTable.Get(130666702), list[0], true) == 0)
+        if (list.Count == 1 && string.Compare(StringTable.LookupString(130666702), list[0], true) == 0)
         {
             lock (this)
             {
                 Thread.Sleep(1000);
                 if (!this.feedClient.IsSymbolValid(this.baseUrl, this.symbolText))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130666745), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130666745), new object[0]);
                 }
             }
             return false;
@@ -745,10 +745,10 @@ internal sealed class WatchlistService : DataProviderBase
             text2 = text2.Trim();
             Logger.WriteMessage(LogLevel.Info, text2, new object[0]);
 
-            string[] array2 = text2.Split(StringTable.Get(130629322).ToCharArray());
+            string[] array2 = text2.Split(StringTable.LookupString(130629322).ToCharArray());
             if (array2 == null || array2.Length < 2)
             {
-                Logger.WriteMessage(LogLevel.Info, StringTable.Get(130641348), new object[0]);
+                Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130641348), new object[0]);
                 index++;
             }
             else
@@ -768,19 +768,19 @@ internal sealed class WatchlistService : DataProviderBase
                 if (array2.Length >= 3)
                 {
                     text4 = array2[2].Trim();
-                    if (!float.TryParse(text4, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num5))
+                    if (!float.TryParse(text4, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num5))
                     {
                         num5 = 0f;
                     }
                 }
-                if (!float.TryParse(tokens, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num3))
+                if (!float.TryParse(tokens, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num3))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670443), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670443), new object[0]);
                     index++;
                 }
-                else if (!float.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.Get(130654669)), out num4))
+                else if (!float.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num4))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130670348), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670348), new object[0]);
                     index++;
                 }
                 else
@@ -796,7 +796,7 @@ internal sealed class WatchlistService : DataProviderBase
                         }
                         else
                         {
-                            Logger.WriteMessage(LogLevel.System, StringTable.Get(130670368), new object[]
+                            Logger.WriteMessage(LogLevel.System, StringTable.LookupString(130670368), new object[]
                             {
                                 watchListElement2.CurrentPrice(),
                                 num3
@@ -869,10 +869,10 @@ internal sealed class WebSession
 			try
 			{
 				httpWebRequest = (WebRequest.Create(url) as HttpWebRequest);
-				httpWebRequest.Accept = StringTable.Get(130632148);
-				httpWebRequest.Referer = StringTable.Get(130648692);
+				httpWebRequest.Accept = StringTable.LookupString(130632148);
+				httpWebRequest.Referer = StringTable.LookupString(130648692);
 				httpWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
-				httpWebRequest.UserAgent = StringTable.Get(130632413);
+				httpWebRequest.UserAgent = StringTable.LookupString(130632413);
 				httpWebRequest.KeepAlive = true;
 				httpWebRequest.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
 				httpWebRequest.AllowAutoRedirect = true;
@@ -902,7 +902,7 @@ internal sealed class WebSession
 			}
 			catch (Exception ex)
 			{
-				Logger.LogExceptionWithMessage(StringTable.Get(130639852), ex);
+				Logger.LogExceptionWithMessage(StringTable.LookupString(130639852), ex);
 				num--;
 				if (num <= 0)
 				{
@@ -952,17 +952,17 @@ internal sealed class WebSession
 			try
 			{
 				httpWebRequest = (WebRequest.Create(url) as HttpWebRequest);
-				httpWebRequest.Accept = StringTable.Get(130632148);
+				httpWebRequest.Accept = StringTable.LookupString(130632148);
 				httpWebRequest.Referer = referer;
 				httpWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
-				httpWebRequest.UserAgent = StringTable.Get(130632413);
+				httpWebRequest.UserAgent = StringTable.LookupString(130632413);
 				httpWebRequest.KeepAlive = true;
 				httpWebRequest.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
 				httpWebRequest.AllowAutoRedirect = true;
 				httpWebRequest.Expect = string.Empty;
 				// This second Accept assignment replaces the one set above, so only this value is
 				// sent.
-				httpWebRequest.Accept = StringTable.Get(130595010);
+				httpWebRequest.Accept = StringTable.LookupString(130595010);
 				httpWebRequest.MaximumAutomaticRedirections = 10;
 				httpWebRequest.ContentType = string.Empty;
 				httpWebRequest.CookieContainer = new CookieContainer();
@@ -991,7 +991,7 @@ internal sealed class WebSession
 			}
 			catch (Exception)
 			{
-                Logger.Info(StringTable.Get(130595060), new object[0]);
+                Logger.Info(StringTable.LookupString(130595060), new object[0]);
 				iRetryCnt--;
 				if (iRetryCnt <= 0)
 				{
@@ -1056,7 +1056,7 @@ internal sealed class ScriptHost : IFlagProvider, IDisposable
 		}
 		if (!_isLocked)
 		{
-            throw new Exception(StringTable.Get(130590504));
+            throw new Exception(StringTable.LookupString(130590504));
 		}
 	}
 

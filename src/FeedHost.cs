@@ -9,7 +9,7 @@ internal sealed class FeedHost : DataProviderBase
     private long sentCounter;
     private string dataFolder;
     private System.Threading.Thread pumpThread;
-    private Uri serviceUri = new Uri(StringTable.Get(130584099));
+    private Uri serviceUri = new Uri(StringTable.LookupString(130584099));
     private System.Collections.Generic.Dictionary<string, AceWCFFeed.FeedTickData> ticks = new System.Collections.Generic.Dictionary<string, AceWCFFeed.FeedTickData>();
     private System.Collections.Generic.List<FeedSnapshot> subscribers = new System.Collections.Generic.List<FeedSnapshot>();
     private object syncRoot = new object();
@@ -79,7 +79,7 @@ internal sealed class FeedHost : DataProviderBase
                 System.Collections.Generic.List<HistoryRecord> list = paramData2 as System.Collections.Generic.List<HistoryRecord>;
                 if ((list == null) || (list.Count == 0))
                 {
-                    Logger.WriteMessage(LogLevel.Error, StringTable.Get(130623697), new object[0]);
+                    Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130623697), new object[0]);
                 }
                 else if ((this.serviceState != ServiceState2.Open) || (this.subscribers.Count == 0))
                 {
@@ -266,7 +266,7 @@ internal sealed class FeedHost : DataProviderBase
         binding.ReaderQuotas = quotas;
         System.ServiceModel.Description.ServiceMetadataBehavior behavior = new System.ServiceModel.Description.ServiceMetadataBehavior();
         behavior.HttpGetEnabled = true;
-        behavior.HttpGetUrl = new Uri(StringTable.Get(130584524));
+        behavior.HttpGetUrl = new Uri(StringTable.LookupString(130584524));
         this.host.Description.Behaviors.Add(behavior);
         System.ServiceModel.Description.ServiceDebugBehavior behavior2 = this.host.Description.Behaviors.Find<System.ServiceModel.Description.ServiceDebugBehavior>();
         if (behavior2 != null)
@@ -280,10 +280,10 @@ internal sealed class FeedHost : DataProviderBase
         }
         catch (System.Exception exception)
         {
-            string caption = StringTable.Get(130620167);
-            string message = StringTable.Get(130584556) + exception.Message;
+            string caption = StringTable.LookupString(130620167);
+            string message = StringTable.LookupString(130584556) + exception.Message;
             System.Windows.Forms.MessageBox.Show(message, caption);
-            Logger.LogExceptionWithMessage(StringTable.Get(130580615), exception);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130580615), exception);
         }
     }
 
@@ -291,11 +291,11 @@ internal sealed class FeedHost : DataProviderBase
     {
         string str = string.Empty;
         System.DateTime now = System.DateTime.Now;
-        string format = StringTable.Get(130580657);
+        string format = StringTable.LookupString(130580657);
         object[] args = new object[] { now.Year, now.Month, now.Day, now.Hour, now.Minute };
         string str2 = string.Format(format, args);
         now = now.AddMinutes(-1.0);
-        string str3 = StringTable.Get(130580657);
+        string str3 = StringTable.LookupString(130580657);
         object[] objArray2 = new object[] { now.Year, now.Month, now.Day, now.Hour, now.Minute };
         string str4 = string.Format(str3, objArray2);
         str2 = this.HashKey(str2);

@@ -49,7 +49,7 @@ internal sealed class ItemListEditor : FormBase
 	public override object HandleEvent(EventKind kind, int action, object sender, object data)
 	{
 		object result = null;
-		string enterMessage = StringTable.Get(130564421);
+		string enterMessage = StringTable.LookupString(130564421);
 		object[] enterArgs = new object[1];
 		enterArgs[0] = kind;
 		Logger.Write(LogLevel.Debug, enterMessage, enterArgs);
@@ -59,7 +59,7 @@ internal sealed class ItemListEditor : FormBase
 			result = HandleAction(action, data);
 		}
 
-		string exitMessage = StringTable.Get(130564450);
+		string exitMessage = StringTable.LookupString(130564450);
 		object[] exitArgs = new object[1];
 		exitArgs[0] = kind;
 		Logger.Write(LogLevel.Debug, exitMessage, exitArgs);
@@ -105,7 +105,7 @@ internal sealed class ItemListEditor : FormBase
 
 	private void LoadLists()
 	{
-		itemGrid.Columns.Add(StringTable.Get(130629304), StringTable.Get(130629304));
+		itemGrid.Columns.Add(StringTable.LookupString(130629304), StringTable.LookupString(130629304));
 		itemGrid.Columns[0].Width = 245;
 
 		string current = NameStore.GetCurrent();
@@ -126,7 +126,7 @@ internal sealed class ItemListEditor : FormBase
 			}
 			else
 			{
-				current = StringTable.Get(130564362);
+				current = StringTable.LookupString(130564362);
 				NameStore.AddName(current);
 				nameCombo.Items.Add(current);
 			}
@@ -166,13 +166,13 @@ internal sealed class ItemListEditor : FormBase
 		string name = nameCombo.SelectedItem.ToString();
 		if (string.IsNullOrEmpty(name))
 		{
-			message += StringTable.Get(130564408);
+			message += StringTable.LookupString(130564408);
 		}
 
 		if (message.Length > 0)
 		{
 			valid = false;
-			MessageBox.Show(this, message, StringTable.Get(130554364),
+			MessageBox.Show(this, message, StringTable.LookupString(130554364),
 				MessageBoxButtons.OK);
 		}
 
@@ -231,8 +231,8 @@ internal sealed class ItemListEditor : FormBase
 		// empty.
 		if (nameCombo.Items.Count <= 1)
 		{
-			MessageBox.Show(StringTable.Get(130574505),
-				StringTable.Get(130620167));
+			MessageBox.Show(StringTable.LookupString(130574505),
+				StringTable.LookupString(130620167));
 			return;
 		}
 
@@ -242,8 +242,8 @@ internal sealed class ItemListEditor : FormBase
 			return;
 		}
 
-		if (MessageBox.Show(StringTable.Get(130574410) + name,
-			StringTable.Get(130574456), MessageBoxButtons.OKCancel) ==
+		if (MessageBox.Show(StringTable.LookupString(130574410) + name,
+			StringTable.LookupString(130574456), MessageBoxButtons.OKCancel) ==
 			System.Windows.Forms.DialogResult.Cancel)
 		{
 			return;
@@ -260,15 +260,15 @@ internal sealed class ItemListEditor : FormBase
 
 	private void OnNewClick(object sender, EventArgs e)
 	{
-		if (_dirty && MessageBox.Show(StringTable.Get(130564824),
-			StringTable.Get(130564758), MessageBoxButtons.OKCancel) ==
+		if (_dirty && MessageBox.Show(StringTable.LookupString(130564824),
+			StringTable.LookupString(130564758), MessageBoxButtons.OKCancel) ==
 			System.Windows.Forms.DialogResult.Cancel)
 		{
 			return;
 		}
 
-		NameInputDialog dialog = new NameInputDialog(StringTable.Get(130574559),
-			StringTable.Get(130574582), false);
+		NameInputDialog dialog = new NameInputDialog(StringTable.LookupString(130574559),
+			StringTable.LookupString(130574582), false);
 		dialog.ShowDialog();
 		if (dialog.IsCancelled())
 		{
@@ -282,7 +282,7 @@ internal sealed class ItemListEditor : FormBase
 		{
 			if (string.Compare(existing, name, true) == 0)
 			{
-				MessageBox.Show(StringTable.Get(130574573));
+				MessageBox.Show(StringTable.LookupString(130574573));
 				return;
 			}
 		}
@@ -299,8 +299,8 @@ internal sealed class ItemListEditor : FormBase
 
 	private void OnNameChanged(object sender, EventArgs e)
 	{
-		if (_dirty && MessageBox.Show(StringTable.Get(130564824),
-			StringTable.Get(130564758), MessageBoxButtons.OKCancel) ==
+		if (_dirty && MessageBox.Show(StringTable.LookupString(130564824),
+			StringTable.LookupString(130564758), MessageBoxButtons.OKCancel) ==
 			System.Windows.Forms.DialogResult.Cancel)
 		{
 			// If the user cancels the switch, the previous list is selected again. This raises
@@ -425,35 +425,35 @@ internal sealed class ItemListEditor : FormBase
 		this.buttonPanel.Controls.Add(this.nameLabel);
 		this.buttonPanel.Dock = System.Windows.Forms.DockStyle.Right;
 		this.buttonPanel.Location = new System.Drawing.Point(305, 0);
-		this.buttonPanel.Name = StringTable.Get(130625387);
+		this.buttonPanel.Name = StringTable.LookupString(130625387);
 		this.buttonPanel.Size = new System.Drawing.Size(101, 266);
 		this.buttonPanel.TabIndex = 0;
 
 		this.deleteButton.Location = new System.Drawing.Point(3, 101);
-		this.deleteButton.Name = StringTable.Get(130564747);
+		this.deleteButton.Name = StringTable.LookupString(130564747);
 		this.deleteButton.Size = new System.Drawing.Size(98, 37);
 		this.deleteButton.TabIndex = 2;
-		this.deleteButton.Text = StringTable.Get(130564771);
+		this.deleteButton.Text = StringTable.LookupString(130564771);
 		this.deleteButton.UseVisualStyleBackColor = true;
 
 		this.deleteButton.Click += new
 			System.EventHandler(this.OnDeleteClick);
 
 		this.editButton.Location = new System.Drawing.Point(3, 2);
-		this.editButton.Name = StringTable.Get(130564679);
+		this.editButton.Name = StringTable.LookupString(130564679);
 		this.editButton.Size = new System.Drawing.Size(98, 35);
 		this.editButton.TabIndex = 2;
-		this.editButton.Text = StringTable.Get(130564721);
+		this.editButton.Text = StringTable.LookupString(130564721);
 		this.editButton.UseVisualStyleBackColor = true;
 
 		this.editButton.Click += new
 			System.EventHandler(this.OnEditClick);
 
 		this.newButton.Location = new System.Drawing.Point(3, 139);
-		this.newButton.Name = StringTable.Get(130564631);
+		this.newButton.Name = StringTable.LookupString(130564631);
 		this.newButton.Size = new System.Drawing.Size(98, 23);
 		this.newButton.TabIndex = 2;
-		this.newButton.Text = StringTable.Get(130564610);
+		this.newButton.Text = StringTable.LookupString(130564610);
 		this.newButton.UseVisualStyleBackColor = true;
 
 		this.newButton.Click += new
@@ -461,7 +461,7 @@ internal sealed class ItemListEditor : FormBase
 
 		this.nameCombo.FormattingEnabled = true;
 		this.nameCombo.Location = new System.Drawing.Point(6, 78);
-		this.nameCombo.Name = StringTable.Get(130549006);
+		this.nameCombo.Name = StringTable.LookupString(130549006);
 		this.nameCombo.Size = new System.Drawing.Size(95, 21);
 		this.nameCombo.TabIndex = 1;
 
@@ -470,14 +470,14 @@ internal sealed class ItemListEditor : FormBase
 
 		this.nameLabel.AutoSize = true;
 		this.nameLabel.Location = new System.Drawing.Point(2, 61);
-		this.nameLabel.Name = StringTable.Get(130622425);
+		this.nameLabel.Name = StringTable.LookupString(130622425);
 		this.nameLabel.Size = new System.Drawing.Size(76, 13);
 		this.nameLabel.TabIndex = 0;
-		this.nameLabel.Text = StringTable.Get(130548009);
+		this.nameLabel.Text = StringTable.LookupString(130548009);
 		this.gridPanel.Controls.Add(this.itemGrid);
 		this.gridPanel.Dock = System.Windows.Forms.DockStyle.Fill;
 		this.gridPanel.Location = new System.Drawing.Point(0, 0);
-		this.gridPanel.Name = StringTable.Get(130621804);
+		this.gridPanel.Name = StringTable.LookupString(130621804);
 		this.gridPanel.Size = new System.Drawing.Size(305, 266);
 		this.gridPanel.TabIndex = 1;
 
@@ -489,7 +489,7 @@ internal sealed class ItemListEditor : FormBase
 		this.itemGrid.EditMode = System.Windows.Forms.DataGridViewEditMode.
 			EditOnEnter;
 		this.itemGrid.Location = new System.Drawing.Point(0, 0);
-		this.itemGrid.Name = StringTable.Get(130550543);
+		this.itemGrid.Name = StringTable.LookupString(130550543);
 		this.itemGrid.Size = new System.Drawing.Size(305, 266);
 		this.itemGrid.TabIndex = 2;
 
@@ -497,7 +497,7 @@ internal sealed class ItemListEditor : FormBase
 		this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		this.Controls.Add(this.gridPanel);
 		this.Controls.Add(this.buttonPanel);
-		this.Name = StringTable.Get(130564670);
+		this.Name = StringTable.LookupString(130564670);
 		this.Size = new System.Drawing.Size(406, 266);
 		this.buttonPanel.ResumeLayout(false);
 		this.buttonPanel.PerformLayout();

@@ -1,9 +1,14 @@
 /// <summary>
-/// Ordered by severity, rising from Info to Error.
+/// Info, Warning and Error rise in severity; the kinds after them mark messages by their source.
 /// </summary>
 public enum LogLevel
 {
     Info = 0,
     Warning = 1,
-    Error = 2
+    Error = 2,
+    Debug = 3,
+    Internal = 4,
+    EventProc = 5,
+    System = 6,
+    Success = 7
 };

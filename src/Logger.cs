@@ -66,7 +66,7 @@ public sealed class Logger
 
     public static void WriteLine(bool aflag, string text, string b) { }
 
-    public static void WriteMessage(LogLevel df, object frmt, object[] aarg)
+    public static void WriteMessage(LogLevel df, object frmt, params object[] aarg)
     {
         // Error messages are written even while debug output is disabled.
         if (!m_debug && df != LogLevel.Error)
@@ -95,7 +95,7 @@ public sealed class Logger
     }
 
     // convenience methods
-    public static void Info(object frmt, object[] aarg)
+    public static void Info(object frmt, params object[] aarg)
     {
         WriteMessage(LogLevel.Info, frmt, aarg);
     }

@@ -16,7 +16,7 @@ internal sealed class ProcessLauncher
     /// </summary>
     internal static void StartApplication(string toapath)
     {
-        Logger.Write(StringTable.Get(130592116), new object[0]);
+        Logger.Write(StringTable.LookupString(130592116), new object[0]);
 
         int pid = 0;
         // The return value counts instances that kept a visible window, not the killed ones; pid
@@ -38,7 +38,7 @@ internal sealed class ProcessLauncher
             if(! String.IsNullOrEmpty(exePath) && File.Exists(exePath))
             {
                 // The folder argument is wrapped on both sides by the same table string.
-                string extraCommand = StringTable.Get(130624654) + toapath + StringTable.Get(130624654);
+                string extraCommand = StringTable.LookupString(130624654) + toapath + StringTable.LookupString(130624654);
 
                 ProcessStartInfo psi = new ProcessStartInfo(exePath, extraCommand);
                 psi.UseShellExecute = false;
@@ -48,15 +48,15 @@ internal sealed class ProcessLauncher
             }
             else
             {
-                Logger.Write(StringTable.Get(130592098), new object[0]);
+                Logger.Write(StringTable.LookupString(130592098), new object[0]);
                 // Without an executable nothing is started and the automation steps are skipped.
                 return;
             }
         }
 
-        Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+        Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
         Object inc = Activator.CreateInstance(gtype);
-        Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+        Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
         string prTOAPath = tpvelName as string;
         // Trailing separators are removed from both paths so that a folder given with and without
         // a final separator compares as equal.
@@ -70,25 +70,25 @@ internal sealed class ProcessLauncher
         {
             toapath = toapath.Substring(0, toapath.Length - 1);
         }
-        gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
+        gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
 
         // The comparison ignores case, so paths that differ only in letter case do not trigger a
         // switch.
         if(String.Compare(toapath, prTOAPath, true) != 0)
         {
-            gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { toapath });
+            gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { toapath });
         }
         try
         {
             // A failure here is logged and not rethrown, so startup still finishes.
-            gtype.InvokeMember(StringTable.Get(130624575), BindingFlags.SetProperty, null, inc, new Object[] {true});
+            gtype.InvokeMember(StringTable.LookupString(130624575), BindingFlags.SetProperty, null, inc, new Object[] {true});
             Thread.Sleep(1000);        //wait for a second
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130624557), ex);
+            Logger.Write(StringTable.LookupString(130624557), ex);
         }
-        Logger.Write(StringTable.Get(130592098), new object[0]);
+        Logger.Write(StringTable.LookupString(130592098), new object[0]);
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ internal sealed class ProcessLauncher
         killed = 0;
 
         List<ProcessFilter> types = new List<ProcessFilter>();
-        ProcessFilter type = new ProcessFilter(StringTable.Get(130624841), null);
+        ProcessFilter type = new ProcessFilter(StringTable.LookupString(130624841), null);
         types.Add(type);
 
         // The window list is taken once, before the process scan, so windows created during the
@@ -112,15 +112,15 @@ internal sealed class ProcessLauncher
         Process[] procs = Process.GetProcesses();
         foreach(Process proc in procs)
         {
-            Logger.Write(LogLevel.Debug, StringTable.Get(130624889), new object[] { proc.ProcessName });
-            if(String.Compare(proc.ProcessName, StringTable.Get(130624875), true) == 0)
+            Logger.Write(LogLevel.Debug, StringTable.LookupString(130624889), new object[] { proc.ProcessName });
+            if(String.Compare(proc.ProcessName, StringTable.LookupString(130624875), true) == 0)
             {
                 bool hasTopWnd = false;
 
                 foreach(WindowInfo hWnd in hWnds)
                 {
                     int procId;
-                    Logger.Write(LogLevel.Debug, StringTable.Get(130624798), new object[] { hWnd });
+                    Logger.Write(LogLevel.Debug, StringTable.LookupString(130624798), new object[] { hWnd });
                     GetWindowThreadProcessId(hWnd.GetHandle(), out procId);
                     // A process counts as alive only if one of its windows is visible; hidden
                     // windows alone still get it killed.
@@ -155,7 +155,7 @@ internal sealed class ProcessLauncher
                         ++cnt;
                         if(cnt > 20)
                         {
-                            Logger.Write(LogLevel.Error, StringTable.Get(130624780), new object[0]);
+                            Logger.Write(LogLevel.Error, StringTable.LookupString(130624780), new object[0]);
                             break;
                         }
                         Thread.Sleep(1000);
@@ -175,13 +175,13 @@ internal sealed class ProcessLauncher
         // Tries a chain of registry locations in a fixed order and stops at the first one that
         // yields an existing file; later sources are read only when every earlier one failed.
         string filepath = null;
-        RegistryKey key = Registry.LocalMachine.OpenSubKey(StringTable.Get(130592024));
+        RegistryKey key = Registry.LocalMachine.OpenSubKey(StringTable.LookupString(130592024));
         try
         {
             if(key != null)
             {
                 string tmp = null;
-                object oval = key.GetValue(StringTable.Get(130592043));
+                object oval = key.GetValue(StringTable.LookupString(130592043));
                 if(oval != null)
                 {
                     tmp = oval.ToString();
@@ -194,7 +194,7 @@ internal sealed class ProcessLauncher
                     tmp = Path.GetDirectoryName(tmp);
                     if(Directory.Exists(tmp))
                     {
-                        tmp = Path.Combine(tmp, StringTable.Get(130592472));
+                        tmp = Path.Combine(tmp, StringTable.LookupString(130592472));
                         if(File.Exists(tmp))
                         {
                             filepath = tmp;
@@ -205,18 +205,18 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130592459), ex);
+            Logger.Write(StringTable.LookupString(130592459), ex);
         }
 
         if(String.IsNullOrEmpty(filepath))
         {
-            key = Registry.LocalMachine.OpenSubKey(StringTable.Get(130592493));
+            key = Registry.LocalMachine.OpenSubKey(StringTable.LookupString(130592493));
             try
             {
                 if(key != null)
                 {
                     string tmp = null;
-                    object oval = key.GetValue(StringTable.Get(130592433));
+                    object oval = key.GetValue(StringTable.LookupString(130592433));
                     if(oval != null)
                     {
                         tmp = oval.ToString();
@@ -230,7 +230,7 @@ internal sealed class ProcessLauncher
                         tmp = Path.GetDirectoryName(tmp);
                         if(Directory.Exists(tmp))
                         {
-                            tmp = Path.Combine(tmp, StringTable.Get(130592472));
+                            tmp = Path.Combine(tmp, StringTable.LookupString(130592472));
                             if(File.Exists(tmp))
                             {
                                 filepath = tmp;
@@ -241,19 +241,19 @@ internal sealed class ProcessLauncher
             }
             catch(Exception ex)
             {
-                Logger.Write(StringTable.Get(130592459), ex);
+                Logger.Write(StringTable.LookupString(130592459), ex);
             }
 
 
             if(String.IsNullOrEmpty(filepath))
             {
-                key = Registry.LocalMachine.OpenSubKey(StringTable.Get(130592024));
+                key = Registry.LocalMachine.OpenSubKey(StringTable.LookupString(130592024));
                 try
                 {
                     if(key != null)
                     {
                         string tmp = null;
-                        object oval = key.GetValue(StringTable.Get(130592431));
+                        object oval = key.GetValue(StringTable.LookupString(130592431));
                         if(oval != null)
                         {
                             tmp = oval.ToString();
@@ -265,7 +265,7 @@ internal sealed class ProcessLauncher
                             tmp = Path.GetDirectoryName(tmp);
                             if(Directory.Exists(tmp))
                             {
-                                tmp = Path.Combine(tmp, StringTable.Get(130592472));
+                                tmp = Path.Combine(tmp, StringTable.LookupString(130592472));
                                 if(File.Exists(tmp))
                                 {
                                     filepath = tmp;
@@ -276,12 +276,12 @@ internal sealed class ProcessLauncher
                 }
                 catch(Exception ex)
                 {
-                    Logger.Write(StringTable.Get(130592459), ex);
+                    Logger.Write(StringTable.LookupString(130592459), ex);
                 }
 
                 if(String.IsNullOrEmpty(filepath))
                 {
-                    key = Registry.ClassesRoot.OpenSubKey(StringTable.Get(130592339));
+                    key = Registry.ClassesRoot.OpenSubKey(StringTable.LookupString(130592339));
                     try
                     {
                         if(key != null)
@@ -307,12 +307,12 @@ internal sealed class ProcessLauncher
                     }
                     catch(Exception ex)
                     {
-                        Logger.Write(StringTable.Get(130592274), ex);
+                        Logger.Write(StringTable.LookupString(130592274), ex);
                     }
 
                     if(String.IsNullOrEmpty(filepath))
                     {
-                        key = Registry.LocalMachine.OpenSubKey(StringTable.Get(130592267));
+                        key = Registry.LocalMachine.OpenSubKey(StringTable.LookupString(130592267));
                         try
                         {
                             if(key != null)
@@ -336,12 +336,12 @@ internal sealed class ProcessLauncher
                         }
                         catch(Exception ex)
                         {
-                            Logger.Write(StringTable.Get(130592274), ex);
+                            Logger.Write(StringTable.LookupString(130592274), ex);
                         }
 
                         if(String.IsNullOrEmpty(filepath))
                         {
-                            key = Registry.ClassesRoot.OpenSubKey(StringTable.Get(130592741));
+                            key = Registry.ClassesRoot.OpenSubKey(StringTable.LookupString(130592741));
                             try
                             {
                                 if(key != null)
@@ -365,12 +365,12 @@ internal sealed class ProcessLauncher
                             }
                             catch(Exception ex)
                             {
-                                Logger.Write(StringTable.Get(130592274), ex);
+                                Logger.Write(StringTable.LookupString(130592274), ex);
                             }
 
                             if(String.IsNullOrEmpty(filepath))
                             {
-                                key = Registry.LocalMachine.OpenSubKey(StringTable.Get(130592680));
+                                key = Registry.LocalMachine.OpenSubKey(StringTable.LookupString(130592680));
                                 try
                                 {
                                     if(key != null)
@@ -394,20 +394,20 @@ internal sealed class ProcessLauncher
                                 }
                                 catch(Exception ex)
                                 {
-                                    Logger.Write(StringTable.Get(130592274), ex);
+                                    Logger.Write(StringTable.LookupString(130592274), ex);
                                 }
 
                                 // Last resort: fixed paths from the string table, checked in
                                 // order.
                                 if(String.IsNullOrEmpty(filepath))
                                 {
-                                    if(File.Exists(StringTable.Get(130592526)))
+                                    if(File.Exists(StringTable.LookupString(130592526)))
                                     {
-                                        filepath = StringTable.Get(130592526);
+                                        filepath = StringTable.LookupString(130592526);
                                     }
-                                    else if(File.Exists(StringTable.Get(130588882)))
+                                    else if(File.Exists(StringTable.LookupString(130588882)))
                                     {
-                                        filepath = StringTable.Get(130588882);
+                                        filepath = StringTable.LookupString(130588882);
                                     }
                                 }
                             }
@@ -429,18 +429,18 @@ internal sealed class ProcessLauncher
     {
         bool retb = false;
         string filepath = null;
-        Logger.Write(StringTable.Get(130588908), new object[0]);
+        Logger.Write(StringTable.LookupString(130588908), new object[0]);
 
         // The folder must exist and the table file must exist; either miss returns false before
         // any COM work.
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return retb;
         }
         else if(!File.Exists(tblName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130588803), new object[] { tblName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130588803), new object[] { tblName });
             return retb;
         }
 
@@ -453,29 +453,29 @@ internal sealed class ProcessLauncher
         ScriptHost is_tpv = null;
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130588833));
+            is_tpv = new ScriptHost(StringTable.LookupString(130588833));
             filepath = Path.GetTempFileName();
             StreamWriter sw = new StreamWriter(filepath);
             // A mode outside these three leaves the command file empty.
             if(onWhat == ExportMode.File)               //File
             {
-                sw.WriteLine(StringTable.Get(130588752));
+                sw.WriteLine(StringTable.LookupString(130588752));
             }
             if(onWhat == ExportMode.AlsoIndex)          //also index
             {
-                sw.WriteLine(StringTable.Get(130589112));
+                sw.WriteLine(StringTable.LookupString(130589112));
             }
             if(onWhat == ExportMode.AlsoAll)
             {
-                sw.WriteLine(StringTable.Get(130589342));
+                sw.WriteLine(StringTable.LookupString(130589342));
             }
             sw.Flush();
             sw.Dispose();
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -486,23 +486,23 @@ internal sealed class ProcessLauncher
             // case.
             if(String.Compare(hiveName, prTOAPath, true) != 0)
             {
-                gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
             }
-            gtype.InvokeMember(StringTable.Get(130624521), BindingFlags.GetProperty, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130624521), BindingFlags.GetProperty, null, inc, null);
             // Arguments go in the order 0, table file, command file.
-            gtype.InvokeMember(StringTable.Get(130625144), BindingFlags.GetProperty, null, inc, new Object[] { 0, tblName, filepath });
-            gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130625144), BindingFlags.GetProperty, null, inc, new Object[] { 0, tblName, filepath });
+            gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
 
-            gtype.InvokeMember(StringTable.Get(130625135), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130625135), BindingFlags.InvokeMethod, null, inc, null);
             retb = true;
             // The temp command file is removed on both success and failure.
             if(File.Exists(filepath)) File.Delete(filepath);
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130589673), new object[0]);
-            Logger.Write(StringTable.Get(130588833), ex);
+            Logger.Write(StringTable.LookupString(130589673), new object[0]);
+            Logger.Write(StringTable.LookupString(130588833), ex);
             if(File.Exists(filepath)) File.Delete(filepath);
         }
         finally
@@ -512,7 +512,7 @@ internal sealed class ProcessLauncher
             is_tpv = null;
         }
 
-        Logger.Write(StringTable.Get(130589627), new object[0]);
+        Logger.Write(StringTable.LookupString(130589627), new object[0]);
         return retb;
     }
 
@@ -527,7 +527,7 @@ internal sealed class ProcessLauncher
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return;
         }
         else if(filepath.Count == 0)
@@ -543,12 +543,12 @@ internal sealed class ProcessLauncher
 
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130589534));
+            is_tpv = new ScriptHost(StringTable.LookupString(130589534));
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -557,41 +557,41 @@ internal sealed class ProcessLauncher
 
             if(String.Compare(hiveName, prTOAPath, true) != 0)
             {
-                gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
             }
 
-            Object pfpv = gtype.InvokeMember(StringTable.Get(130625058), BindingFlags.GetProperty, null, inc, null);
+            Object pfpv = gtype.InvokeMember(StringTable.LookupString(130625058), BindingFlags.GetProperty, null, inc, null);
             // Each record runs in its own try so one failing record is logged and the rest are
             // still written.
             foreach(DataRecord oneFile in filepath)
             {
                 try
                 {
-                    Object ppv = gtype.InvokeMember(StringTable.Get(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { oneFile.GetProjectName() });
-                    Object items = gtype.InvokeMember(StringTable.Get(130625499), BindingFlags.GetProperty, null, ppv, null);
+                    Object ppv = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { oneFile.GetProjectName() });
+                    Object items = gtype.InvokeMember(StringTable.LookupString(130625499), BindingFlags.GetProperty, null, ppv, null);
                     // The entry is looked up by the record's start time within its item's
                     // collection.
-                    Object fmanag = gtype.InvokeMember(StringTable.Get(130625489), BindingFlags.GetProperty, null, items, new Object[] { oneFile.GetStartTime() });
-                    gtype.InvokeMember(StringTable.Get(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetError() });
-                    gtype.InvokeMember(StringTable.Get(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetNotes() });
-                    gtype.InvokeMember(StringTable.Get(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOutput() });
-                    gtype.InvokeMember(StringTable.Get(130620473), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetWarning() });
-                    gtype.InvokeMember(StringTable.Get(130549019), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetSuite() });
+                    Object fmanag = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, items, new Object[] { oneFile.GetStartTime() });
+                    gtype.InvokeMember(StringTable.LookupString(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetError() });
+                    gtype.InvokeMember(StringTable.LookupString(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetNotes() });
+                    gtype.InvokeMember(StringTable.LookupString(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOutput() });
+                    gtype.InvokeMember(StringTable.LookupString(130620473), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetWarning() });
+                    gtype.InvokeMember(StringTable.LookupString(130549019), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetSuite() });
                 }
                 catch(Exception ex)
                 {
-                    Logger.Write(StringTable.Get(130589515), ex);
+                    Logger.Write(StringTable.LookupString(130589515), ex);
                 }
             }
             // The save calls run once after all records, so nothing is saved if the setup before
             // the loop throws.
-            gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-            gtype.InvokeMember(StringTable.Get(130625135), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130625135), BindingFlags.InvokeMethod, null, inc, null);
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130588833), ex);
+            Logger.Write(StringTable.LookupString(130588833), ex);
         }
         finally
         {
@@ -620,11 +620,11 @@ internal sealed class ProcessLauncher
                 // The date is month, day, year with no zero padding, e.g. month 3 and day 7 give
                 // 3, then 7, then the year, joined by the table separator.
                 string pstrDt = oneFile.GetStartTime().Month +
-                                StringTable.Get(130615946) +
+                                StringTable.LookupString(130615946) +
                                 oneFile.GetStartTime().Day +
-                                StringTable.Get(130615946) +
+                                StringTable.LookupString(130615946) +
                                 oneFile.GetStartTime().Year;
-                string pstrOneLine = String.Format(StringTable.Get(130625451), oneFile.GetProjectName(), oneFile.GetFileName(), pstrDt, oneFile.GetError(), 
+                string pstrOneLine = String.Format(StringTable.LookupString(130625451), oneFile.GetProjectName(), oneFile.GetFileName(), pstrDt, oneFile.GetError(), 
                                                     oneFile.GetNotes(), oneFile.GetOutput(), oneFile.GetWarning(), oneFile.GetSuite());
                 sw.WriteLine(pstrOneLine);
             }
@@ -634,7 +634,7 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130589444), ex);
+            Logger.Write(StringTable.LookupString(130589444), ex);
             // On failure the writer is closed and the temp file removed.
             if(sw != null) sw.Dispose();
             if(File.Exists(stmpFile)) File.Delete(stmpFile);
@@ -664,7 +664,7 @@ internal sealed class ProcessLauncher
         // Rejects anything that is not a three-element array before unpacking by position.
         if(pobjParam == null || pobjParam.Length != 3)
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130589491), new object[0]);
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
             return;
         }
         string pstrHiveName = pobjParam[0] as string;
@@ -674,7 +674,7 @@ internal sealed class ProcessLauncher
         // here.
         if(pstrHiveName == null || plstNames == null)
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130589491), new object[0]);
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
             return;
         }
 
@@ -693,11 +693,11 @@ internal sealed class ProcessLauncher
     {
         ScriptHost is_tpv = null;
         bool retb = false;
-        Logger.Write(StringTable.Get(130589913), new object[0]);
+        Logger.Write(StringTable.LookupString(130589913), new object[0]);
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return retb;
         }
 
@@ -709,12 +709,12 @@ internal sealed class ProcessLauncher
 
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130625467));
+            is_tpv = new ScriptHost(StringTable.LookupString(130625467));
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -727,33 +727,33 @@ internal sealed class ProcessLauncher
                 // the call stops with false.
                 if(byName)
                 {
-                    gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                    gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                    gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                    gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
                 }
                 else
                 {
-                    Logger.Write(StringTable.Get(130589949), new object[0]);
+                    Logger.Write(StringTable.LookupString(130589949), new object[0]);
                     return retb;
                 }
             }
 
-            gtype.InvokeMember(StringTable.Get(130624521), BindingFlags.GetProperty, null, inc, null);
-            Object pfpv = gtype.InvokeMember(StringTable.Get(130625058), BindingFlags.GetProperty, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130624521), BindingFlags.GetProperty, null, inc, null);
+            Object pfpv = gtype.InvokeMember(StringTable.LookupString(130625058), BindingFlags.GetProperty, null, inc, null);
 
             // Each name is looked up in turn; the results are not kept.
             foreach(string projName in list)
             {
-                gtype.InvokeMember(StringTable.Get(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { projName });
+                gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { projName });
             }
 
-            gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-            gtype.InvokeMember(StringTable.Get(130625135), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+            gtype.InvokeMember(StringTable.LookupString(130625135), BindingFlags.InvokeMethod, null, inc, null);
             retb = true;
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130589673), new object[0]);
-            Logger.Write(StringTable.Get(130625467), ex);
+            Logger.Write(StringTable.LookupString(130589673), new object[0]);
+            Logger.Write(StringTable.LookupString(130625467), ex);
         }
         finally
         {
@@ -761,7 +761,7 @@ internal sealed class ProcessLauncher
         }
 
         // This closing log entry is skipped on the early return when the folder differs.
-        Logger.Write(StringTable.Get(130589949), new object[0]);
+        Logger.Write(StringTable.LookupString(130589949), new object[0]);
         return retb;
     }
 
@@ -773,11 +773,11 @@ internal sealed class ProcessLauncher
     {
         ScriptHost is_tpv = null;
         List<string> retList = new List<string>();
-        Logger.Write(StringTable.Get(130589841), new object[0]);
+        Logger.Write(StringTable.LookupString(130589841), new object[0]);
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return null;
         }
 
@@ -789,12 +789,12 @@ internal sealed class ProcessLauncher
 
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130589873));
+            is_tpv = new ScriptHost(StringTable.LookupString(130589873));
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -803,12 +803,12 @@ internal sealed class ProcessLauncher
 
             if(String.Compare(hiveName, prTOAPath, true) != 0)
             {
-                gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
             }
 
-            Object pfpv = gtype.InvokeMember(StringTable.Get(130625058), BindingFlags.GetProperty, null, inc, null);
-            Object tblNames = gtype.InvokeMember(StringTable.Get(130589873), BindingFlags.GetProperty, null, pfpv, new Object[] { 0 });
+            Object pfpv = gtype.InvokeMember(StringTable.LookupString(130625058), BindingFlags.GetProperty, null, inc, null);
+            Object tblNames = gtype.InvokeMember(StringTable.LookupString(130589873), BindingFlags.GetProperty, null, pfpv, new Object[] { 0 });
 
             // The result arrives as one comma-separated string; empty entries are skipped and the
             // rest trimmed, e.g. "a, b,," gives a and b.
@@ -824,15 +824,15 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.Get(130589673), new object[0]);
-            Logger.Write(StringTable.Get(130589873), ex);
+            Logger.Write(StringTable.LookupString(130589673), new object[0]);
+            Logger.Write(StringTable.LookupString(130589873), ex);
         }
         finally
         {
             if(is_tpv != null) is_tpv.Dispose();
         }
 
-        Logger.Write(StringTable.Get(130589869), new object[0]);
+        Logger.Write(StringTable.LookupString(130589869), new object[0]);
         return retList;
     }
 
@@ -841,13 +841,13 @@ internal sealed class ProcessLauncher
     /// </summary>
     internal static bool IsItemPresent(string filepath, string hiveName)
     {
-        Logger.Write(StringTable.Get(130589773), new object[0]);
+        Logger.Write(StringTable.LookupString(130589773), new object[0]);
         ScriptHost is_tpv = null;
         bool bRet = false;
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return false;
         }
 
@@ -858,12 +858,12 @@ internal sealed class ProcessLauncher
 
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130625435));
+            is_tpv = new ScriptHost(StringTable.LookupString(130625435));
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -872,21 +872,21 @@ internal sealed class ProcessLauncher
 
             if(String.Compare(hiveName, prTOAPath, true) != 0)
             {
-                gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
             }
 
-            Object pfpv = gtype.InvokeMember(StringTable.Get(130625058), BindingFlags.GetProperty, null, inc, null);
+            Object pfpv = gtype.InvokeMember(StringTable.LookupString(130625058), BindingFlags.GetProperty, null, inc, null);
 
-            Object ret = gtype.InvokeMember(StringTable.Get(130625460), BindingFlags.InvokeMethod, null, pfpv, new Object[] { filepath });
-            gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
+            Object ret = gtype.InvokeMember(StringTable.LookupString(130625460), BindingFlags.InvokeMethod, null, pfpv, new Object[] { filepath });
+            gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
             // The COM result must unbox to bool; any other type throws and is treated as a
             // failure.
             bRet = (bool) ret;
         }
         catch (Exception ex)
         {
-            Logger.Write(StringTable.Get(130625435), ex);
+            Logger.Write(StringTable.LookupString(130625435), ex);
         }
         finally
         {
@@ -903,13 +903,13 @@ internal sealed class ProcessLauncher
     /// <returns></returns>
     internal static SeriesData LoadDataSeries(string fileName, string hiveName)
     {
-        Logger.Write(StringTable.Get(130589773), new object[0]);
+        Logger.Write(StringTable.LookupString(130589773), new object[0]);
         ScriptHost is_tpv = null;
         SeriesData retObj = null;
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.Get(130624694), new object[] { hiveName });
+            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return null;
         }
 
@@ -920,12 +920,12 @@ internal sealed class ProcessLauncher
 
         try
         {
-            is_tpv = new ScriptHost(StringTable.Get(130625519));
+            is_tpv = new ScriptHost(StringTable.LookupString(130625519));
 
-            Type gtype = Type.GetTypeFromProgID(StringTable.Get(130624607));
+            Type gtype = Type.GetTypeFromProgID(StringTable.LookupString(130624607));
             Object inc = Activator.CreateInstance(gtype);
 
-            Object tpvelName = gtype.InvokeMember(StringTable.Get(130624630), BindingFlags.GetProperty, null, inc, null);
+            Object tpvelName = gtype.InvokeMember(StringTable.LookupString(130624630), BindingFlags.GetProperty, null, inc, null);
             string prTOAPath = tpvelName as string;
             if(prTOAPath != null && prTOAPath.Length > 0 && prTOAPath[prTOAPath.Length - 1] == Path.DirectorySeparatorChar)
             {
@@ -934,15 +934,15 @@ internal sealed class ProcessLauncher
 
             if(String.Compare(hiveName, prTOAPath, true) != 0)
             {
-                gtype.InvokeMember(StringTable.Get(130624611), BindingFlags.InvokeMethod, null, inc, null);
-                gtype.InvokeMember(StringTable.Get(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
+                gtype.InvokeMember(StringTable.LookupString(130624611), BindingFlags.InvokeMethod, null, inc, null);
+                gtype.InvokeMember(StringTable.LookupString(130624540), BindingFlags.GetProperty, null, inc, new Object[] { hiveName });
             }
 
-            Object dataMngr = gtype.InvokeMember(StringTable.Get(130625058), BindingFlags.GetProperty, null, inc, null);
-            Object tableMngr = gtype.InvokeMember(StringTable.Get(130625489), BindingFlags.GetProperty, null, dataMngr, new Object[] { fileName });
-            Object pfpv = gtype.InvokeMember(StringTable.Get(130625499), BindingFlags.GetProperty, null, tableMngr, null);
+            Object dataMngr = gtype.InvokeMember(StringTable.LookupString(130625058), BindingFlags.GetProperty, null, inc, null);
+            Object tableMngr = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, dataMngr, new Object[] { fileName });
+            Object pfpv = gtype.InvokeMember(StringTable.LookupString(130625499), BindingFlags.GetProperty, null, tableMngr, null);
 
-            Object record_count = gtype.InvokeMember(StringTable.Get(130625482), BindingFlags.GetProperty, null, pfpv, null);
+            Object record_count = gtype.InvokeMember(StringTable.LookupString(130625482), BindingFlags.GetProperty, null, pfpv, null);
             // long.Parse throws on a non-numeric count, which the catch turns into a null result.
             long total = long.Parse(record_count.ToString());
             if(total > 0)
@@ -984,7 +984,7 @@ internal sealed class ProcessLauncher
                 byRefModifier[7] = true;
                 ParameterModifier[] BRS = new ParameterModifier[] { byRefModifier };
 
-                gtype.InvokeMember(StringTable.Get(130625534), BindingFlags.InvokeMethod,
+                gtype.InvokeMember(StringTable.LookupString(130625534), BindingFlags.InvokeMethod,
                     null, pfpv, pobjArr, BRS, null, null);
 
                 // The arrays are read back from pobjArr because the callee may return new arrays
@@ -1010,7 +1010,7 @@ internal sealed class ProcessLauncher
         }
         catch( Exception ex )
         {
-            Logger.Write(StringTable.Get(130625519), ex);
+            Logger.Write(StringTable.LookupString(130625519), ex);
         }
         finally
         {

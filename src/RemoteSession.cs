@@ -7,7 +7,7 @@ using System.Threading;
 
 internal sealed class RemoteSession
 {
-    public static string ServerBanner = StringTable.Get(130560357);
+    public static string ServerBanner = StringTable.LookupString(130560357);
     public static int DefaultPort = 0x906d;
     private int iOffset;
     private ASCIIEncoding arrayEncoding = new ASCIIEncoding();
@@ -30,15 +30,15 @@ internal sealed class RemoteSession
         this.stateConnection = socket;
         this.flagHandler = flagHandler;
         this.readerThread = new Thread(new ThreadStart(this.ReceiveLoop));
-        this.readerThread.Name = StringTable.Get(130560490);
+        this.readerThread.Name = StringTable.LookupString(130560490);
         this.pairHandler = pairHandler;
         try
         {
-            if ((pairHandler != null) && (RegistryReader.LoadDocument()[RegistryReader.GetDocumentName()][StringTable.Get(130560391)] != null) && ((Convert.ToInt32(RegistryReader.LoadDocument()[RegistryReader.GetDocumentName()][StringTable.Get(130560391)].InnerText) & 0x10000) != 0))
+            if ((pairHandler != null) && (RegistryReader.LoadDocument()[RegistryReader.GetDocumentName()][StringTable.LookupString(130560391)] != null) && ((Convert.ToInt32(RegistryReader.LoadDocument()[RegistryReader.GetDocumentName()][StringTable.LookupString(130560391)].InnerText) & 0x10000) != 0))
             {
                 try
                 {
-                    this.wr = new StreamWriter(RegistryReader.GetDataFolder() + StringTable.Get(130560438));
+                    this.wr = new StreamWriter(RegistryReader.GetDataFolder() + StringTable.LookupString(130560438));
                 }
                 catch
                 {
@@ -46,7 +46,7 @@ internal sealed class RemoteSession
             }
             if (this.wr != null)
             {
-                this.Trace(StringTable.Get(130560425));
+                this.Trace(StringTable.LookupString(130560425));
             }
         }
         catch (Exception)
@@ -204,7 +204,7 @@ internal sealed class RemoteSession
                 if (this.iBytes == 0)
                 {
                     this.Disconnect();
-                    throw new ArgumentException(StringTable.Get(130560744));
+                    throw new ArgumentException(StringTable.LookupString(130560744));
                 }
                 this.iOffset = 0;
             }
@@ -225,7 +225,7 @@ internal sealed class RemoteSession
         while (!flag);
         if (this.wr != null)
         {
-            this.Trace(StringTable.Get(130560653) + str2 + StringTable.Get(130562420));
+            this.Trace(StringTable.LookupString(130560653) + str2 + StringTable.LookupString(130562420));
         }
         return str2;
     }
@@ -246,7 +246,7 @@ internal sealed class RemoteSession
         {
             if (this.wr != null)
             {
-                this.Trace(StringTable.Get(130560686) + send + StringTable.Get(130562420));
+                this.Trace(StringTable.LookupString(130560686) + send + StringTable.LookupString(130562420));
             }
             lock (this)
             {
@@ -269,7 +269,7 @@ internal sealed class RemoteSession
     {
         if (this.wr != null)
         {
-            this.wr.WriteLine(DateTime.Now.ToString(StringTable.Get(130560587)) + s);
+            this.wr.WriteLine(DateTime.Now.ToString(StringTable.LookupString(130560587)) + s);
             this.wr.Flush();
         }
     }

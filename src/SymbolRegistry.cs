@@ -20,7 +20,7 @@ internal sealed class SymbolRegistry
             return fileName;
         }
         string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-        fileName = Path.Combine(path, StringTable.Get(130580568));
+        fileName = Path.Combine(path, StringTable.LookupString(130580568));
         if (fileName.ToLower().StartsWith("file:\\"))
         {
             fileName = fileName.Substring(6);
@@ -34,7 +34,7 @@ internal sealed class SymbolRegistry
         string str2 = null;
         string str3 = GetSidecarPath();
         str3 = str3.Replace('\\', '/');
-        if (((string.Compare(url, StringTable.Get(130580554), true) == 0) || url.Contains(str3)) || str3.Contains(url))
+        if (((string.Compare(url, StringTable.LookupString(130580554), true) == 0) || url.Contains(str3)) || str3.Contains(url))
         {
             return false;
         }
@@ -52,8 +52,8 @@ internal sealed class SymbolRegistry
                 RankedItem url2 = wList[i] as RankedItem;
                 string str4 = url2.GetText().ToLower();
                 string str5 = null;
-                str4 = str4.Replace(StringTable.Get(130629171), string.Empty);
-                str4 = str4.Replace(StringTable.Get(130638563), string.Empty);
+                str4 = str4.Replace(StringTable.LookupString(130629171), string.Empty);
+                str4 = str4.Replace(StringTable.LookupString(130638563), string.Empty);
                 str5 = NormalizeKey(str4);
                 if (string.Compare(str5, str2, true) == 0)
                 {
@@ -83,14 +83,14 @@ internal sealed class SymbolRegistry
         {
             XmlDocument document = new XmlDocument();
             document.Load(fileName);
-            XmlNodeList elementsByTagName = document.GetElementsByTagName(StringTable.Get(130617093));
+            XmlNodeList elementsByTagName = document.GetElementsByTagName(StringTable.LookupString(130617093));
             if ((elementsByTagName != null) && (elementsByTagName.Count != 0))
             {
                 foreach (XmlNode node in elementsByTagName)
                 {
                     string url = null;
                     string sCount = null;
-                    if (string.Compare(node.Name, StringTable.Get(130617093), true) == 0)
+                    if (string.Compare(node.Name, StringTable.LookupString(130617093), true) == 0)
                     {
                         foreach (XmlAttribute attribute in node.Attributes)
                         {
@@ -127,12 +127,12 @@ internal sealed class SymbolRegistry
     private static void wWrite(ArrayList arr)
     {
         XmlDocument document = new XmlDocument();
-        XmlElement newChild = document.CreateElement(StringTable.Get(130558841));
+        XmlElement newChild = document.CreateElement(StringTable.LookupString(130558841));
         document.AppendChild(newChild);
         arr.Sort(new RankDescendingComparer());
         foreach (RankedItem url in arr)
         {
-            XmlElement element2 = document.CreateElement(StringTable.Get(130617093));
+            XmlElement element2 = document.CreateElement(StringTable.LookupString(130617093));
             element2.SetAttribute("url", url.GetText());
             element2.SetAttribute("count", url.GetRank().ToString());
             newChild.AppendChild(element2);
@@ -151,14 +151,14 @@ internal sealed class SymbolRegistry
     {
         wGetFileName();
         string directoryName = Path.GetDirectoryName(fileName);
-        string path = Path.Combine(directoryName, StringTable.Get(130580584));
+        string path = Path.Combine(directoryName, StringTable.LookupString(130580584));
         return path;
     }
 
     internal static string NormalizeKey(string url)
     {
-        url = url.Replace(StringTable.Get(130629171), string.Empty);
-        url = url.Replace(StringTable.Get(130638563), string.Empty);
+        url = url.Replace(StringTable.LookupString(130629171), string.Empty);
+        url = url.Replace(StringTable.LookupString(130638563), string.Empty);
         int index = url.IndexOf('/');
         if (index > 0)
         {
@@ -170,16 +170,16 @@ internal sealed class SymbolRegistry
     private static void wProcWrite(ArrayList uList)
     {
         string path = GetSidecarPath();
-        string brush = StringTable.Get(130580485);
+        string brush = StringTable.LookupString(130580485);
         string temp = string.Empty;
         for (int i = 0; i < uList.Count; i++)
         {
             RankedItem url = uList[i] as RankedItem;
-            string[] textArray1 = new string[] { StringTable.Get(130580930), url.GetText(), StringTable.Get(130580990), url.GetText(), StringTable.Get(130580961) };
+            string[] textArray1 = new string[] { StringTable.LookupString(130580930), url.GetText(), StringTable.LookupString(130580990), url.GetText(), StringTable.LookupString(130580961) };
             string str3 = string.Concat(textArray1);
             temp = temp + str3;
         }
-        brush = brush.Replace(StringTable.Get(130580884), temp);
+        brush = brush.Replace(StringTable.LookupString(130580884), temp);
         StreamWriter writer = new StreamWriter(path);
         writer.WriteLine(brush);
         writer.Close();

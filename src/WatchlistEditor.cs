@@ -58,7 +58,7 @@ internal sealed class WatchlistEditor : FormBase
 	public override object HandleMessage(EventKind kind, int action, object sender, object data)
 	{
 	object result = null;
-	Logger.Log(LogLevel.Debug, StringTable.Get(130565382), new object[]
+	Logger.Log(LogLevel.Debug, StringTable.LookupString(130565382), new object[]
 	{
 		kind
 	});
@@ -66,7 +66,7 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		result = this.HandleAction(action, data);
 	}
-	Logger.Log(LogLevel.Debug, StringTable.Get(130565845), new object[]
+	Logger.Log(LogLevel.Debug, StringTable.LookupString(130565845), new object[]
 	{
 		kind
 	});
@@ -106,12 +106,12 @@ internal sealed class WatchlistEditor : FormBase
 	int num = 0;
 	if (this.backfillDaysCombo.SelectedItem == null)
 	{
-		Logger.Log(LogLevel.Error, StringTable.Get(130565883), new object[0]);
+		Logger.Log(LogLevel.Error, StringTable.LookupString(130565883), new object[0]);
 		return;
 	}
 	if (!int.TryParse(this.backfillDaysCombo.SelectedItem.ToString(), out num))
 	{
-		Logger.Log(LogLevel.Error, StringTable.Get(130565766), new object[0]);
+		Logger.Log(LogLevel.Error, StringTable.LookupString(130565766), new object[0]);
 		return;
 	}
 	// One asynchronous backfill request is raised per item in the current stored list, with the
@@ -140,12 +140,12 @@ internal sealed class WatchlistEditor : FormBase
 	string text = AccountProvider.GetAccountType();
 	// The day choices depend on the account type; if neither type matches, the combo is empty and
 	// setting SelectedIndex to 0 below throws.
-	if (string.Compare(text, StringTable.Get(130645506), true) == 0)
+	if (string.Compare(text, StringTable.LookupString(130645506), true) == 0)
 	{
-		this.backfillDaysCombo.Items.Add(StringTable.Get(130622028));
-		this.backfillDaysCombo.Items.Add(StringTable.Get(130622076));
+		this.backfillDaysCombo.Items.Add(StringTable.LookupString(130622028));
+		this.backfillDaysCombo.Items.Add(StringTable.LookupString(130622076));
 	}
-	if (string.Compare(text, StringTable.Get(130565792), true) == 0)
+	if (string.Compare(text, StringTable.LookupString(130565792), true) == 0)
 	{
 		for (int i = 1; i <= 15; i++)
 		{
@@ -211,7 +211,7 @@ internal sealed class WatchlistEditor : FormBase
 		}
 		else
 		{
-			text = StringTable.Get(130565630);
+			text = StringTable.LookupString(130565630);
 			NameStore.AddList(text);
 			this.watchlistCombo.Items.Add(text);
 		}
@@ -251,9 +251,9 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		// Entries on the default exchange are shown as a bare symbol and tick the matching
 		// left-list item; any other exchange is shown prefixed, and is not ticked.
-		if (string.Compare(key.GetExchange(), StringTable.Get(130629612), true) != 0)
+		if (string.Compare(key.GetExchange(), StringTable.LookupString(130629612), true) != 0)
 		{
-			string text4 = key.GetExchange() + StringTable.Get(130615524) + key.GetSymbol();
+			string text4 = key.GetExchange() + StringTable.LookupString(130615524) + key.GetSymbol();
 			this.selectedList.Items.Add(text4);
 		}
 		else
@@ -282,14 +282,14 @@ internal sealed class WatchlistEditor : FormBase
 	string text = string.Empty;
 	if (this.watchlistCombo.SelectedItem == null)
 	{
-		text = StringTable.Get(130565719);
+		text = StringTable.LookupString(130565719);
 	}
 	else
 	{
 		string text2 = this.watchlistCombo.SelectedItem.ToString();
 		if (string.IsNullOrEmpty(text2))
 		{
-			text = text + StringTable.Get(130564408);
+			text = text + StringTable.LookupString(130564408);
 		}
 		// Warns when a centre-list symbol is not in the current stored list yet appears in the
 		// list returned by the GetWatchlist event; the message stops at the first such symbol.
@@ -342,7 +342,7 @@ internal sealed class WatchlistEditor : FormBase
 					}
 					if (flag2)
 					{
-						text = text + text4 + StringTable.Get(130565615);
+						text = text + text4 + StringTable.LookupString(130565615);
 						break;
 					}
 				}
@@ -352,7 +352,7 @@ internal sealed class WatchlistEditor : FormBase
 	if (text.Length > 0)
 	{
 		result = false;
-		MessageBox.Show(this, text, StringTable.Get(130565560), MessageBoxButtons.OK);
+		MessageBox.Show(this, text, StringTable.LookupString(130565560), MessageBoxButtons.OK);
 	}
 	return result;
 	}
@@ -362,14 +362,14 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		if (this.watchlistCombo.SelectedItem == null)
 		{
-			Logger.Log(LogLevel.Error, StringTable.Get(130565748), new object[0]);
+			Logger.Log(LogLevel.Error, StringTable.LookupString(130565748), new object[0]);
 		}
 		else
 		{
 			string text = this.watchlistCombo.SelectedItem.ToString();
 			if (string.IsNullOrEmpty(text))
 			{
-				Logger.Log(LogLevel.Error, StringTable.Get(130565737), new object[0]);
+				Logger.Log(LogLevel.Error, StringTable.LookupString(130565737), new object[0]);
 			}
 			else
 			{
@@ -387,7 +387,7 @@ internal sealed class WatchlistEditor : FormBase
 					string text2 = listViewItem.Text;
 					if (string.IsNullOrEmpty(text2))
 					{
-						Logger.Log(LogLevel.Error, StringTable.Get(130565635), new object[0]);
+						Logger.Log(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
 					}
 					else
 					{
@@ -397,7 +397,7 @@ internal sealed class WatchlistEditor : FormBase
 						});
 						if (array == null || array.Length == 0)
 						{
-							Logger.Log(LogLevel.Error, StringTable.Get(130565635), new object[0]);
+							Logger.Log(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
 						}
 						else
 						{
@@ -414,13 +414,13 @@ internal sealed class WatchlistEditor : FormBase
 								// LoadWatchlists displays it.
 								if (array.Length == 1)
 								{
-									text3 = StringTable.Get(130629612);
+									text3 = StringTable.LookupString(130629612);
 									text4 = array[0];
 								}
 							}
 							if (string.IsNullOrEmpty(text3) || string.IsNullOrEmpty(text4))
 							{
-								Logger.Log(LogLevel.Error, StringTable.Get(130565692), new object[0]);
+								Logger.Log(LogLevel.Error, StringTable.LookupString(130565692), new object[0]);
 							}
 							else
 							{
@@ -435,7 +435,7 @@ internal sealed class WatchlistEditor : FormBase
 								}
 								if (!flag)
 								{
-									Logger.Log(LogLevel.Error, StringTable.Get(130566109), new object[0]);
+									Logger.Log(LogLevel.Error, StringTable.LookupString(130566109), new object[0]);
 								}
 								else
 								{
@@ -458,13 +458,13 @@ internal sealed class WatchlistEditor : FormBase
 	// Unsaved edits would be discarded by switching to a new list, so the user must confirm first.
 	if (this.isDirty)
 	{
-		DialogResult dialogResult = MessageBox.Show(StringTable.Get(130564824), StringTable.Get(130564758), MessageBoxButtons.OKCancel);
+		DialogResult dialogResult = MessageBox.Show(StringTable.LookupString(130564824), StringTable.LookupString(130564758), MessageBoxButtons.OKCancel);
 		if (dialogResult == DialogResult.Cancel)
 		{
 			return;
 		}
 	}
-	NameInputDialog dialog = new NameInputDialog(StringTable.Get(130574559), StringTable.Get(130574582), false);
+	NameInputDialog dialog = new NameInputDialog(StringTable.LookupString(130574559), StringTable.LookupString(130574582), false);
 	dialog.ShowDialog();
 	if (dialog.IsCancelled())
 	{
@@ -477,7 +477,7 @@ internal sealed class WatchlistEditor : FormBase
 		// List names are compared case-insensitively; a duplicate name aborts creation.
 		if (string.Compare(text2, text, true) == 0)
 		{
-			MessageBox.Show(StringTable.Get(130574573));
+			MessageBox.Show(StringTable.LookupString(130574573));
 			return;
 		}
 	}
@@ -495,12 +495,12 @@ internal sealed class WatchlistEditor : FormBase
 		// The last remaining list cannot be deleted, keeping at least one list available.
 		if (this.watchlistCombo.Items.Count <= 1)
 		{
-			MessageBox.Show(StringTable.Get(130574505), StringTable.Get(130620167));
+			MessageBox.Show(StringTable.LookupString(130574505), StringTable.LookupString(130620167));
 		}
 		else
 		{
 			string text = this.watchlistCombo.SelectedItem.ToString();
-			if (!string.IsNullOrEmpty(text) && MessageBox.Show(StringTable.Get(130574410) + text, StringTable.Get(130574456), MessageBoxButtons.OKCancel) != DialogResult.Cancel)
+			if (!string.IsNullOrEmpty(text) && MessageBox.Show(StringTable.LookupString(130574410) + text, StringTable.LookupString(130574456), MessageBoxButtons.OKCancel) != DialogResult.Cancel)
 			{
 				result = NameStore.DeleteList(text);
 				this.watchlistCombo.Items.Remove(this.watchlistCombo.SelectedItem);
@@ -553,7 +553,7 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	if (this.isDirty)
 	{
-		DialogResult dialogResult = MessageBox.Show(StringTable.Get(130564824), StringTable.Get(130564758), MessageBoxButtons.OKCancel);
+		DialogResult dialogResult = MessageBox.Show(StringTable.LookupString(130564824), StringTable.LookupString(130564758), MessageBoxButtons.OKCancel);
 		if (dialogResult == DialogResult.Cancel)
 		{
 			// Cancelling restores the previous selection; this re-enters the handler, which then
@@ -602,9 +602,9 @@ internal sealed class WatchlistEditor : FormBase
 	List<ItemKey> list = NameStore.GetItems(text);
 	foreach (ItemKey key in list)
 	{
-		if (string.Compare(key.GetExchange(), StringTable.Get(130629612), true) != 0)
+		if (string.Compare(key.GetExchange(), StringTable.LookupString(130629612), true) != 0)
 		{
-			string text4 = key.GetExchange() + StringTable.Get(130615524) + key.GetSymbol();
+			string text4 = key.GetExchange() + StringTable.LookupString(130615524) + key.GetSymbol();
 			this.selectedList.Items.Add(text4);
 		}
 		else
@@ -643,7 +643,7 @@ internal sealed class WatchlistEditor : FormBase
 		if (array.Length == 1)
 		{
 			string[] array2 = new string[2];
-			array2[0] = StringTable.Get(130629612);
+			array2[0] = StringTable.LookupString(130629612);
 			array2[1] = array[0];
 			array = array2;
 		}
@@ -674,7 +674,7 @@ internal sealed class WatchlistEditor : FormBase
 			if (flag)
 			{
 				string text4 = null;
-				if (string.Compare(value, StringTable.Get(130629612), true) == 0)
+				if (string.Compare(value, StringTable.LookupString(130629612), true) == 0)
 				{
 					text4 = value2;
 					foreach (ListViewItem listViewItem2 in this.symbolList.Items)
@@ -688,7 +688,7 @@ internal sealed class WatchlistEditor : FormBase
 				}
 				else
 				{
-					text4 = value + StringTable.Get(130615524) + value2;
+					text4 = value + StringTable.LookupString(130615524) + value2;
 				}
 				this.selectedList.Items.Add(text4);
 			}
@@ -700,7 +700,7 @@ internal sealed class WatchlistEditor : FormBase
 	private string GetSymbolFilePath()
 	{
 	string text = IntegrityChecker.GetDataFolder();
-	text = Path.Combine(text, StringTable.Get(130566134));
+	text = Path.Combine(text, StringTable.LookupString(130566134));
 	return text;
 	}
 	private void SearchBox_TextChanged(object sender, EventArgs e)
@@ -725,7 +725,7 @@ internal sealed class WatchlistEditor : FormBase
 	List<DataRecord> list = obj as List<DataRecord>;
 	if (list == null || list.Count == 0)
 	{
-		Logger.Log(LogLevel.Error, StringTable.Get(130566121), new object[0]);
+		Logger.Log(LogLevel.Error, StringTable.LookupString(130566121), new object[0]);
 		return;
 	}
 	string text = this.GetSymbolFilePath();
@@ -735,13 +735,13 @@ internal sealed class WatchlistEditor : FormBase
 	StreamWriter streamWriter = new StreamWriter(fileStream);
 	// Seven fixed header lines are written before the records; the loader reads them as symbols
 	// too, taking their first comma field.
-	streamWriter.WriteLine(StringTable.Get(130654219));
-	streamWriter.WriteLine(StringTable.Get(130656049));
-	streamWriter.WriteLine(StringTable.Get(130660581));
-	streamWriter.WriteLine(StringTable.Get(130660480));
-	streamWriter.WriteLine(StringTable.Get(130654687));
-	streamWriter.WriteLine(StringTable.Get(130660513));
-	streamWriter.WriteLine(StringTable.Get(130660423));
+	streamWriter.WriteLine(StringTable.LookupString(130654219));
+	streamWriter.WriteLine(StringTable.LookupString(130656049));
+	streamWriter.WriteLine(StringTable.LookupString(130660581));
+	streamWriter.WriteLine(StringTable.LookupString(130660480));
+	streamWriter.WriteLine(StringTable.LookupString(130654687));
+	streamWriter.WriteLine(StringTable.LookupString(130660513));
+	streamWriter.WriteLine(StringTable.LookupString(130660423));
 	foreach (DataRecord record in list)
 	{
 		streamWriter.WriteLine(record.ToLine());
@@ -779,7 +779,7 @@ internal sealed class WatchlistEditor : FormBase
 		{
 			':'
 		});
-		if (array.Length <= 1 || string.Compare(array[0], StringTable.Get(130629612), true) == 0)
+		if (array.Length <= 1 || string.Compare(array[0], StringTable.LookupString(130629612), true) == 0)
 		{
 			if (array.Length > 1)
 			{
@@ -853,7 +853,7 @@ internal sealed class WatchlistEditor : FormBase
 	base.SuspendLayout();
 	this.bottomPanel.Dock = DockStyle.Bottom;
 	this.bottomPanel.Location = new Point(0, 279);
-	this.bottomPanel.Name = StringTable.Get(130622169);
+	this.bottomPanel.Name = StringTable.LookupString(130622169);
 	this.bottomPanel.Size = new Size(430, 0);
 	this.bottomPanel.TabIndex = 2;
 	this.mainPanel.Controls.Add(this.centerPanel);
@@ -861,20 +861,20 @@ internal sealed class WatchlistEditor : FormBase
 	this.mainPanel.Controls.Add(this.rightPanel);
 	this.mainPanel.Dock = DockStyle.Fill;
 	this.mainPanel.Location = new Point(0, 0);
-	this.mainPanel.Name = StringTable.Get(130625387);
+	this.mainPanel.Name = StringTable.LookupString(130625387);
 	this.mainPanel.Size = new Size(430, 279);
 	this.mainPanel.TabIndex = 3;
 	this.centerPanel.Controls.Add(this.selectedListPanel);
 	this.centerPanel.Controls.Add(this.removePanel);
 	this.centerPanel.Dock = DockStyle.Fill;
 	this.centerPanel.Location = new Point(150, 0);
-	this.centerPanel.Name = StringTable.Get(130566025);
+	this.centerPanel.Name = StringTable.LookupString(130566025);
 	this.centerPanel.Size = new Size(170, 279);
 	this.centerPanel.TabIndex = 3;
 	this.selectedListPanel.Controls.Add(this.selectedList);
 	this.selectedListPanel.Dock = DockStyle.Fill;
 	this.selectedListPanel.Location = new Point(0, 24);
-	this.selectedListPanel.Name = StringTable.Get(130566076);
+	this.selectedListPanel.Name = StringTable.LookupString(130566076);
 	this.selectedListPanel.Size = new Size(170, 255);
 	this.selectedListPanel.TabIndex = 3;
 	this.selectedList.Columns.AddRange(new ColumnHeader[]
@@ -884,7 +884,7 @@ internal sealed class WatchlistEditor : FormBase
 	this.selectedList.Dock = DockStyle.Fill;
 	this.selectedList.HideSelection = false;
 	this.selectedList.Location = new Point(0, 0);
-	this.selectedList.Name = StringTable.Get(130572602);
+	this.selectedList.Name = StringTable.LookupString(130572602);
 	this.selectedList.Size = new Size(170, 255);
 	this.selectedList.Sorting = SortOrder.Ascending;
 	this.selectedList.TabIndex = 1;
@@ -895,28 +895,28 @@ internal sealed class WatchlistEditor : FormBase
 	this.removePanel.Controls.Add(this.removeButton);
 	this.removePanel.Dock = DockStyle.Top;
 	this.removePanel.Location = new Point(0, 0);
-	this.removePanel.Name = StringTable.Get(130566050);
+	this.removePanel.Name = StringTable.LookupString(130566050);
 	this.removePanel.Size = new Size(170, 24);
 	this.removePanel.TabIndex = 2;
 	this.removeButton.Enabled = false;
 	this.removeButton.Location = new Point(34, 1);
-	this.removeButton.Name = StringTable.Get(130565969);
+	this.removeButton.Name = StringTable.LookupString(130565969);
 	this.removeButton.Size = new Size(102, 23);
 	this.removeButton.TabIndex = 2;
-	this.removeButton.Text = StringTable.Get(130565967);
+	this.removeButton.Text = StringTable.LookupString(130565967);
 	this.removeButton.UseVisualStyleBackColor = true;
 	this.removeButton.Click += new EventHandler(this.RemoveButton_Click);
 	this.leftPanel.Controls.Add(this.symbolListPanel);
 	this.leftPanel.Controls.Add(this.searchPanel);
 	this.leftPanel.Dock = DockStyle.Left;
 	this.leftPanel.Location = new Point(0, 0);
-	this.leftPanel.Name = StringTable.Get(130566011);
+	this.leftPanel.Name = StringTable.LookupString(130566011);
 	this.leftPanel.Size = new Size(150, 279);
 	this.leftPanel.TabIndex = 2;
 	this.symbolListPanel.Controls.Add(this.symbolList);
 	this.symbolListPanel.Dock = DockStyle.Fill;
 	this.symbolListPanel.Location = new Point(0, 24);
-	this.symbolListPanel.Name = StringTable.Get(130565998);
+	this.symbolListPanel.Name = StringTable.LookupString(130565998);
 	this.symbolListPanel.Size = new Size(150, 255);
 	this.symbolListPanel.TabIndex = 2;
 	this.symbolList.CheckBoxes = true;
@@ -928,7 +928,7 @@ internal sealed class WatchlistEditor : FormBase
 	this.symbolList.HideSelection = false;
 	this.symbolList.Location = new Point(0, 0);
 	this.symbolList.MultiSelect = false;
-	this.symbolList.Name = StringTable.Get(130565917);
+	this.symbolList.Name = StringTable.LookupString(130565917);
 	this.symbolList.Size = new Size(150, 255);
 	this.symbolList.TabIndex = 1;
 	this.symbolList.UseCompatibleStateImageBehavior = false;
@@ -939,24 +939,24 @@ internal sealed class WatchlistEditor : FormBase
 	this.searchPanel.Controls.Add(this.searchBox);
 	this.searchPanel.Dock = DockStyle.Top;
 	this.searchPanel.Location = new Point(0, 0);
-	this.searchPanel.Name = StringTable.Get(130565902);
+	this.searchPanel.Name = StringTable.LookupString(130565902);
 	this.searchPanel.Size = new Size(150, 24);
 	this.searchPanel.TabIndex = 1;
 	this.searchLabel.AutoSize = true;
 	this.searchLabel.Location = new Point(3, 6);
-	this.searchLabel.Name = StringTable.Get(130622425);
+	this.searchLabel.Name = StringTable.LookupString(130622425);
 	this.searchLabel.Size = new Size(41, 13);
 	this.searchLabel.TabIndex = 4;
-	this.searchLabel.Text = StringTable.Get(130565949);
+	this.searchLabel.Text = StringTable.LookupString(130565949);
 	this.searchBox.Location = new Point(48, 2);
-	this.searchBox.Name = StringTable.Get(130565920);
+	this.searchBox.Name = StringTable.LookupString(130565920);
 	this.searchBox.Size = new Size(100, 20);
 	this.searchBox.TabIndex = 3;
 	this.searchBox.TextChanged += new EventHandler(this.SearchBox_TextChanged);
 	this.rightPanel.Controls.Add(this.buttonPanel);
 	this.rightPanel.Dock = DockStyle.Right;
 	this.rightPanel.Location = new Point(320, 0);
-	this.rightPanel.Name = StringTable.Get(130621804);
+	this.rightPanel.Name = StringTable.LookupString(130621804);
 	this.rightPanel.Size = new Size(110, 279);
 	this.rightPanel.TabIndex = 1;
 	this.buttonPanel.Controls.Add(this.backfillDaysCombo);
@@ -970,65 +970,65 @@ internal sealed class WatchlistEditor : FormBase
 	this.buttonPanel.Controls.Add(this.watchlistCombo);
 	this.buttonPanel.Dock = DockStyle.Fill;
 	this.buttonPanel.Location = new Point(0, 0);
-	this.buttonPanel.Name = StringTable.Get(130642524);
+	this.buttonPanel.Name = StringTable.LookupString(130642524);
 	this.buttonPanel.Size = new Size(110, 279);
 	this.buttonPanel.TabIndex = 2;
 	this.backfillDaysCombo.FormattingEnabled = true;
 	this.backfillDaysCombo.Location = new Point(32, 229);
-	this.backfillDaysCombo.Name = StringTable.Get(130621985);
+	this.backfillDaysCombo.Name = StringTable.LookupString(130621985);
 	this.backfillDaysCombo.Size = new Size(58, 21);
 	this.backfillDaysCombo.TabIndex = 6;
 	this.daysLabel.AutoSize = true;
 	this.daysLabel.Location = new Point(3, 232);
-	this.daysLabel.Name = StringTable.Get(130615258);
+	this.daysLabel.Name = StringTable.LookupString(130615258);
 	this.daysLabel.Size = new Size(31, 13);
 	this.daysLabel.TabIndex = 5;
-	this.daysLabel.Text = StringTable.Get(130666259);
+	this.daysLabel.Text = StringTable.LookupString(130666259);
 	this.backfillCheckBox.AutoSize = true;
 	this.backfillCheckBox.Location = new Point(3, 212);
-	this.backfillCheckBox.Name = StringTable.Get(130570460);
+	this.backfillCheckBox.Name = StringTable.LookupString(130570460);
 	this.backfillCheckBox.RightToLeft = RightToLeft.Yes;
 	this.backfillCheckBox.Size = new Size(85, 17);
 	this.backfillCheckBox.TabIndex = 4;
-	this.backfillCheckBox.Text = StringTable.Get(130570442);
+	this.backfillCheckBox.Text = StringTable.LookupString(130570442);
 	this.backfillCheckBox.UseVisualStyleBackColor = true;
 	this.refreshSymbolsButton.Location = new Point(2, 158);
-	this.refreshSymbolsButton.Name = StringTable.Get(130653809);
+	this.refreshSymbolsButton.Name = StringTable.LookupString(130653809);
 	this.refreshSymbolsButton.Size = new Size(88, 37);
 	this.refreshSymbolsButton.TabIndex = 1;
-	this.refreshSymbolsButton.Text = StringTable.Get(130570470);
+	this.refreshSymbolsButton.Text = StringTable.LookupString(130570470);
 	this.refreshSymbolsButton.UseVisualStyleBackColor = true;
 	this.refreshSymbolsButton.Click += new EventHandler(this.RefreshSymbolsButton_Click);
 	this.mappingButton.Location = new Point(2, 120);
-	this.mappingButton.Name = StringTable.Get(130565445);
+	this.mappingButton.Name = StringTable.LookupString(130565445);
 	this.mappingButton.Size = new Size(88, 37);
 	this.mappingButton.TabIndex = 1;
-	this.mappingButton.Text = StringTable.Get(130565492);
+	this.mappingButton.Text = StringTable.LookupString(130565492);
 	this.mappingButton.UseVisualStyleBackColor = true;
 	this.mappingButton.Click += new EventHandler(this.MappingButton_Click);
 	this.watchlistLabel.AutoSize = true;
 	this.watchlistLabel.Location = new Point(0, 7);
-	this.watchlistLabel.Name = StringTable.Get(130615198);
+	this.watchlistLabel.Name = StringTable.LookupString(130615198);
 	this.watchlistLabel.Size = new Size(72, 13);
 	this.watchlistLabel.TabIndex = 3;
-	this.watchlistLabel.Text = StringTable.Get(130575073);
+	this.watchlistLabel.Text = StringTable.LookupString(130575073);
 	this.deleteButton.Location = new Point(2, 70);
-	this.deleteButton.Name = StringTable.Get(130574994);
+	this.deleteButton.Name = StringTable.LookupString(130574994);
 	this.deleteButton.Size = new Size(88, 23);
 	this.deleteButton.TabIndex = 2;
-	this.deleteButton.Text = StringTable.Get(130575029);
+	this.deleteButton.Text = StringTable.LookupString(130575029);
 	this.deleteButton.UseVisualStyleBackColor = true;
 	this.deleteButton.Click += new EventHandler(this.WatchlistButton_Click);
 	this.newButton.Location = new Point(2, 48);
-	this.newButton.Name = StringTable.Get(130575014);
+	this.newButton.Name = StringTable.LookupString(130575014);
 	this.newButton.Size = new Size(88, 23);
 	this.newButton.TabIndex = 2;
-	this.newButton.Text = StringTable.Get(130574940);
+	this.newButton.Text = StringTable.LookupString(130574940);
 	this.newButton.UseVisualStyleBackColor = true;
 	this.newButton.Click += new EventHandler(this.WatchlistButton_Click);
 	this.watchlistCombo.FormattingEnabled = true;
 	this.watchlistCombo.Location = new Point(3, 25);
-	this.watchlistCombo.Name = StringTable.Get(130574924);
+	this.watchlistCombo.Name = StringTable.LookupString(130574924);
 	this.watchlistCombo.Size = new Size(87, 21);
 	this.watchlistCombo.TabIndex = 1;
 	this.watchlistCombo.SelectedIndexChanged += new EventHandler(this.WatchlistCombo_SelectedIndexChanged);
@@ -1036,7 +1036,7 @@ internal sealed class WatchlistEditor : FormBase
 	this.AutoScaleMode = AutoScaleMode.Font;
 	this.Controls.Add(this.mainPanel);
 	this.Controls.Add(this.bottomPanel);
-	this.Name = StringTable.Get(130570393);
+	this.Name = StringTable.LookupString(130570393);
 	this.Size = new Size(430, 279);
 	this.mainPanel.ResumeLayout(false);
 	this.centerPanel.ResumeLayout(false);

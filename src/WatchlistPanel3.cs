@@ -37,10 +37,10 @@ sealed class WatchlistPanel3 : FormBase
     {
         InitializeComponent();
 
-        this.tickerGridView.Columns.Add(StringTable.Get(130629304), 100, HorizontalAlignment.Left);
-        this.tickerGridView.Columns.Add(StringTable.Get(130548953), 70, HorizontalAlignment.Right);
-        this.tickerGridView.Columns.Add(StringTable.Get(130549019), 70, HorizontalAlignment.Right);
-        this.tickerGridView.Columns.Add(StringTable.Get(130620436), 135, HorizontalAlignment.Right);
+        this.tickerGridView.Columns.Add(StringTable.LookupString(130629304), 100, HorizontalAlignment.Left);
+        this.tickerGridView.Columns.Add(StringTable.LookupString(130548953), 70, HorizontalAlignment.Right);
+        this.tickerGridView.Columns.Add(StringTable.LookupString(130549019), 70, HorizontalAlignment.Right);
+        this.tickerGridView.Columns.Add(StringTable.LookupString(130620436), 135, HorizontalAlignment.Right);
    
         // Starts the look-and-feel request without blocking; GetUIResourceCallback fills the logo
         // image and the list selector when it completes.
@@ -86,20 +86,20 @@ sealed class WatchlistPanel3 : FormBase
             this.toggleMenuItem,
             this.helpToolStripMenuItem});
         this.menuStrip1.Location = new Point(0, 0);
-        this.menuStrip1.Name = StringTable.Get(130645236);
+        this.menuStrip1.Name = StringTable.LookupString(130645236);
         this.menuStrip1.Size = new Size(399, 24);
         this.menuStrip1.TabIndex = 0;
-        this.menuStrip1.Text = StringTable.Get(130645236);
+        this.menuStrip1.Text = StringTable.LookupString(130645236);
 
         // logoToolStripMenuItem
-        this.logoToolStripMenuItem.Name = StringTable.Get(130548931);
+        this.logoToolStripMenuItem.Name = StringTable.LookupString(130548931);
         this.logoToolStripMenuItem.Size = new System.Drawing.Size(12, 20);
 
         // toggleMenuItem
-        this.toggleMenuItem.Font = new Font(StringTable.Get(130645207), 8.25F, FontStyle.Bold);
-        this.toggleMenuItem.Name = StringTable.Get(130548990);
+        this.toggleMenuItem.Font = new Font(StringTable.LookupString(130645207), 8.25F, FontStyle.Bold);
+        this.toggleMenuItem.Name = StringTable.LookupString(130548990);
         this.toggleMenuItem.Size = new System.Drawing.Size(48, 20);
-        this.toggleMenuItem.Text = StringTable.Get(130558060);
+        this.toggleMenuItem.Text = StringTable.LookupString(130558060);
         this.toggleMenuItem.Click += new EventHandler(this.toggleMenuItem_Click);
 
         // tickerGridView
@@ -107,7 +107,7 @@ sealed class WatchlistPanel3 : FormBase
         this.tickerGridView.Dock = DockStyle.Fill;
         this.tickerGridView.ForeColor = Color.White;
         this.tickerGridView.Location = new Point(0, 24);
-        this.tickerGridView.Name = StringTable.Get(130641956);
+        this.tickerGridView.Name = StringTable.LookupString(130641956);
         this.tickerGridView.Size = new Size(399, 191);
         this.tickerGridView.TabIndex = 1;
         this.tickerGridView.UseCompatibleStateImageBehavior = false;
@@ -116,7 +116,7 @@ sealed class WatchlistPanel3 : FormBase
         // comboBoxTickerLists
         this.comboBoxTickerLists.FormattingEnabled = true;
         this.comboBoxTickerLists.Location = new Point(230, 2);
-        this.comboBoxTickerLists.Name = StringTable.Get(130549006);
+        this.comboBoxTickerLists.Name = StringTable.LookupString(130549006);
         this.comboBoxTickerLists.Size = new Size(102, 21);
         this.comboBoxTickerLists.TabIndex = 2;
         this.comboBoxTickerLists.SelectedIndexChanged += new EventHandler(this.comboBoxTickerLists_SelectedIndexChanged);
@@ -125,16 +125,16 @@ sealed class WatchlistPanel3 : FormBase
         this.tickerListText.AutoSize = true;
         this.tickerListText.BackColor = Color.FromArgb(170, 200, 255);
         this.tickerListText.Location = new Point(150, 4);
-        this.tickerListText.Name = StringTable.Get(130622425);
+        this.tickerListText.Name = StringTable.LookupString(130622425);
         this.tickerListText.Size = new Size(76, 13);
         this.tickerListText.TabIndex = 3;
-        this.tickerListText.Text = StringTable.Get(130548009);
+        this.tickerListText.Text = StringTable.LookupString(130548009);
 
         // helpToolStripMenuItem
-        this.helpToolStripMenuItem.Font =  new Font(StringTable.Get(130645207), 8.25F, FontStyle.Bold);
-        this.helpToolStripMenuItem.Name = StringTable.Get(130548331);
+        this.helpToolStripMenuItem.Font =  new Font(StringTable.LookupString(130645207), 8.25F, FontStyle.Bold);
+        this.helpToolStripMenuItem.Name = StringTable.LookupString(130548331);
         this.helpToolStripMenuItem.Size = new System.Drawing.Size(59, 20);
-        this.helpToolStripMenuItem.Text = StringTable.Get(130622047);
+        this.helpToolStripMenuItem.Text = StringTable.LookupString(130622047);
         this.helpToolStripMenuItem.Click += new EventHandler(this.helpToolStripMenuItem_Click);
 
         this.AutoScaleDimensions = new SizeF(6F, 13F);
@@ -143,7 +143,7 @@ sealed class WatchlistPanel3 : FormBase
         this.Controls.Add(this.comboBoxTickerLists);
         this.Controls.Add(this.tickerGridView);
         this.Controls.Add(this.menuStrip1);
-        this.Name = StringTable.Get(130625058);
+        this.Name = StringTable.LookupString(130625058);
         this.Size = new Size(399, 215);
         this.menuStrip1.ResumeLayout(false);
         this.menuStrip1.PerformLayout();
@@ -158,7 +158,7 @@ sealed class WatchlistPanel3 : FormBase
     {
         object result = null;
 
-        Logger.WriteMessage(LogLevel.Debug, StringTable.Get(130549049), new object[] { eventKind });
+        Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130549049), new object[] { eventKind });
 
         switch (eventKind)
         {
@@ -214,7 +214,7 @@ sealed class WatchlistPanel3 : FormBase
 
                     // Resubscribes only while the toggle shows this text. The old entries are
                     // removed first so the new list does not add to them.
-                    if (string.Compare(this.toggleMenuItem.Text, StringTable.Get(130548924), true) == 0)
+                    if (string.Compare(this.toggleMenuItem.Text, StringTable.LookupString(130548924), true) == 0)
                     {
                         WatchlistManager manager = WatchlistManager.GetInstance();
                         manager.RemoveEntries(this);      //send unsubscription if active assignment
@@ -239,7 +239,7 @@ sealed class WatchlistPanel3 : FormBase
                             foreach (ListViewItem item in this.tickerGridView.SelectedItems)
                             {
                                 string symbol = item.Text;
-                                string exchange = StringTable.Get(130640623);
+                                string exchange = StringTable.LookupString(130640623);
                                 // The row text is passed as both of the first two key fields.
                                 keys.Add(new ItemKey(symbol, symbol, exchange));
                             }
@@ -252,7 +252,7 @@ sealed class WatchlistPanel3 : FormBase
                         foreach (ListViewItem item in this.tickerGridView.Items)
                         {
                             string symbol = item.Text;
-                            string exchange = StringTable.Get(130640623);
+                            string exchange = StringTable.LookupString(130640623);
                             keys.Add(new ItemKey(symbol, symbol, exchange));
                         }
                         result = keys;
@@ -261,7 +261,7 @@ sealed class WatchlistPanel3 : FormBase
                 }
         }
 
-        Logger.WriteMessage(LogLevel.Debug, StringTable.Get(130549467), new object[] { eventKind });
+        Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130549467), new object[] { eventKind });
         return result;
     }
 
@@ -282,7 +282,7 @@ sealed class WatchlistPanel3 : FormBase
         int num = this.tickerGridView.SelectedItems.Count;
 
         MenuItem ar = new MenuItem();
-        ar.Text = StringTable.Get(130622047);
+        ar.Text = StringTable.LookupString(130622047);
 
         if (num <= 0)
         {
@@ -292,16 +292,16 @@ sealed class WatchlistPanel3 : FormBase
         cm.MenuItems.Add(ar);
 
         MenuItem mnu = null;
-        string device = StringTable.Get(130626359);
-        if(string.Compare(StringTable.Get(130626359), device, true ) == 0)
+        string device = StringTable.LookupString(130626359);
+        if(string.Compare(StringTable.LookupString(130626359), device, true ) == 0)
         {
             mnu = new MenuItem();
-            mnu.Text = StringTable.Get(130551673);
+            mnu.Text = StringTable.LookupString(130551673);
             mnu.Click += new EventHandler(this.ctxMenu_Click);
             ar.MenuItems.Add(mnu);
 
             mnu = new MenuItem();
-            mnu.Text = StringTable.Get(130551573);
+            mnu.Text = StringTable.LookupString(130551573);
             mnu.Click += new EventHandler(this.ctxMenu_Click);
             ar.MenuItems.Add(mnu);
         }
@@ -325,11 +325,11 @@ sealed class WatchlistPanel3 : FormBase
         string itemText = clickedItem.Text;
         if (itemText != null)
         {
-            if (itemText == StringTable.Get(130551673))
+            if (itemText == StringTable.LookupString(130551673))
             {
                 backfillType = 1;
             }
-            else if (itemText == StringTable.Get(130551573))
+            else if (itemText == StringTable.LookupString(130551573))
             {
                 backfillType = 5;
             }
@@ -346,7 +346,7 @@ sealed class WatchlistPanel3 : FormBase
             object[] objs = new object[3];
             ItemKey ld = new ItemKey();
             ld.SetCode(item.Text);
-            ld.SetGroup(StringTable.Get(130624144));
+            ld.SetGroup(StringTable.LookupString(130624144));
 
             objs[0] = ld;
             // Each selected row sends its own asynchronous request. No callback is passed, so the
@@ -397,7 +397,7 @@ sealed class WatchlistPanel3 : FormBase
         }
 
         this.logoToolStripMenuItem.Image = imglist.Images[3];
-        this.toggleMenuItem.Text = StringTable.Get(130558060);
+        this.toggleMenuItem.Text = StringTable.LookupString(130558060);
 
         List<string> tickerLists = NameStore.ListNames();
 
@@ -426,12 +426,12 @@ sealed class WatchlistPanel3 : FormBase
         int bSecs = FeedSettings.GetTimeoutInterval();
 
         List<string> balTickers = null;
-        string tickerKey = StringTable.Get(130549476);
+        string tickerKey = StringTable.LookupString(130549476);
 
         // With no selection it returns before RemoveEntries, so an existing subscription is kept.
         if (comboBoxTickerLists.SelectedItem == null)
         {
-            System.Windows.Forms.MessageBox.Show(StringTable.Get(130549336), StringTable.Get(130620167));
+            System.Windows.Forms.MessageBox.Show(StringTable.LookupString(130549336), StringTable.LookupString(130620167));
             return;
         }
 
@@ -471,7 +471,7 @@ sealed class WatchlistPanel3 : FormBase
                 {
                     if (sr != null && symList != null)
                     {
-                        symList = tickerKey.Replace(StringTable.Get(130561461), symList);
+                        symList = tickerKey.Replace(StringTable.LookupString(130561461), symList);
                         manager.AddEntry(sr, symList, this, bSecs, SourceKind.Subscription);
                         symList = null;
                         sr = new TickMessage();
@@ -487,8 +487,8 @@ sealed class WatchlistPanel3 : FormBase
                 }
 
                 string ticker = balTickers[i];
-                string exchangeCode = StringTable.Get(130624144);
-                ticker = ticker.Replace(StringTable.Get(130631139), StringTable.Get(130631147));
+                string exchangeCode = StringTable.LookupString(130624144);
+                ticker = ticker.Replace(StringTable.LookupString(130631139), StringTable.LookupString(130631147));
 
                 string[] tickerlist = ticker.Split('.');
 
@@ -497,12 +497,12 @@ sealed class WatchlistPanel3 : FormBase
                 // keeps its first 9.
                 if (tickerlist.Length == 2)
                 {
-                    if (string.Compare(tickerlist[1], StringTable.Get(130661933), true) == 0 || string.Compare(tickerlist[1], StringTable.Get(130662356), true) == 0)
+                    if (string.Compare(tickerlist[1], StringTable.LookupString(130661933), true) == 0 || string.Compare(tickerlist[1], StringTable.LookupString(130662356), true) == 0)
                     {
                         if (tickerlist[0].Length > 9)
                         {
                             string sTmp = tickerlist[0].Substring(0, 9);
-                            ticker = sTmp + StringTable.Get(130631069);
+                            ticker = sTmp + StringTable.LookupString(130631069);
                         }
                     }
                 }
@@ -513,7 +513,7 @@ sealed class WatchlistPanel3 : FormBase
                 }
                 else
                 {
-                    symList = symList + StringTable.Get(130640332) + ticker;
+                    symList = symList + StringTable.LookupString(130640332) + ticker;
                 }
 
                 TrackRecord sd = new TrackRecord();
@@ -527,7 +527,7 @@ sealed class WatchlistPanel3 : FormBase
         // Sends the last, partly filled batch. This is skipped when no ticker was added.
         if (sr != null && sr.GetItems().Count > 0) // update the balist server with the subscription
         {
-            symList = tickerKey.Replace(StringTable.Get(130561461), symList);
+            symList = tickerKey.Replace(StringTable.LookupString(130561461), symList);
             manager.AddEntry(sr, symList, this, bSecs, SourceKind.Subscription);
         }
     }
@@ -568,7 +568,7 @@ sealed class WatchlistPanel3 : FormBase
                 {
                     string[] items = new string[4];
                     items[0] = sr.Title();
-                    items[1] = sr.CloseValue().ToString(StringTable.Get(130636078));
+                    items[1] = sr.CloseValue().ToString(StringTable.LookupString(130636078));
                     items[2] = sr.Delta().ToString();
                     items[3] = sr.Timestamp().ToString();
 
@@ -615,14 +615,14 @@ sealed class WatchlistPanel3 : FormBase
                             else if (newPrice > result)
                             {
                                 lvs1.BackColor = Color.DarkGreen;
-                                lvs1.Text = newPrice.ToString(StringTable.Get(130636078));
+                                lvs1.Text = newPrice.ToString(StringTable.LookupString(130636078));
                                 lvs1 = lvi.SubItems[2];
                                 lvs1.Text = sr.Delta().ToString();
                             }
                             else
                             {
                                 lvs1.BackColor = Color.Red;
-                                lvs1.Text = newPrice.ToString(StringTable.Get(130636078));
+                                lvs1.Text = newPrice.ToString(StringTable.LookupString(130636078));
                                 lvs1 = lvi.SubItems[2];
                                 lvs1.Text = sr.Delta().ToString();
                             }
@@ -637,7 +637,7 @@ sealed class WatchlistPanel3 : FormBase
         }
         catch (System.Exception ex)
         {
-            Logger.LogExceptionWithMessage(StringTable.Get(130549353), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130549353), ex);
         }
         finally
         {
@@ -682,7 +682,7 @@ sealed class WatchlistPanel3 : FormBase
 
         // start/stop unsubscribe and send unsubscription if active assignment
         manager.RemoveEntries(this);
-        if (string.Compare(toggleMenuItem.Text, StringTable.Get(130549232), true) == 0)
+        if (string.Compare(toggleMenuItem.Text, StringTable.LookupString(130549232), true) == 0)
         {
             // Direct cast: any other result from the main form throws InvalidCastException.
             ImageList imglist = (ImageList)EventRouter.CallMainForm(
@@ -692,13 +692,13 @@ sealed class WatchlistPanel3 : FormBase
                                                   null);
             logoToolStripMenuItem.Image = imglist.Images[4];
 
-            toggleMenuItem.Text = StringTable.Get(130548924);
+            toggleMenuItem.Text = StringTable.LookupString(130548924);
 
             // Subscribes only after the toggle text has changed. ConfigChange relies on that text
             // to decide whether to resubscribe.
             this.FetchTickersBalist();
         }
-        else if (string.Compare(toggleMenuItem.Text, StringTable.Get(130549220), true) == 0)
+        else if (string.Compare(toggleMenuItem.Text, StringTable.LookupString(130549220), true) == 0)
         {
             ImageList imglist = (ImageList)EventRouter.CallMainForm(
                                                   EventKind.GetUIResource,
@@ -707,7 +707,7 @@ sealed class WatchlistPanel3 : FormBase
                                                   null);
             logoToolStripMenuItem.Image = imglist.Images[3];
 
-            toggleMenuItem.Text = StringTable.Get(130558060);
+            toggleMenuItem.Text = StringTable.LookupString(130558060);
 
             manager.RemoveEntries(this);   //send unsubscription if active assignment
         }
@@ -719,7 +719,7 @@ sealed class WatchlistPanel3 : FormBase
      */
     private void comboBoxTickerLists_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (string.Compare(logoToolStripMenuItem.Text, StringTable.Get(130548924), true) == 0)
+        if (string.Compare(logoToolStripMenuItem.Text, StringTable.LookupString(130548924), true) == 0)
         {
             WatchlistManager manager = WatchlistManager.GetInstance();
 
@@ -745,22 +745,22 @@ sealed class WatchlistPanel3 : FormBase
         if (num == 0)
         {
             System.Windows.Forms.MessageBox.Show(
-                                                StringTable.Get(130549225),
-                                                StringTable.Get(130549260));
+                                                StringTable.LookupString(130549225),
+                                                StringTable.LookupString(130549260));
             return;
         }
 
         MenuItem ar = null;
-        string device = StringTable.Get(130626359);
-        if(string.Compare(StringTable.Get(130626359), device, true ) == 0)
+        string device = StringTable.LookupString(130626359);
+        if(string.Compare(StringTable.LookupString(130626359), device, true ) == 0)
         {
             ar = new MenuItem();
-            ar.Text = StringTable.Get(130551673);
+            ar.Text = StringTable.LookupString(130551673);
             ar.Click += new EventHandler(this.ctxMenu_Click);
             cm.MenuItems.Add(ar);
 
             ar = new MenuItem();
-            ar.Text = StringTable.Get(130551573);
+            ar.Text = StringTable.LookupString(130551573);
             ar.Click += new EventHandler(this.ctxMenu_Click);
             cm.MenuItems.Add(ar);
         }

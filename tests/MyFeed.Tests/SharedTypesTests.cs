@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+public class SharedTypesTests
+{
+    private sealed class RecordingHost : DataProviderBase
+    {
+        internal EventKind LastKind;
+
+        public override object HandleFeedCommand(EventKind kind, int code, object sender, object data)
+        {
+            this.LastKind = kind;
+            return code * 2;
+        }
+    }
+
+    [Fact]
+    public void ConfigStore2ReadsBackWhatItWrote()
+    {
+        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+        File.WriteAllText(path, "<settings/>");
+        string saved = ConfigStore2.FilePath;
+        ConfigStore2.FilePath = path;
+        try
+        {
+            Assert.True(ConfigStore2.WriteAttributes("store", "proxy", new[] { "host", "port" }, new[] { "h1", "80" }));
+            Assert.True(ConfigStore2.WriteAttributes("store", "proxy", new[] { "port" }, new[] { "8080" }));
+            Assert.Equal(new[] { "h1", "8080", null }, ConfigStore2.ReadAttributes("store", "proxy", new[] { "host", "port", "user" }));
+            Assert.Equal(new string[] { null }, ConfigStore2.ReadAttributes("store", "other", new[] { "host" }));
+        }
+        finally
+        {
+            ConfigStore2.FilePath = saved;
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void EventRouterReachesTheRegisteredMainForm()
+    {
+        RecordingHost form = new RecordingHost();
+        EventRouter.Register(form);
+        try
+        {
+            Assert.Equal(42, EventRouter.CallMainForm(EventKind.GetWatchlist, 21, this, null));
+            Assert.Equal(EventKind.GetWatchlist, form.LastKind);
+
+            DispatchAsyncResult job = EventRouter.BeginCallMainForm(null, null, EventKind.Backfill_Int, 5, this, null);
+            Assert.True(job.AsyncWaitHandle.WaitOne(5000));
+            Assert.Equal(10, job.GetExtraState());
+        }
+        finally
+        {
+            EventRouter.Register(null);
+        }
+        Assert.Null(EventRouter.CallMainForm(EventKind.GetWatchlist, 1, this, null));
+    }
+
+    [Fact]
+    public void StartDataJobCompletesWithTheHandlersResultAndRunsTheCallback()
+    {
+        RecordingHost host = new RecordingHost();
+        ManualResetEvent called = new ManualResetEvent(false);
+        DispatchAsyncResult job = host.StartDataJob(r => called.Set(), "state", EventKind.Timer, 4, null, null);
+        Assert.True(called.WaitOne(5000));
+        Assert.True(job.IsCompleted);
+        Assert.Equal(8, job.GetExtraState());
+        Assert.Equal("state", job.AsyncState);
+        Assert.Equal(EventKind.Timer, job.GetAction());
+    }
+
+    [Fact]
+    public void ThreadHostRunsTheCallbackOnABackgroundThread()
+    {
+        ManualResetEvent ran = new ManualResetEvent(false);
+        bool background = false;
+        ThreadHost.Start(delegate { background = Thread.CurrentThread.IsBackground; ran.Set(); });
+        Assert.True(ran.WaitOne(5000));
+        Assert.True(background);
+    }
+
+    [Fact]
+    public void TrackRecordKeepsTheValuesItReplaces()
+    {
+        TrackRecord record = new TrackRecord();
+        record.CurrentPrice(10f);
+        record.CurrentPrice(12f);
+        record.LatestValue(100f);
+        record.LatestValue(record.LatestValue());
+        Assert.Equal(10f, record.PriorPrice());
+        Assert.Equal(12f, record.CurrentPrice());
+        Assert.Equal(100f, record.PreviousValue());
+    }
+
+    [Fact]
+    public void HiddenStringCipherIsNotPartOfTheProject()
+    {
+        Assert.Throws<NotSupportedException>(() => XorStreamCipher.Apply(new byte[1], new byte[1]));
+    }
+}
