@@ -2,9 +2,48 @@ using System;
 using System.IO;
 internal static class LenToPosState
 {
+ /// <summary>
+ /// The coder state 0 to 11: states 0 to 6 follow a literal, 7 to 11 a match or a rep.
+ /// </summary>
  public struct Token
  {
   public UInt32 Value;
+
+  public void Init()
+  {
+      Value = 0;
+  }
+
+  public void UpdateChar()
+  {
+      if (Value < 4)
+          Value = 0;
+      else if (Value < 10)
+          Value -= 3;
+      else
+          Value -= 6;
+  }
+
+  public void UpdateMatch()
+  {
+      Value = (UInt32)(Value < 7 ? 7 : 10);
+  }
+
+  public void UpdateRep()
+  {
+      Value = (UInt32)(Value < 7 ? 8 : 11);
+  }
+
+  public void UpdateShortRep()
+  {
+      Value = (UInt32)(Value < 7 ? 9 : 11);
+  }
+
+  /// <summary>Gets whether the last packet was a literal, so the next literal is coded without a match byte.</summary>
+  public bool IsCharState()
+  {
+      return Value < 7;
+  }
  }
 
  /// <summary>

@@ -271,6 +271,42 @@ public sealed partial class LzmaDecoder : IByteSink, IStreamCopier
         private BitTreeDecoder[] lowCoders = new BitTreeDecoder[16];
         private BitTreeDecoder[] midCoders = new BitTreeDecoder[16];
         private BitTreeDecoder highCoder = new BitTreeDecoder(8);
+
+        /// <summary>Adds the low and mid trees of the position states not yet made.</summary>
+        public void Create(uint numPosStates)
+        {
+            for (uint posState = this.numPosStates; posState < numPosStates; posState++)
+            {
+                lowCoders[posState] = new BitTreeDecoder(3);
+                midCoders[posState] = new BitTreeDecoder(3);
+            }
+            this.numPosStates = numPosStates;
+        }
+
+        public void Init()
+        {
+            choice.Reset();
+            choice2.Reset();
+            for (uint posState = 0; posState < numPosStates; posState++)
+            {
+                lowCoders[posState].ResetModels();
+                midCoders[posState].ResetModels();
+            }
+            highCoder.ResetModels();
+        }
+
+        /// <summary>
+        /// Decodes a length less 2: 0 to 7 from the low tree of the position state, 8 to 15 from its mid
+        /// tree, 16 to 271 from the high tree.
+        /// </summary>
+        public uint Decode(RangeDecoder rangeDecoder, uint posState)
+        {
+            if (choice.Decode(rangeDecoder) == 0)
+                return lowCoders[posState].Decode(rangeDecoder);
+            if (choice2.Decode(rangeDecoder) == 0)
+                return 8 + midCoders[posState].Decode(rangeDecoder);
+            return 16 + highCoder.Decode(rangeDecoder);
+        }
     }
 
     private sealed partial class LiteralDecoder
@@ -278,11 +314,92 @@ public sealed partial class LzmaDecoder : IByteSink, IStreamCopier
         internal struct LiteralCoder
         {
             private BitProbability[] decoders;
+
+            public void Create()
+            {
+                decoders = new BitProbability[0x300];
+            }
+
+            public void Init()
+            {
+                for (int i = 0; i < 0x300; i++)
+                    decoders[i].Reset();
+            }
+
+            public byte DecodeNormal(RangeDecoder rangeDecoder)
+            {
+                uint symbol = 1;
+                do
+                    symbol = (symbol << 1) | decoders[symbol].Decode(rangeDecoder);
+                while (symbol < 0x100);
+                return (byte)symbol;
+            }
+
+            /// <summary>
+            /// Decodes a byte with the probabilities chosen by the bits of matchByte, as long as the
+            /// bits decoded equal them; after the first bit that differs, as DecodeNormal does.
+            /// </summary>
+            public byte DecodeWithMatchByte(RangeDecoder rangeDecoder, byte matchByte)
+            {
+                uint symbol = 1;
+                do
+                {
+                    uint matchBit = (uint)(matchByte >> 7) & 1;
+                    matchByte <<= 1;
+                    uint bit = decoders[((1 + matchBit) << 8) + symbol].Decode(rangeDecoder);
+                    symbol = (symbol << 1) | bit;
+                    if (matchBit != bit)
+                    {
+                        while (symbol < 0x100)
+                            symbol = (symbol << 1) | decoders[symbol].Decode(rangeDecoder);
+                        break;
+                    }
+                }
+                while (symbol < 0x100);
+                return (byte)symbol;
+            }
         }
 
         private LiteralCoder[] coders;
         private int numPrevBits;
         private int numPosBits;
         private uint posMask;
+
+        /// <summary>
+        /// Makes one coder for each combination of numPosBits low position bits and numPrevBits high
+        /// bits of the previous byte.
+        /// </summary>
+        public void Create(int numPosBits, int numPrevBits)
+        {
+            if (coders != null && this.numPrevBits == numPrevBits && this.numPosBits == numPosBits)
+                return;
+            this.numPosBits = numPosBits;
+            posMask = ((uint)1 << numPosBits) - 1;
+            this.numPrevBits = numPrevBits;
+            coders = new LiteralCoder[1 << (numPrevBits + numPosBits)];
+            for (int i = 0; i < coders.Length; i++)
+                coders[i].Create();
+        }
+
+        public void Init()
+        {
+            for (int i = 0; i < coders.Length; i++)
+                coders[i].Init();
+        }
+
+        private uint GetState(uint pos, byte prevByte)
+        {
+            return ((pos & posMask) << numPrevBits) + (uint)(prevByte >> (8 - numPrevBits));
+        }
+
+        public byte DecodeNormal(RangeDecoder rangeDecoder, uint pos, byte prevByte)
+        {
+            return coders[GetState(pos, prevByte)].DecodeNormal(rangeDecoder);
+        }
+
+        public byte DecodeWithMatchByte(RangeDecoder rangeDecoder, uint pos, byte prevByte, byte matchByte)
+        {
+            return coders[GetState(pos, prevByte)].DecodeWithMatchByte(rangeDecoder, matchByte);
+        }
     }
 }
