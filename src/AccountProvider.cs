@@ -39,7 +39,7 @@ internal sealed class AccountProvider : ConfigStore2
     public static bool WriteAcceptedFlag(bool accepted)
     {
         string section = StringTable.LookupString(130629400);
-        return WriteSettingValues(section, new string[] { StringTable.LookupString(130629409) }, new string[] { accepted.ToString() });
+        return WriteSettingValues(section, new string[] { StringTable.LookupString(130629390) }, new string[] { accepted.ToString() });
     }
     #endregion
 
@@ -198,10 +198,10 @@ internal sealed class AccountProvider : ConfigStore2
     #region SavePrimaryEntry
     public static void SavePrimaryEntry(KeyValueEntry entry)
     {
-        string key = entry.Key();
+        string key = entry.Key;
         // Only the value is encrypted, and the key is stored as plain text, which is the form
         // GetPrimaryEntry reads back.
-        string valueEnc = SecretProtector.ProtectString(entry.Value());
+        string valueEnc = SecretProtector.ProtectString(entry.Value);
         string section = StringTable.LookupString(130625767);
         WriteSettingValues(section, new string[] { StringTable.LookupString(130625681), StringTable.LookupString(130625669) },
                                     new string[] { key, valueEnc });
@@ -211,9 +211,9 @@ internal sealed class AccountProvider : ConfigStore2
     #region SaveSecondaryEntry
     public static void SaveSecondaryEntry(KeyValueEntry entry)
     {
-        string key = entry.Key();
+        string key = entry.Key;
         // Same layout as SavePrimaryEntry, in the section that GetSecondaryEntry reads.
-        string valueEnc = SecretProtector.ProtectString(entry.Value());
+        string valueEnc = SecretProtector.ProtectString(entry.Value);
         string section = StringTable.LookupString(130625700);
         WriteSettingValues(section, new string[] { StringTable.LookupString(130625681), StringTable.LookupString(130625669) },
                                     new string[] { key, valueEnc });

@@ -22,6 +22,10 @@ internal sealed class ClientTag : ConfigStore2
     public static bool IsOfflineAllowed = true;
     public static int ProductId = ConstantTable.Option05;
     public static bool IsDemoMode = false;
+    /// <summary>
+    /// The program's version, the one sent with licence requests.
+    /// </summary>
+    public static Version AppVersion = Assembly.GetExecutingAssembly().GetName().Version;
     public static bool McxDirectEnabled = true;
     public static bool FnoDirectEnabled = true;
     public static bool NcdexDirectEnabled = true;

@@ -107,7 +107,7 @@ internal sealed class DataFeedHelper
             if (forceFabricate)
             {
                 // Makes 3 attempts of 30 seconds each, bypassing the HTTP cache.
-                res = RetryWebClient.DownloadStringNoCache(AppPaths2.cab(exch), 3, 30);
+                res = RetryWebClient.DownloadStringNoCache(AppPaths2.GetReferenceFile(exch), 3, 30);
             }
 
             // An empty or failed download falls back to the cached file. A non-empty one replaces

@@ -383,3 +383,58 @@ public enum CoderPropId
     LitContextBits = 2,
     LitPosBits = 3,
 }
+
+/// <summary>
+/// The result of a licence check. ClientTag answers Valid or Invalid where MainForm2 reads Allow or
+/// Unknown, so those pairs share one value: a valid licence enables the program, and a refused one
+/// leads to registration.
+/// </summary>
+internal enum LicenseStatus
+{
+    Unknown = 0,
+    Invalid = 0,
+    Allow = 1,
+    Valid = 1,
+    Expired = 2,
+    None = 3,
+}
+
+/// <summary>
+/// The licence kind an edition accepts: Lifetime editions take only lifetime packages.
+/// </summary>
+internal enum LicenseLevel
+{
+    Standard = 0,
+    Lifetime = 1,
+}
+
+/// <summary>
+/// Which of the next three monthly expiries a dated contract falls on; files name them in their
+/// own words.
+/// </summary>
+internal enum ContractCode
+{
+    None = 0,
+    NearMonth = 1,
+    Current = 1,
+    NextMonth = 2,
+    Next = 2,
+    FarMonth = 3,
+    Far = 3,
+}
+
+/// <summary>
+/// The feed providers whose settings come from the server configuration.
+/// </summary>
+internal enum ProviderKey
+{
+    MCXDirect = 0,
+    FnODirect = 1,
+    NCDEXDirect = 2,
+    CurrencyDer = 3,
+    Equity = 4,
+    Forex = 5,
+    Yahoo = 6,
+    Combo = 7,
+    ComboType2 = 8,
+}

@@ -45,7 +45,9 @@ internal sealed class ExpiryCalendar
         }
 
         // Splits the symbol into its base name and its expiry part. The key below needs both.
-        string symbol = ScheduleParser.ParseDateToken(symbolName, out expiryMonth);
+        // ParseDateToken returns the date and hands back the base name.
+        string symbol = null;
+        expiryMonth = ScheduleParser.ParseDateToken(symbolName, out symbol);
 
         // The lookup runs only in demo mode. Otherwise the result is null.
         if (ClientTag.IsDemoMode)
@@ -71,7 +73,7 @@ internal sealed class ExpiryCalendar
         // The source is resolved once and kept for later rebuilds.
         if (string.IsNullOrEmpty(codesSource))
         {
-            codesSource = AppPaths2.cab(ReferenceDataKind.NCDEXCodes);
+            codesSource = AppPaths2.GetReferenceFile(ReferenceDataKind.NCDEXCodes);
         }
 
         // The download is tried up to three times.

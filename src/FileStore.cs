@@ -13,7 +13,7 @@ internal sealed class FileStore
 	internal static string GetDataFilePath()
 	{
 		string text = StringTable.LookupString(130583517);
-		string text2 = IntegrityChecker.GetApplicationFolder();
+		string text2 = IntegrityChecker.GetInstallDirectory();
 		text2 = Path.Combine(text2, StringTable.LookupString(130617322));
 		if (!Directory.Exists(text2))
 		{

@@ -169,5 +169,25 @@ internal sealed partial class FolderRegistry : ConfigStore2
     {
         private string _path;
         private string _id;
+
+        internal string FolderPath()
+        {
+            return _path;
+        }
+
+        internal void FolderPath(string value)
+        {
+            _path = value;
+        }
+
+        internal string FolderId()
+        {
+            return _id;
+        }
+
+        internal void FolderId(string value)
+        {
+            _id = value;
+        }
     }
 }

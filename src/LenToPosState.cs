@@ -82,7 +82,7 @@ internal sealed class VersionDateReader
         StreamReader reader = null;
         try
         {
-            if (!WebDownloader.DownloadFileWithRetry(res, path, 2, false))
+            if (!WebDownloader.DownloadFile(res, path, 2))
             {
                 Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130649063), new object[0]);
                 return latest;

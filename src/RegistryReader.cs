@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 
-internal sealed class RegistryReader
+internal sealed partial class RegistryReader
 {
 	private static string emptyText = string.Empty;
 

@@ -92,7 +92,7 @@ internal sealed class ResourceLookup
 	}
 	/// <summary>
 	/// Only the first element with the tag is used; any others are ignored. A missing attribute
-	/// leaves its field null. When no element matches, Label and Value keep whatever PageInfo's
+	/// leaves its field null. When no element matches, Url and FallbackUrl keep whatever PageInfo's
 	/// constructor gives them.
 	/// </summary>
 	private static PageInfo ReadSection(String tagName)
@@ -117,8 +117,8 @@ internal sealed class ResourceLookup
 				{
 					value = valueAttribute.Value;
 				}
-				info.Label = label;
-				info.Value = value;
+				info.FallbackUrl = label;
+				info.Url = value;
 			}
 		}
 		return info;

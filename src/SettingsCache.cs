@@ -53,7 +53,7 @@ internal sealed class SettingsCache : ConfigStore2
         // an earlier run is used. If that file is missing too, File.ReadAllText throws.
         if (String.IsNullOrEmpty(l_exchangesXmlString))
         {
-            String appStartupPath = IntegrityChecker.GetInstallPath();
+            String appStartupPath = IntegrityChecker.GetInstallDirectory();
             appStartupPath = Path.Combine(appStartupPath, StringTable.LookupString(130615910));
 
             if (String.IsNullOrEmpty(l_exchangesResponseXmlCipher))
@@ -366,7 +366,7 @@ internal sealed class SettingsCache : ConfigStore2
     }
 
     #region Exchange Values Code
-    static MarketSessionFilter GetExchangeFilter(string aName)
+    internal static MarketSessionFilter GetExchangeFilter(string aName)
     {
         MarketSessionFilter result = null;
 

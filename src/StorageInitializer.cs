@@ -16,7 +16,7 @@ internal sealed class StorageInitializer
 	/// </summary>
 	internal static void CreateAppFolders()
 	{
-		string folder = IntegrityChecker.GetApplicationFolder();
+		string folder = IntegrityChecker.GetInstallDirectory();
 		folder = Path.Combine(folder, StringTable.LookupString(130583454));
 		if (!Directory.Exists(folder))
 		{
@@ -90,7 +90,7 @@ internal sealed class StorageInitializer
 	/// </summary>
 	internal static void CreateArchiveFolders()
 	{
-		string folder = IntegrityChecker.GetApplicationFolder();
+		string folder = IntegrityChecker.GetInstallDirectory();
 		folder = Path.Combine(folder, StringTable.LookupString(130583454));
 		if (!Directory.Exists(folder))
 		{
@@ -157,7 +157,7 @@ internal sealed class StorageInitializer
 	/// </summary>
 	internal static void CreateLogFolders()
 	{
-		string folder = IntegrityChecker.GetApplicationFolder();
+		string folder = IntegrityChecker.GetInstallDirectory();
 		folder = Path.Combine(folder, StringTable.LookupString(130583454));
 		if (!Directory.Exists(folder))
 		{

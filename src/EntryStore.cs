@@ -1,15 +1,15 @@
 using System;
 
-internal sealed class DelimitedStore : ConfigStore2
+internal sealed class EntryStore : ConfigStore2
 {
-	public DelimitedStore() : base()
+	public EntryStore() : base()
 	{
 	}
 	/// <summary>
 	/// Returns the first value read for the single attribute name, or null when the store returns
 	/// nothing.
 	/// </summary>
-	internal static String ReadFirstEntry()
+	internal static String ReadFirstValue()
 	{
 		String entry = null;
 		String section = StringTable.LookupString(130613366);
@@ -24,10 +24,10 @@ internal sealed class DelimitedStore : ConfigStore2
 		return entry;
 	}
 	/// <summary>
-	/// Uses the same section, element and attribute names as ReadFirstEntry, so the two must change
+	/// Uses the same section, element and attribute names as ReadFirstValue, so the two must change
 	/// together.
 	/// </summary>
-	internal static void WriteEntry(String entry)
+	internal static void WriteValue(String entry)
 	{
 		String value = entry;
 		String section = StringTable.LookupString(130613366);

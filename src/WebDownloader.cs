@@ -1,0 +1,48 @@
+using System.Threading;
+
+/// <summary>
+/// Downloads over HTTP through RetryWebClient. Each failed attempt uses up one try and waits one
+/// second; failures are not thrown but reported as null or false.
+/// </summary>
+internal static class WebDownloader
+{
+    /// <summary>
+    /// One attempt. Returns null when it fails.
+    /// </summary>
+    internal static string DownloadString(string url)
+    {
+        return DownloadStringWithRetry(url, 1);
+    }
+
+    /// <summary>
+    /// Up to retries attempts of 60 seconds each. Returns null when all fail.
+    /// </summary>
+    internal static string DownloadStringWithRetry(string url, int retries)
+    {
+        return RetryWebClient.DownloadStringWithRetry(url, retries, 60);
+    }
+
+    /// <summary>
+    /// Saves the download at path, with up to retries attempts. Returns true once one succeeds.
+    /// </summary>
+    internal static bool DownloadFile(string url, string path, int retries)
+    {
+        while (retries > 0)
+        {
+            try
+            {
+                using (RetryWebClient client = new RetryWebClient())
+                {
+                    client.DownloadFile(url, path);
+                }
+                return true;
+            }
+            catch
+            {
+                retries--;
+                Thread.Sleep(1000);
+            }
+        }
+        return false;
+    }
+}

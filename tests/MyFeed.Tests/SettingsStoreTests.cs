@@ -1,0 +1,63 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+public class SettingsStoreTests
+{
+    private const string Salt = "s@1tValue";
+    private const string InitVector = "@1B2c3D4e5F6g7H8";
+
+    [Fact]
+    public void StoredSecretsReadBackOnlyWithTheirOwnKey()
+    {
+        byte[] data = SymmetricDecryptor.EncryptToBytes("key;2031/1/2;client;128", "pass", Salt, "SHA1", 2, InitVector, 256);
+        Assert.Equal("key;2031/1/2;client;128", SymmetricDecryptor.DecryptToString(data, "pass", Salt, "SHA1", 2, InitVector, 256));
+        Assert.Equal("abc", SymmetricDecryptor.DecryptFromBase64(Convert.ToBase64String(SymmetricDecryptor.EncryptToBytes("abc", "p", Salt, "SHA1", 2, InitVector, 256)), "p", Salt, "SHA1", 2, InitVector, 256));
+        Assert.ThrowsAny<CryptographicException>(() => SymmetricDecryptor.DecryptToString(data, "other", Salt, "SHA1", 2, InitVector, 256));
+
+        string protectedText = SecretProtector.ProtectString("proxy password");
+        Assert.NotEqual("proxy password", protectedText);
+        Assert.Equal("proxy password", SecretProtector.UnprotectString(protectedText));
+    }
+
+    [Fact]
+    public void ReferenceDownloadRetriesAFailedAttempt()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        string url = "http://localhost:" + port + "/codes/";
+        HttpListener server = new HttpListener();
+        server.Prefixes.Add(url);
+        server.Start();
+        int requests = 0;
+        Thread serving = new Thread(delegate ()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                HttpListenerContext context = server.GetContext();
+                requests++;
+                context.Response.StatusCode = i == 0 ? 503 : 200;
+                byte[] body = Encoding.UTF8.GetBytes(i == 0 ? "busy" : "GOLD,GLD1");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        });
+        serving.IsBackground = true;
+        serving.Start();
+        try
+        {
+            Assert.Equal("GOLD,GLD1", RetryWebClient.DownloadStringNoCache(url, 3, 10));
+            Assert.Equal(2, requests);
+        }
+        finally
+        {
+            server.Close();
+        }
+    }
+}
