@@ -614,7 +614,7 @@ internal sealed class AccountProvider : ConfigStore2
         bool ret = true;
         string section = StringTable.LookupString(130626335);
         string[] retStrAry = ReadSettingValues(section, new string[] { StringTable.LookupString(130629409) });
-        if (retStrAry.Length != 0)
+        if (retStrAry.Length != 0 && retStrAry[0] != null)
         {
             // bool.TryParse sets ret to false when the text does not parse, so only a missing
             // value yields the default true. A stored value that cannot be read yields false.
@@ -752,7 +752,7 @@ internal sealed class AccountProvider : ConfigStore2
     {
         string section = StringTable.LookupString(130624841);
         string[] retStrAry = ReadSettingValues(section, new string[] { StringTable.LookupString(130626712) });
-        if (retStrAry == null || retStrAry.Length == 0)
+        if (retStrAry == null || retStrAry.Length == 0 || retStrAry[0] == null)
         {
             return false;
         }

@@ -27,7 +27,7 @@ internal sealed class FeedSettings : ConfigStore2
 
         // The unit is compared after ToLower, so a stored unit in any letter case matches the same
         // lookup string.
-        string unit = v[0].ToLower();
+        string unit = (v[0] ?? string.Empty).ToLower();
         if (unit == StringTable.LookupString(130615480))
         {
             res *= 60;
@@ -49,7 +49,7 @@ internal sealed class FeedSettings : ConfigStore2
         try { res = int.Parse(v[1]); }
         catch (Exception ex) { Logger.LogExceptionWithMessage(StringTable.LookupString(130615362), ex); }
 
-        string unit = v[0].ToLower();
+        string unit = (v[0] ?? string.Empty).ToLower();
         if (unit == StringTable.LookupString(130615480))
         {
             res *= 60;

@@ -223,7 +223,7 @@ internal sealed class SettingsCache : ConfigStore2
 
         string[] storedValues = ConfigStore2.ReadAttributes(StringTable.LookupString(130627118), tagName,
             new string[] { StringTable.LookupString(130626408) });
-        if (storedValues == null || storedValues.Length == 0)
+        if (storedValues == null || storedValues.Length == 0 || storedValues[0] == null)
             return StringTable.LookupString(130616197);
 
         if (storedLogFormat != null)
