@@ -11,7 +11,7 @@ internal static class AppPaths2
     /// </summary>
     internal static string GetConfigSource()
     {
-        return ServerLocator.GetServerUrl() + "Config.xml";
+        return ServerLocator.GetServerUrl() + "Config";
     }
 
     /// <summary>
@@ -19,7 +19,7 @@ internal static class AppPaths2
     /// </summary>
     internal static string GetExchangesSource()
     {
-        return ServerLocator.GetServerUrl() + "Exchanges.xml";
+        return ServerLocator.GetServerUrl() + "Exchanges";
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ internal static class AppPaths2
     /// </summary>
     internal static string GetConfigUrl()
     {
-        return ServerLocator.GetServerUrl() + "Links.xml";
+        return ServerLocator.GetServerUrl() + "Links";
     }
 
     /// <summary>

@@ -60,7 +60,7 @@ internal sealed class MarketSessionFilter
             time = this.ToServerTime(time);
         }
         bool weekend = time.DayOfWeek == DayOfWeek.Saturday || time.DayOfWeek == DayOfWeek.Sunday;
-        if ((weekend && !Lists(this.specialSessions, time)) || Lists(this.holidays, time))
+        if ((weekend && !IsListed(this.specialSessions, time)) || IsListed(this.holidays, time))
         {
             return false;
         }
@@ -68,7 +68,7 @@ internal sealed class MarketSessionFilter
         return minute >= this.settings.FirstValue() && minute <= this.settings.SecondValue();
     }
 
-    private static bool Lists(List<DateLabel> days, DateTime time)
+    private static bool IsListed(List<DateLabel> days, DateTime time)
     {
         return days != null && days.Exists(day => day.Stamp().Date == time.Date);
     }
