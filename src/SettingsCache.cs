@@ -53,7 +53,7 @@ internal sealed class SettingsCache : ConfigStore2
         // an earlier run is used. If that file is missing too, File.ReadAllText throws.
         if (String.IsNullOrEmpty(l_exchangesXmlString))
         {
-            String appStartupPath = IntegrityChecker.GetInstallPath();
+            String appStartupPath = IntegrityChecker.GetInstallDirectory();
             appStartupPath = Path.Combine(appStartupPath, StringTable.LookupString(130615910));
 
             if (String.IsNullOrEmpty(l_exchangesResponseXmlCipher))
@@ -223,7 +223,7 @@ internal sealed class SettingsCache : ConfigStore2
 
         string[] storedValues = ConfigStore2.ReadAttributes(StringTable.LookupString(130627118), tagName,
             new string[] { StringTable.LookupString(130626408) });
-        if (storedValues == null || storedValues.Length == 0)
+        if (storedValues == null || storedValues.Length == 0 || storedValues[0] == null)
             return StringTable.LookupString(130616197);
 
         if (storedLogFormat != null)
@@ -366,7 +366,7 @@ internal sealed class SettingsCache : ConfigStore2
     }
 
     #region Exchange Values Code
-    static MarketSessionFilter GetExchangeFilter(string aName)
+    internal static MarketSessionFilter GetExchangeFilter(string aName)
     {
         MarketSessionFilter result = null;
 
