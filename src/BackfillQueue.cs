@@ -22,13 +22,13 @@ internal sealed class BackfillQueue : DataProviderBase
 		_worker = ThreadHost.Start(new ThreadHost.WorkerCallback(ProcessQueue));
 	}
 
-	public override object HandleEvent(EventKind kind, int action, object sender, object data)
+	public override object HandleFeedCommand(EventKind kind, int action, object sender, object data)
 	{
 		object result = null;
 		string enterMessage = StringTable.LookupString(130659107);
 		object[] enterArgs = new object[1];
 		enterArgs[0] = kind;
-		Logger.Write(LogLevel.Debug, enterMessage, enterArgs);
+		Logger.WriteMessage(LogLevel.Debug, enterMessage, enterArgs);
 
 		if (kind != EventKind.Shutdown)
 		{
@@ -45,7 +45,7 @@ internal sealed class BackfillQueue : DataProviderBase
 		string exitMessage = StringTable.LookupString(130659569);
 		object[] exitArgs = new object[1];
 		exitArgs[0] = kind;
-		Logger.Write(LogLevel.Debug, exitMessage, exitArgs);
+		Logger.WriteMessage(LogLevel.Debug, exitMessage, exitArgs);
 
 		return result;
 	}
@@ -62,7 +62,7 @@ internal sealed class BackfillQueue : DataProviderBase
 				for (int index = 0; index < _queue.Count; index++)
 				{
 					item = _queue[index];
-					object[] values = item.Data as object[];
+					object[] values = item.Tag as object[];
 					ItemKey queuedKey = values[0] as ItemKey;
 					values = data as object[];
 					ItemKey newKey = values[0] as ItemKey;
@@ -73,9 +73,9 @@ internal sealed class BackfillQueue : DataProviderBase
 				}
 				item = new QueuedEvent();
 				item.Kind = kind;
-				item.Action = action;
-				item.Sender = sender;
-				item.Data = data;
+				item.Index = action;
+				item.Value = sender;
+				item.Tag = data;
 				_queue.Add(item);
 			}
 			catch (Exception)
@@ -103,8 +103,8 @@ internal sealed class BackfillQueue : DataProviderBase
 				}
 				if (item != null)
 				{
-					EventRouter.Raise(EventKind.Backfill, item.Action,
-						item.Sender, item.Data);
+					EventRouter.CallMainForm(EventKind.Backfill, item.Index,
+						item.Value, item.Tag);
 				}
 			}
 			// With nothing queued, the worker checks again every 500 ms.

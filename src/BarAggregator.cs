@@ -293,9 +293,9 @@ internal sealed class BarAggregator
 				{
 					bar.Symbol(tick.title);
 					bar.Venue(tick.category);
-					bar.Low(tick.top);
+					bar.High(tick.top);
 					bar.Open(tick.left);
-					bar.High(tick.width);
+					bar.Low(tick.width);
 					bar.Close(tick.height);
 					bar.Volume(tick.minWidth);
 					bar.Time(tick.timestamp);
@@ -320,8 +320,8 @@ internal sealed class BarAggregator
 					bar.Symbol(record.GetName().ToUpper());
 					bar.Venue(record.GetSymbol());
 					bar.Open(record.GetOpen());
-					bar.High(record.GetLow());
-					bar.Low(record.GetHigh());
+					bar.High(record.GetHigh());
+					bar.Low(record.GetLow());
 					bar.Close(record.GetClose());
 					bar.Volume(record.GetVolume());
 					// Seconds are dropped from the bar time.

@@ -40,7 +40,7 @@ internal sealed class CookieLoginForm : FormBase
 			(new System.Threading.WaitCallback(DelayedSignIn), null);
 	}
 
-	public override object HandleEvent(EventKind kind, int action,
+	public override object HandleFeedCommand(EventKind kind, int action,
 		object sender, object data)
 	{
 		object result = null;
@@ -80,7 +80,7 @@ internal sealed class CookieLoginForm : FormBase
 
 	private void LoadCredentials()
 	{
-		KeyValueEntry credentials = AccountProvider.GetCredentials();
+		KeyValueEntry credentials = AccountProvider.GetPrimaryEntry();
 		string username = credentials.Key;
 		string password = credentials.Value;
 
@@ -144,7 +144,7 @@ internal sealed class CookieLoginForm : FormBase
 	private void OnChanged(object sender, EventArgs e)
 	{
 		_signInPending = true;
-		_host.HandleEvent(EventKind.UIInternal, 3, this,
+		_host.HandleFeedCommand(EventKind.UIInternal, 3, this,
 			sender);
 	}
 
@@ -157,7 +157,7 @@ internal sealed class CookieLoginForm : FormBase
 			return;
 		}
 
-		bool signedIn = LoginService.Login(userBox.Text, passwordBox.Text, rememberCheck.Checked);
+		bool signedIn = LoginService.TryLogin(userBox.Text, passwordBox.Text, rememberCheck.Checked);
 		if (!signedIn)
 		{
 			statusLabel.Text = StringTable.LookupString(130565105);
@@ -188,12 +188,12 @@ internal sealed class CookieLoginForm : FormBase
 		object[] stateArgs = new object[2];
 		stateArgs[0] = _signedIn;
 		stateArgs[1] = _formSubmitted;
-		Logger.Write(LogLevel.Debug, StringTable.LookupString(130564932), stateArgs);
+		Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130564932), stateArgs);
 
 		// Once cookies have been captured, the next page load only disposes the browser.
 		if (_signedIn)
 		{
-			Logger.Write(LogLevel.Info, StringTable.LookupString(130564891), new object[0]);
+			Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130564891), new object[0]);
 			_browser.Dispose();
 			_browser = null;
 			return;
@@ -220,11 +220,11 @@ internal sealed class CookieLoginForm : FormBase
 				object[] cookieArgs = new object[2];
 				cookieArgs[0] = cookieParts.Length;
 				cookieArgs[1] = domain;
-				Logger.Write(LogLevel.Debug, StringTable.LookupString(130565318), cookieArgs);
+				Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130565318), cookieArgs);
 			}
 			else
 			{
-				Logger.Write(LogLevel.Info, StringTable.LookupString(130565347), new object[0]);
+				Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130565347), new object[0]);
 			}
 			// At least five cookies are required to count this as a successful sign-in. With
 			// fewer, the status shows a failure message.
@@ -260,7 +260,7 @@ internal sealed class CookieLoginForm : FormBase
 						}
 					}
 				}
-				LoginService.SetCookies(cookies);
+				LoginService.StartSession(cookies);
 			}
 			else
 			{

@@ -200,10 +200,10 @@ internal sealed class CredentialsForm : FormBase
 		KeyValueEntry primary = AccountProvider.GetPrimaryEntry();
 		KeyValueEntry modified = AccountProvider.GetSecondaryEntry();
 		// The secondary pair fills the modified boxes.
-		textModifiedUserName.Text = modified.Key();
-		textModifiedPassword.Text = modified.Value();
-		textUserName.Text = primary.Key();
-		textPassword.Text = primary.Value();
+		textModifiedUserName.Text = modified.Key;
+		textModifiedPassword.Text = modified.Value;
+		textUserName.Text = primary.Key;
+		textPassword.Text = primary.Value;
 	}
 	/// <summary>
 	/// Gathers every empty field into one message and shows a single box. Returns false if any of

@@ -649,8 +649,8 @@ internal sealed class DailyRecordImporter
         {
             return result;
         }
-        text.Replace(StringTable.LookupString(130638829), StringTable.LookupString(130638743));
-        text.Replace(StringTable.LookupString(130638751), StringTable.LookupString(130638743));
+        text = text.Replace(StringTable.LookupString(130638829), StringTable.LookupString(130638743));
+        text = text.Replace(StringTable.LookupString(130638751), StringTable.LookupString(130638743));
         string[] parts;
         // Expects exactly three space-separated parts: day number, month word, year. Any other
         // count fails.
@@ -752,8 +752,8 @@ internal sealed class DailyRecordImporter
         {
             return result;
         }
-        text.Replace(StringTable.LookupString(130638829), StringTable.LookupString(130638743));
-        text.Replace(StringTable.LookupString(130638751), StringTable.LookupString(130638743));
+        text = text.Replace(StringTable.LookupString(130638829), StringTable.LookupString(130638743));
+        text = text.Replace(StringTable.LookupString(130638751), StringTable.LookupString(130638743));
         string[] parts;
         // Expects exactly two parts: day number and month word. The year is left to the caller.
         parts = text.Split(' ');

@@ -2,7 +2,7 @@ internal sealed class DashboardControl : FormBase
 {
     private System.ComponentModel.IContainer components;
 
-    private QuoteListView quoteListView;
+    private TickerWatchPanel quoteListView;
 
     private WatchlistPanel3 watchlistPanel3;
 
@@ -39,8 +39,8 @@ internal sealed class DashboardControl : FormBase
     }
 
     /// <summary>
-    /// Routes feed events to child views. Only tickerWatchPanel is created in this class; the other
-    /// views are null-checked because nothing here assigns them.
+    /// Routes feed events to child views. The quote list for tick code 1 is null-checked because
+    /// nothing here assigns it.
     /// </summary>
     public override object HandleFeedCommand(EventKind kind, int code, object arg1, object arg2)
     {
@@ -92,6 +92,11 @@ internal sealed class DashboardControl : FormBase
             case EventKind.GetTickerList:
                 result = this.tickerWatchPanel.HandleFeedCommand(kind, code, arg1, arg2);
                 break;
+            case EventKind.SetAllert:
+            case EventKind.ContinueAlert:
+                // Price alerts live in the ticker panel; ContinueAlert comes back from AlertPopup.
+                this.tickerWatchPanel.HandleFeedCommand(kind, code, arg1, arg2);
+                break;
             case EventKind.GetWatchlist:
                 // The watch list comes from the WatchlistManager singleton, not from a child view.
                 WatchlistManager manager = WatchlistManager.GetInstance();
@@ -101,10 +106,36 @@ internal sealed class DashboardControl : FormBase
         return result;
     }
 
+    /// <summary>
+    /// The ticker panel fills what the two tick windows, docked on the right, leave. The tick
+    /// windows drop ticks until they are focused, and they are shown from the start.
+    /// </summary>
     private void InitializePanels()
     {
         this.tickerWatchPanel = new TickerWatchPanel();
         this.tickerWatchPanel.Dock = System.Windows.Forms.DockStyle.Fill;
         this.Controls.Add(this.tickerWatchPanel);
+        this.watchlistPanel2 = new WatchlistPanel2();
+        this.watchlistPanel2.Dock = System.Windows.Forms.DockStyle.Right;
+        this.Controls.Add(this.watchlistPanel2);
+        this.watchlistPanel3 = new WatchlistPanel3();
+        this.watchlistPanel3.Dock = System.Windows.Forms.DockStyle.Right;
+        this.Controls.Add(this.watchlistPanel3);
+        this.watchlistPanel2.HandleFeedCommand(EventKind.Focus, 1, this, null);
+        this.watchlistPanel3.HandleFeedCommand(EventKind.Focus, 1, this, null);
+        ThreadHost.Start(new ThreadHost.WorkerCallback(this.PollWatchlists));
+    }
+
+    /// <summary>
+    /// Polls the tick windows' WatchlistManager entries once a second, off the UI thread, until
+    /// the dashboard is disposed. Each entry counts the polls it waits between downloads.
+    /// </summary>
+    private void PollWatchlists()
+    {
+        while (!this.IsDisposed)
+        {
+            this.watchlistManager.PollAll();
+            System.Threading.Thread.Sleep(1000);
+        }
     }
 }

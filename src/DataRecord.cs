@@ -112,4 +112,12 @@ internal sealed class DataRecord
     {
         _Timestamp = value;
     }
+
+    /// <summary>
+    /// The record as one comma-separated line: symbol, name, open, high, low, close, volume.
+    /// </summary>
+    internal string ToLine()
+    {
+        return string.Join(",", new object[] { this.GetSymbol(), this.GetName(), this.GetOpen(), this.GetHigh(), this.GetLow(), this.GetClose(), this.GetVolume() });
+    }
 }

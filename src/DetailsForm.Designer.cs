@@ -125,7 +125,7 @@ sealed partial class DetailsForm : Form
     this.linkInfo.Size = new Size(39, 15);
     this.linkInfo.TabIndex = 0;
     this.linkInfo.TabStop = true;
-    this.linkInfo.Text = "Support";
+    this.linkInfo.Text = "Back";
     this.linkInfo.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkInfo_LinkClicked);
     //
     // linkProducts
@@ -173,7 +173,7 @@ sealed partial class DetailsForm : Form
     this.linkSupport.Size = new Size(37, 15);
     this.linkSupport.TabIndex = 0;
     this.linkSupport.TabStop = true;
-    this.linkSupport.Text = "Back";
+    this.linkSupport.Text = "Support";
     this.linkSupport.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkSupport_LinkClicked);
     //
     // panel2

@@ -11,6 +11,7 @@ sealed partial class DetailsForm
 {
   string version = string.Empty;
   string program = string.Empty;
+  EntryKind kind = EntryKind.Invalid;
 
   /// <summary>
   /// Builds the help window with the support page shown; the send and submission panels are created
@@ -20,6 +21,7 @@ sealed partial class DetailsForm
   {
     this.version = version;
     this.program = program;
+    this.kind = kind;
     InitializeComponent();
     txtProgram.Text = program;
     txtVersion.Text = version;
@@ -71,13 +73,13 @@ sealed partial class DetailsForm
     PageInfo browserPage = ResourceLookup.ReadSectionTwo();
     if (!string.IsNullOrEmpty(browserPage.Url))
     {
-      AutoCloseBrowserForm browserForm = new AutoCloseBrowserForm(version, program);
+      BrowserForm browserForm = new BrowserForm(version, program, kind, browserPage.Url);
       browserForm.Show();
       return;
     }
     if (!string.IsNullOrEmpty(noticePage.Url))
     {
-      WebNoticeForm noticeForm = new WebNoticeForm(version, program);
+      UrlBrowserForm noticeForm = new UrlBrowserForm(noticePage.Url);
       noticeForm.Show();
       return;
     }

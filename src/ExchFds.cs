@@ -1064,7 +1064,7 @@ internal sealed class ScriptHost : IFlagProvider, IDisposable
 
 	#region Public Methods
 
-	public bool IsLocked()
+	public bool IsReady()
 	{
 		if (_isLocked)
 		{

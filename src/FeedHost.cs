@@ -490,9 +490,9 @@ internal sealed class FeedHost : DataProviderBase
     {
         try
         {
-            this.host.Close();
             this.serviceState = ServiceState2.Close;
             this.pumpState = ServiceState2.Close;
+            this.host.Close();
             int num = 0;
             while ((this.pumpThread != null) && (num < 20))
             {

@@ -204,7 +204,7 @@ internal sealed class FeedImporter
         {
             if (File.Exists(extractDir)) File.Delete(extractDir);
 
-            ZipExtractor.Extract(zipFile, extractDir, null, false);
+            ZipExtractor.ExtractArchive(zipFile, extractDir, null, false);
         }
         catch (System.Exception ex)
         {
@@ -436,7 +436,7 @@ internal sealed class FeedImporter
         {
             if (File.Exists(extractDir)) File.Delete(extractDir);
 
-            ZipExtractor.Extract(zipFile, extractDir, null, false);
+            ZipExtractor.ExtractArchive(zipFile, extractDir, null, false);
         }
         catch (System.Exception ex)
         {

@@ -139,7 +139,7 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 			publisher = oldPath;
 			// Begin Monitoring
 			currentState = WatchState.Running;
-			thr = ThreadHost.cho(new ThreadHost.WorkerCallback(Watch));
+			thr = ThreadHost.Start(new ThreadHost.WorkerCallback(Watch));
 		}
 		
 		Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130620407), new object[0]);
@@ -573,8 +573,8 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 					}
 
 					HistoryRecord mfResponse = new HistoryRecord();
-					mfResponse.SetName(importpark);
-					mfResponse.SetSymbol(importsymbol);
+					mfResponse.SetName(importsymbol);
+					mfResponse.SetSymbol(importpark);
 
 					// The casts are unchecked, so out-of-range numbers wrap. For example, an hour
 					// of 300 becomes 44.
@@ -616,8 +616,9 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PreQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetCode(importpark);
-		myOpt.SetGroup(importsymbol);
+		myOpt.SetName(importsymbol);
+		myOpt.SetCode(importsymbol);
+		myOpt.SetGroup(importpark);
 
 		PreQue[0] = myOpt;
 		// The payload is always key, 1u, then the record list.
@@ -743,8 +744,8 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 					}
 
 					HistoryRecord mfResponse = new HistoryRecord();
-					mfResponse.SetName(importpark);
-					mfResponse.SetSymbol(importsymbol);
+					mfResponse.SetName(importsymbol);
+					mfResponse.SetSymbol(importpark);
 
 					mfResponse.SetYear((ushort)realYear);
 					mfResponse.SetMonth((byte)realMonth);
@@ -781,8 +782,9 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PostloadQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetCode(importpark);
-		myOpt.SetGroup(importsymbol);
+		myOpt.SetName(importsymbol);
+		myOpt.SetCode(importsymbol);
+		myOpt.SetGroup(importpark);
 
 		PostloadQue[0] = myOpt;
 		PostloadQue[1] = 1u;

@@ -291,7 +291,7 @@ internal sealed class SymbolSeries : IDisposable
 
             fileHeader = FileHeader.ParseHeader(0, buffer);
            
-            while (file.fs.Position + Bar.RecordSize() < file.fs.Length)
+            while (file.fs.Position + Bar.RecordSize() <= file.fs.Length)
             {
                 buffer = new byte[Bar.RecordSize()];
                 readSize = file.fs.Read(buffer, 0, Bar.RecordSize());

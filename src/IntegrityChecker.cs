@@ -44,4 +44,60 @@ internal static class IntegrityChecker
     {
         return Environment.OSVersion.Platform != PlatformID.Win32NT;
     }
+
+    /// <summary>
+    /// The time of the program's data server, from the Date header of its answer, as UTC. False
+    /// when the server does not answer.
+    /// </summary>
+    internal static bool byf(out DateTime utc)
+    {
+        return ReadServerDate(ServerLocator.GetServerUrl(), out utc);
+    }
+
+    /// <summary>
+    /// The same, read from the server's link list, the second source the clock check tries.
+    /// </summary>
+    internal static bool byg(out DateTime utc)
+    {
+        return ReadServerDate(AppPaths2.GetConfigUrl(), out utc);
+    }
+
+    /// <summary>
+    /// Logs the server time beside the local one, for the main window when logging is on.
+    /// </summary>
+    internal static void byf()
+    {
+        DateTime utc;
+        if (byf(out utc))
+        {
+            Logger.WriteMessage(LogLevel.Info, "Server time {0:u}, local time {1:u}", new object[] { utc, DateTime.UtcNow });
+        }
+    }
+
+    /// <summary>
+    /// Called once by the main window when its services are built. What it checked is not
+    /// recoverable from that one call, so it does nothing.
+    /// </summary>
+    internal static void fhq()
+    {
+    }
+
+    private static bool ReadServerDate(string url, out DateTime utc)
+    {
+        utc = DateTime.MinValue;
+        try
+        {
+            System.Net.WebRequest request = System.Net.WebRequest.Create(url);
+            request.Method = "HEAD";
+            request.Timeout = 30000;
+            using (System.Net.WebResponse response = request.GetResponse())
+            {
+                return DateTime.TryParseExact(response.Headers["Date"], "r", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out utc);
+            }
+        }
+        catch (System.Net.WebException)
+        {
+            return false;
+        }
+    }
 }

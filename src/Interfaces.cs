@@ -27,9 +27,9 @@ internal interface Authenticator
 
 internal interface IAccountRegistrar : Authenticator
 {
-    void RegisterAccount(string first, string second, string third);
-    void RegisterAccount(string first, string second, string third, bool flag);
-    void RegisterAccount(string first, string second, string third, string fourth);
+    void DownloadPage(string url, string referer, string saveFile);
+    void DownloadPage(string url, string referer, string saveFile, bool json);
+    void PostPage(string url, string postData, string referer, string saveFile);
 }
 
 internal interface IBinaryCodec

@@ -46,13 +46,13 @@ internal sealed class ItemListEditor : FormBase
 			DataGridViewRowsRemovedEventHandler(OnRowsRemoved);
 	}
 
-	public override object HandleEvent(EventKind kind, int action, object sender, object data)
+	public override object HandleFeedCommand(EventKind kind, int action, object sender, object data)
 	{
 		object result = null;
 		string enterMessage = StringTable.LookupString(130564421);
 		object[] enterArgs = new object[1];
 		enterArgs[0] = kind;
-		Logger.Write(LogLevel.Debug, enterMessage, enterArgs);
+		Logger.WriteMessage(LogLevel.Debug, enterMessage, enterArgs);
 
 		if (kind == EventKind.UIInternal)
 		{
@@ -62,7 +62,7 @@ internal sealed class ItemListEditor : FormBase
 		string exitMessage = StringTable.LookupString(130564450);
 		object[] exitArgs = new object[1];
 		exitArgs[0] = kind;
-		Logger.Write(LogLevel.Debug, exitMessage, exitArgs);
+		Logger.WriteMessage(LogLevel.Debug, exitMessage, exitArgs);
 
 		return result;
 	}
@@ -108,8 +108,8 @@ internal sealed class ItemListEditor : FormBase
 		itemGrid.Columns.Add(StringTable.LookupString(130629304), StringTable.LookupString(130629304));
 		itemGrid.Columns[0].Width = 245;
 
-		string current = NameStore.GetCurrent();
-		List<string> names = NameStore.GetNames();
+		string current = NameStore.GetDefaultName();
+		List<string> names = NameStore.ListNames();
 
 		foreach (string name in names)
 		{
@@ -131,7 +131,7 @@ internal sealed class ItemListEditor : FormBase
 				nameCombo.Items.Add(current);
 			}
 
-			NameStore.SetCurrent(current);
+			NameStore.SetDefaultName(current);
 
 			_currentName = current;
 			nameCombo.SelectedItem = current;
@@ -142,7 +142,7 @@ internal sealed class ItemListEditor : FormBase
 			nameCombo.SelectedItem = current;
 		}
 
-		List<string> items = NameStore.GetItems(current);
+		List<string> items = NameStore.LoadSectionValues(current);
 		if (items != null && items.Count > 0)
 		{
 			for (int index = 0; index < items.Count; index++)
@@ -205,8 +205,8 @@ internal sealed class ItemListEditor : FormBase
 					}
 				}
 				// The saved list is also stored as the current one, so it reopens next time.
-				NameStore.SetCurrent(name);
-				NameStore.SaveItems(name, items);
+				NameStore.SetDefaultName(name);
+				NameStore.ReplaceSectionValues(name, items);
 				_dirty = false;
 			}
 		}
@@ -217,7 +217,7 @@ internal sealed class ItemListEditor : FormBase
 	{
 		_dirty = true;
 		// Action 3 tells the host that this editor's content has changed.
-		_host.HandleEvent(EventKind.UIInternal, 3, this, sender);
+		_host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 
 	private void OnDeleteClick(object sender, EventArgs e)
@@ -275,8 +275,8 @@ internal sealed class ItemListEditor : FormBase
 			return;
 		}
 
-		string name = dialog.GetValue();
-		List<string> names = NameStore.GetNames();
+		string name = dialog.GetInput();
+		List<string> names = NameStore.ListNames();
 		// Names must be unique, ignoring case, so "Tech" is refused when "TECH" already exists.
 		foreach (string existing in names)
 		{
@@ -331,7 +331,7 @@ internal sealed class ItemListEditor : FormBase
 		_dirty = true;
 		_currentName = name;
 
-		List<string> items = NameStore.GetItems(name);
+		List<string> items = NameStore.LoadSectionValues(name);
 
 		itemGrid.Rows.Clear();
 		foreach (string item in items)
@@ -346,7 +346,7 @@ internal sealed class ItemListEditor : FormBase
 		// telling the host about a change.
 		if (_loaded)
 		{
-			_host.HandleEvent(EventKind.UIInternal, 3, this, null);
+			_host.HandleFeedCommand(EventKind.UIInternal, 3, this, null);
 		}
 	}
 
@@ -365,7 +365,7 @@ internal sealed class ItemListEditor : FormBase
 				}
 			}
 		}
-		dialog.SetItems(items);
+		dialog.WriteLines(items);
 
 		dialog.Location = new System.Drawing.
 		Point(this.Location.X, this.Location.Y);
@@ -376,7 +376,7 @@ internal sealed class ItemListEditor : FormBase
 			return;
 		}
 
-		items = dialog.GetItems();
+		items = dialog.ReadLines();
 
 		itemGrid.Rows.Clear();
 		// The exchange registry is reset before the grid is refilled from the dialog's result.
@@ -389,7 +389,7 @@ internal sealed class ItemListEditor : FormBase
 			itemGrid.Rows.Add(row);
 		}
 		_dirty = true;
-		_host.HandleEvent(EventKind.UIInternal, 3, this, sender);
+		_host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 
 	protected override void Dispose(bool disposing)

@@ -272,7 +272,7 @@ internal sealed class AlertOptionsPanel : FormBase
         modules = (this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, null) as List<FormBase>);
         SettingsForm4 settingsForm = null;
         PathSetupPanel pathSetupPanel = null;
-        SettingsPanel2 settingsPanel = null;
+        CredentialsForm2 settingsPanel = null;
         PathSetupForm2 pathSetupForm = null;
         SetupForm setupForm = null;
         // If a type occurs more than once, the last instance is the one kept for removal.
@@ -293,7 +293,7 @@ internal sealed class AlertOptionsPanel : FormBase
             {
                 pathSetupPanel = asPathSetupPanel;
             }
-            SettingsPanel2 asSettingsPanel = current as SettingsPanel2;
+            CredentialsForm2 asSettingsPanel = current as CredentialsForm2;
             if (asSettingsPanel != null)
             {
                 settingsPanel = asSettingsPanel;
@@ -338,7 +338,7 @@ internal sealed class AlertOptionsPanel : FormBase
         {
             if (settingsPanel == null)
             {
-                modules.Add(new SettingsPanel2(this.host));
+                modules.Add(new CredentialsForm2(this.host));
             }
         }
         else
@@ -613,7 +613,7 @@ internal sealed class WatchlistManager
             LoginService session = LoginService.AcquireSession(false);
             entry.GetItem().GetByteCount();
             string text = Path.GetTempFileName();
-            session.DownloadFile(entry.GetKey(), StringTable.LookupString(130640935), text, true);
+            session.DownloadPage(entry.GetKey(), StringTable.LookupString(130640935), text, true);
             this.ParseQuoteFile(entry, text);
             // The temp file is removed only after parsing has finished reading it.
             File.Delete(text);

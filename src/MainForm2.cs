@@ -20,11 +20,11 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     private HistoryDataProvider historyProvider;
     private ot feedDispatcher;
     private SessionHost sessionHost;
-    private DataRecorder dataRecorder;
+    private TickExporter dataRecorder;
     private RecordWriter recordWriter;
     private FeedHost feedHost;
     private DataFeed dataFeed;
-    private oq auxiliaryService;
+    private FileImportService auxiliaryService;
     private long commandCount;
     /// <summary>
     /// Counts consecutive failed licence rechecks. One failure shortens the interval to 6 minutes
@@ -103,7 +103,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                 throw new Exception(StringTable.LookupString(130665840));
             }
         }
-        this.auxiliaryService = new oq();
+        this.auxiliaryService = new FileImportService();
         // Runs on a pool thread, alongside the rest of the constructor.
         System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.CheckExpiryNotice), null);
 
@@ -254,7 +254,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         }
         else if ((this.enabledFeatures & EntryKind.ComboType2) == EntryKind.ComboType2)
         {
-            SymbolPickerForm frm = new SymbolPickerForm(null, EntryKind.ComboType2);
+            SymbolPickerForm2 frm = new SymbolPickerForm2(null, EntryKind.ComboType2);
             frm.StartPosition = FormStartPosition.CenterParent;
             if (frm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -393,20 +393,20 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         {
             // Product 83 opens the link in its own wait window. Other products hand it to the
             // shell, and any error from that is ignored.
-            if (string.IsNullOrEmpty(ab.bzz))
+            if (string.IsNullOrEmpty(ab.Url))
             {
                 this.btnWebLink.Enabled = false;
                 return;
             }
-            WebWaitForm frmmm = new WebWaitForm(ab.bzz);
+            UrlBrowserForm frmmm = new UrlBrowserForm(ab.Url);
             frmmm.Show();
             return;
         }
-        if (!string.IsNullOrEmpty(ab.bzz))
+        if (!string.IsNullOrEmpty(ab.Url))
         {
             try
             {
-                Process.Start(ab.bzz);
+                Process.Start(ab.Url);
             }
             catch
             {
@@ -420,31 +420,11 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
 
     private void OnReportsClick(object sender, EventArgs e)
     {
-        // Each product id gets its own report form, and unlisted ids get DetailsForm. Every form
-        // receives the licence id, customer name and feature flags.
-        if (ClientTag.ProductId == 83)
-        {
-            mq frm = new mq(this.licenseId, this.customerName, this.enabledFeatures);
-            frm.ShowDialog();
-        }
-        else if (ClientTag.ProductId == 6)
-        {
-            mr frm = new mr(this.licenseId, this.customerName, this.enabledFeatures);
-            frm.ShowDialog();
-        }
-        else if (ClientTag.ProductId == 52)
-        {
-            ReportViewerForm frm = new ReportViewerForm(this.licenseId, this.customerName, this.enabledFeatures);
-            frm.ShowDialog();
-        }
-        else if (ClientTag.ProductId == 65)
+        // The products with their own report window get ReportViewForm, and unlisted ids get
+        // DetailsForm. Every form receives the licence id, customer name and feature flags.
+        if (ClientTag.ProductId == 83 || ClientTag.ProductId == 6 || ClientTag.ProductId == 52 || ClientTag.ProductId == 65 || ClientTag.ProductId == 66)
         {
             ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
-            frm.ShowDialog();
-        }
-        else if (ClientTag.ProductId == 66)
-        {
-            BrowserDialog frm = new BrowserDialog(this.licenseId, this.customerName, this.enabledFeatures);
             frm.ShowDialog();
         }
         else
@@ -457,21 +437,21 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     private void OnInfoClick(object sender, EventArgs e)
     {
         PageInfo ab = ResourceLookup.ReadSectionFour();
-        if (string.IsNullOrEmpty(ab.bzz))
+        if (string.IsNullOrEmpty(ab.Url))
         {
             this.btnInfo.Enabled = false;
             return;
         }
         else
         {
-            InfoWindow frm = new InfoWindow(ab.bzz);
+            InfoWindow frm = new InfoWindow(ab.Url);
             frm.Show();
         }
     }
 
     private void OnBrowserClick(object sender, EventArgs e)
     {
-        string url = ResourceLookup.ReadSectionSix().bzz;
+        string url = ResourceLookup.ReadSectionSix().Url;
         // The listed products receive the full feature flags. All others receive
         // EntryKind.Invalid.
         if (ClientTag.ProductId == 6 || ClientTag.ProductId == 52 || ClientTag.ProductId == 65 || ClientTag.ProductId == 66)
@@ -538,7 +518,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     /// </summary>
     private void LoadButtonImages()
     {
-        string exz = IntegrityChecker.fho();
+        string exz = IntegrityChecker.GetInstallDirectory();
         exz = Path.Combine(exz, StringTable.LookupString(130617322));
 
         Button[] blst = new Button[] { this.btnEquity, this.btnFnoDirect, this.btnWorldMarket, this.btnMcxDirect, this.btnNcdexDirect,
@@ -614,14 +594,14 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                             }
                         }
                         PageInfo sfp = ResourceLookup.ReadSectionThree();
-                        if (!string.IsNullOrEmpty(sfp.bzz))
+                        if (!string.IsNullOrEmpty(sfp.Url))
                         {
                             if (dl)
                             {
                                 string url = btn.Tag.ToString();
                                 url = url.Replace(StringTable.LookupString(130638743), string.Empty);
                                 url = url.Replace(StringTable.LookupString(130631139), string.Empty);
-                                var url1 = sfp.bzz + StringTable.LookupString(130615946) + url + StringTable.LookupString(130647293);
+                                var url1 = sfp.Url + StringTable.LookupString(130615946) + url + StringTable.LookupString(130647293);
                                 fl1 = fl + StringTable.LookupString(130647293);
                                 // A failed download deletes whatever was written, so a partial
                                 // file is not loaded on the next start.
@@ -1099,7 +1079,13 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         }
         if (this.backfillQueue != null)
         {
-            this.backfillQueue.HandleEvent(EventKind.Shutdown, -1, null, null);
+            this.backfillQueue.HandleFeedCommand(EventKind.Shutdown, -1, null, null);
+        }
+        // Close waits for the bar-save workers; Shutdown then closes the table files.
+        if (this.historyProvider != null)
+        {
+            this.historyProvider.HandleFeedCommand(EventKind.Close, -1, this, null);
+            this.historyProvider.HandleFeedCommand(EventKind.Shutdown, -1, this, null);
         }
         if (this.feedHost != null)
         {
@@ -1203,7 +1189,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     /// <summary>
     /// Only logs the kind. Every call returns null, whatever the arguments.
     /// </summary>
-    public object HandleRawCommand(EventKind kind, CommandArgs first, CommandArgs second, int index, object sender, object data)
+    public object RouteCommand(EventKind kind, CommandArgs first, CommandArgs second, int index, object sender, object data)
     {
         object result = null;
         Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130662456), new object[] { kind });
@@ -1219,15 +1205,21 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     {
         object result = null;
         ItemKey key = null;
-        // Nothing is dispatched until InitializeServices has set isAuthorized, or after access is
-        // revoked. Every kind then returns null, including GetMainWindow.
+        // The tick windows take their images from the main window while InitializeServices is
+        // still building them, so this one answer comes before the gate below.
+        if (kind == EventKind.GetUIResource)
+        {
+            return this.imageList1;
+        }
+        // Nothing else is dispatched until InitializeServices has set isAuthorized, or after
+        // access is revoked. Every kind then returns null, including GetMainWindow.
         if (this.isAuthorized)
         {
             this.commandCount++;
             switch (kind)
             {
                 case EventKind.Backfill_Int:
-                    this.backfillQueue.HandleEvent(kind, index, sender, data);
+                    this.backfillQueue.HandleFeedCommand(kind, index, sender, data);
                     break;
                 case EventKind.Backfill:
                     // An expired licence clears isAuthorized for later calls. The current call has
@@ -1270,7 +1262,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         }
                         if (this.dataFeed != null)
                         {
-                            this.dataFeed.OnEvent(EventKind.Backfill, index, sender, result);
+                            this.dataFeed.HandleFeedCommand(EventKind.Backfill, index, sender, result);
                         }
                     }
                     if (sender is TickerWatchPanel || sender is AddTickerForm || sender is FileImportService || sender is WatchlistPanel2 ||
@@ -1298,11 +1290,13 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         }
                         if (this.dataFeed != null)
                         {
-                            this.dataFeed.OnEvent(EventKind.Backfill, index, sender, result);
+                            this.dataFeed.HandleFeedCommand(EventKind.Backfill, index, sender, result);
                         }
                     }
                     break;
                 case EventKind.BackfillDialog:
+                case EventKind.ContinueAlert:
+                case EventKind.SetAllert:
                     this.dashboard.HandleFeedCommand(kind, index, sender, data);
                     break;
                 case EventKind.ConfigChange:
@@ -1314,7 +1308,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         // here, before the consumers are notified.
                         if (!string.IsNullOrEmpty(path) && Directory.Exists(path) && this.dataRecorder == null)
                         {
-                            this.dataRecorder = new DataRecorder();
+                            this.dataRecorder = new TickExporter();
                         }
                         if (AccountProvider.GetFlagQ() && this.recordWriter == null)
                         {
@@ -1380,6 +1374,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                             this.yahooFeed.HandleFeedCommand(kind, -1, this, null);
                         }
                         this.historyProvider.HandleFeedCommand(kind, -1, this, null);
+                        this.dashboard.HandleFeedCommand(kind, -1, this, null);
+                        this.auxiliaryService.HandleFeedCommand(kind, -1, this, null);
                         // The data feed follows the settings in both directions. It is created and
                         // subscribed when flag L is set and its folder exists, and it is disposed
                         // and dropped otherwise.
@@ -1398,7 +1394,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         }
                         if (this.dataFeed != null)
                         {
-                            this.dataFeed.OnEvent(kind, -1, this, null);
+                            this.dataFeed.HandleFeedCommand(kind, -1, this, null);
                         }
                         // Window settings are applied again because a configuration change can
                         // switch the topmost flag.
@@ -1442,6 +1438,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     this.AppendConsoleLog(sender, data);
                     break;
                 case EventKind.ConsoleLog:
+                case EventKind.ExportProgress:
                     this.AppendConsoleLog(sender, data);
                     break;
                 case EventKind.Close:
@@ -1577,6 +1574,38 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         result = handler.HandleFeedCommand(kind, -1, null, data);
                         break;
                     }
+                case EventKind.GetEODHistory:
+                    {
+                        // data is {database path, end date, exchange}. The stored entry of that
+                        // database gives the handler's value, scope and category; a database with
+                        // no entry is not downloaded. Progress goes to this window's console log.
+                        object[] args = data as object[];
+                        ConfigEntry2 entry = args != null ? ConfigStore.FindEntry(args[0] as string) : null;
+                        if (entry != null)
+                        {
+                            new HistoryCommandHandler().StartDataJob(null, null, kind, -1, this, new object[] { args[0], args[1], args[1], args[2], entry.GetValue(), entry.GetScope(), entry.GetCategory() });
+                        }
+                        break;
+                    }
+                case EventKind.GetCurrent:
+                    // data is the database path, the key the handler reads from its first slot.
+                    new HistoryCommandHandler().StartDataJob(null, null, kind, -1, this, new object[] { data as string, null, null });
+                    break;
+                case EventKind.AddTickWatch:
+                    {
+                        // data is {ItemKey, interval, null}; the item joins the current watchlist,
+                        // the counterpart of DeleteTickWatch.
+                        object[] args = data as object[];
+                        key = args != null ? args[0] as ItemKey : null;
+                        if (key != null)
+                        {
+                            result = NameStore.AddEntry(this.currentWatchlistName, key.GetCode(), key.GetGroup());
+                        }
+                        break;
+                    }
+                case EventKind.AutoImport:
+                    result = this.auxiliaryService.HandleFeedCommand(kind, index, sender, data);
+                    break;
                 case EventKind.DoYahooLogin:
                     this.ShowYahooRelogin();
                     break;
@@ -2004,7 +2033,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
             {
                 MessageBox.Show(StringTable.LookupString(130663427), StringTable.LookupString(130663925));
             }
-            if (rm.euy(this))
+            // A copy of the program that is already running ends this one.
+            if (ProcessHelper.IsOtherInstanceRunning())
             {
                 this.ExitApplication(this, new EventArgs());
             }
@@ -2060,7 +2090,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130663800), new object[] { folder });
         if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
         {
-            this.dataRecorder = new DataRecorder();
+            this.dataRecorder = new TickExporter();
         }
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130663686), new object[0]);
         if (AccountProvider.GetFlagQ())
@@ -2181,6 +2211,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         {
             this.feedHost = new FeedHost();
         }
+        this.marketDataClient = new MarketDataClient();
+        this.marketDataClient.HandleFeedCommand(EventKind.MivaroAmiChannelNotificationSubscription, -1, this, this.historyProvider);
         this.dashboard = new DashboardControl();
         this.dashboard.Dock = DockStyle.Fill;
         // The dashboard fills the upper split panel. It must exist before the subscriptions below,
@@ -2213,6 +2245,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         {
             this.feedDispatcher.HandleFeedCommand(EventKind.SubscribeWatch, -1, null, new ItemBinding(this.dataFeed, TickDataKind.Tick));
         }
+        this.feedDispatcher.HandleFeedCommand(EventKind.SubscribeWatch, -1, null, new ItemBinding(this.marketDataClient, TickDataKind.Tick));
         this.ApplyWindowSettings();
         // isAuthorized is set only after every service is built and subscribed, so commands and
         // timer ticks stay idle until then. An exception earlier in this method leaves it false.

@@ -246,7 +246,7 @@ internal sealed class MappingEditorForm : FormBase
             }
 
             // This writes whatever the grid holds. Duplicates are checked only by Validate.
-            NameStore.SaveDefaultItems(feedarray);
+            NameStore.SaveRecords(feedarray);
         }
 
         return true;

@@ -118,7 +118,7 @@ public override object HandleFeedCommand(EventKind command, int protocolVersion,
             case EventKind.GetPluginDbList:
                 toReturn = ProcessGetPluginDbList();
                 break;
-            case EventKind.ManshiAmiChannelNotificationSubscription:
+            case EventKind.MivaroAmiChannelNotificationSubscription:
                 {
                     IWatchlistHost subscriber;
                     subscriber = obj2 as IWatchlistHost;
@@ -248,13 +248,14 @@ private void DataChannelProcThread()
                     if (dbPath != null && dbPath.EndsWith(StringTable.LookupString(130552334)))
                         dbPath = dbPath.Substring(0, dbPath.Length - 1);
 
-                    if (string.Compare(dbPath, pathFromMsg, true) == 0)
+                    // With no path of its own set, the user takes the plugin's.
+                    if (!string.IsNullOrEmpty(dbPath) && string.Compare(dbPath, pathFromMsg, true) != 0)
                     {
-                        // The dialog is shown only once per instance; later matches only
+                        // The dialog is shown only once per instance; later mismatches only
                         // disconnect.
                         if (m_bShownDBMismatchMessage == false)
                         {
-                            MessageBox.Show("Database paths in use by plugin and current user do not match!\r\n\r\nPlugin using:\r\n" + dbPath, "Database Path Mismatch");
+                            MessageBox.Show("Database paths in use by plugin and current user do not match!\r\n\r\nPlugin using:\r\n" + pathFromMsg, "Database Path Mismatch");
                             m_bShownDBMismatchMessage = true;
                         }
                         m_ConnectionPool.Disconnect();
@@ -1009,7 +1010,7 @@ private void TriggerDataStoreNotification(int iBarInterval)
 
     foreach (IWatchlistHost subscriber in m_arrayNotificationSubscribers)
     {
-        subscriber.HandleFeedCommand(EventKind.ManshiAmiChannelNotification, -1, this, iBarInterval);
+        subscriber.HandleFeedCommand(EventKind.MivaroAmiChannelNotification, -1, this, iBarInterval);
     }
 }
 

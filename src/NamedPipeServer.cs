@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Win32.SafeHandles;
 using MyFeed;
+using MyNamedPipe = MyFeed.MyNamedPipe;
 
 /// <summary>
 /// Servidor de pipe nomeado do tipo mensagem (leitura/escrita síncrona ou assíncrona)

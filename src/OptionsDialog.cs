@@ -18,8 +18,8 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 	ConnectionSettingsPage generalZPanel;
 	CredentialsForm explorerExplorerPanel;
 	WatchlistPanel explorerTablePanel;
-	TargetPickerForm explorerNetworkPanel;
-	PathSetupPanel2 explorerMetadataPanel;
+	SettingsPanel explorerNetworkPanel;
+	ReportPanel explorerMetadataPanel;
 	SetupPanel explorerFlagsPanel;
 	MappingEditorForm explorerErrorsPanel;
 
@@ -55,8 +55,8 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 		generalZPanel = new ConnectionSettingsPage(this);
 		explorerExplorerPanel = new CredentialsForm(this);
 		explorerTablePanel = new WatchlistPanel(this);
-		explorerNetworkPanel = new TargetPickerForm(this);
-		explorerMetadataPanel = new PathSetupPanel2(this);
+		explorerNetworkPanel = new SettingsPanel(this);
+		explorerMetadataPanel = new ReportPanel(this);
 		explorerFlagsPanel = new SetupPanel(this);
 		explorerErrorsPanel = new MappingEditorForm(this, null);
 
@@ -67,7 +67,7 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 
 		panel.Controls.Add( adapterCopyPanel );
 		adapterCopyPanel.Dock = DockStyle.Fill;
-		generalFPanel.Visible = false;
+		adapterCopyPanel.Visible = false;
 
 		panel.Controls.Add( generalZPanel );
 		generalZPanel.Dock = DockStyle.Fill;
@@ -143,6 +143,11 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 		}
 
 		return ret;
+	}
+
+	public DispatchAsyncResult StartDataJob( AsyncCallback callback , object state , EventKind functionCode , int arg1 , object arg2 , object arg3 )
+	{
+		return EventRouter.BeginCall( this , callback , state , functionCode , arg1 , arg2 , arg3 );
 	}
 
 	#region Event Handlers
@@ -438,7 +443,7 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 		this.applyButton.TabIndex = 2;
 		this.applyButton.Text = "Apply";
 		this.applyButton.UseVisualStyleBackColor = true;
-		this.applyButton.Click += new System.EventHandler( this.OnCancelClick );
+		this.applyButton.Click += new System.EventHandler( this.OnOKClick );
 		// 
 		// logFilesLbl
 		// 
@@ -462,7 +467,7 @@ public sealed class OptionsDialog : Form, IWatchlistHost
 		this.cancelButton.TabIndex = 1;
 		this.cancelButton.Text = "Cancel";
 		this.cancelButton.UseVisualStyleBackColor = true;
-		this.cancelButton.Click += new System.EventHandler( this.OnOKClick );
+		this.cancelButton.Click += new System.EventHandler( this.OnCancelClick );
 		// 
 		// quarried403sLbl
 		// 

@@ -16,7 +16,7 @@ internal sealed class ProcessLauncher
     /// </summary>
     internal static void StartApplication(string toapath)
     {
-        Logger.Write(StringTable.LookupString(130592116), new object[0]);
+        Logger.Info(StringTable.LookupString(130592116), new object[0]);
 
         int pid = 0;
         // The return value counts instances that kept a visible window, not the killed ones; pid
@@ -48,7 +48,7 @@ internal sealed class ProcessLauncher
             }
             else
             {
-                Logger.Write(StringTable.LookupString(130592098), new object[0]);
+                Logger.Info(StringTable.LookupString(130592098), new object[0]);
                 // Without an executable nothing is started and the automation steps are skipped.
                 return;
             }
@@ -86,9 +86,9 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130624557), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130624557), ex);
         }
-        Logger.Write(StringTable.LookupString(130592098), new object[0]);
+        Logger.Info(StringTable.LookupString(130592098), new object[0]);
     }
 
     /// <summary>
@@ -112,7 +112,7 @@ internal sealed class ProcessLauncher
         Process[] procs = Process.GetProcesses();
         foreach(Process proc in procs)
         {
-            Logger.Write(LogLevel.Debug, StringTable.LookupString(130624889), new object[] { proc.ProcessName });
+            Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130624889), new object[] { proc.ProcessName });
             if(String.Compare(proc.ProcessName, StringTable.LookupString(130624875), true) == 0)
             {
                 bool hasTopWnd = false;
@@ -120,7 +120,7 @@ internal sealed class ProcessLauncher
                 foreach(WindowInfo hWnd in hWnds)
                 {
                     int procId;
-                    Logger.Write(LogLevel.Debug, StringTable.LookupString(130624798), new object[] { hWnd });
+                    Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130624798), new object[] { hWnd });
                     GetWindowThreadProcessId(hWnd.GetHandle(), out procId);
                     // A process counts as alive only if one of its windows is visible; hidden
                     // windows alone still get it killed.
@@ -155,7 +155,7 @@ internal sealed class ProcessLauncher
                         ++cnt;
                         if(cnt > 20)
                         {
-                            Logger.Write(LogLevel.Error, StringTable.LookupString(130624780), new object[0]);
+                            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624780), new object[0]);
                             break;
                         }
                         Thread.Sleep(1000);
@@ -205,7 +205,7 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130592459), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130592459), ex);
         }
 
         if(String.IsNullOrEmpty(filepath))
@@ -241,7 +241,7 @@ internal sealed class ProcessLauncher
             }
             catch(Exception ex)
             {
-                Logger.Write(StringTable.LookupString(130592459), ex);
+                Logger.LogExceptionWithMessage(StringTable.LookupString(130592459), ex);
             }
 
 
@@ -276,7 +276,7 @@ internal sealed class ProcessLauncher
                 }
                 catch(Exception ex)
                 {
-                    Logger.Write(StringTable.LookupString(130592459), ex);
+                    Logger.LogExceptionWithMessage(StringTable.LookupString(130592459), ex);
                 }
 
                 if(String.IsNullOrEmpty(filepath))
@@ -307,7 +307,7 @@ internal sealed class ProcessLauncher
                     }
                     catch(Exception ex)
                     {
-                        Logger.Write(StringTable.LookupString(130592274), ex);
+                        Logger.LogExceptionWithMessage(StringTable.LookupString(130592274), ex);
                     }
 
                     if(String.IsNullOrEmpty(filepath))
@@ -336,7 +336,7 @@ internal sealed class ProcessLauncher
                         }
                         catch(Exception ex)
                         {
-                            Logger.Write(StringTable.LookupString(130592274), ex);
+                            Logger.LogExceptionWithMessage(StringTable.LookupString(130592274), ex);
                         }
 
                         if(String.IsNullOrEmpty(filepath))
@@ -365,7 +365,7 @@ internal sealed class ProcessLauncher
                             }
                             catch(Exception ex)
                             {
-                                Logger.Write(StringTable.LookupString(130592274), ex);
+                                Logger.LogExceptionWithMessage(StringTable.LookupString(130592274), ex);
                             }
 
                             if(String.IsNullOrEmpty(filepath))
@@ -394,7 +394,7 @@ internal sealed class ProcessLauncher
                                 }
                                 catch(Exception ex)
                                 {
-                                    Logger.Write(StringTable.LookupString(130592274), ex);
+                                    Logger.LogExceptionWithMessage(StringTable.LookupString(130592274), ex);
                                 }
 
                                 // Last resort: fixed paths from the string table, checked in
@@ -429,18 +429,18 @@ internal sealed class ProcessLauncher
     {
         bool retb = false;
         string filepath = null;
-        Logger.Write(StringTable.LookupString(130588908), new object[0]);
+        Logger.Info(StringTable.LookupString(130588908), new object[0]);
 
         // The folder must exist and the table file must exist; either miss returns false before
         // any COM work.
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return retb;
         }
         else if(!File.Exists(tblName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130588803), new object[] { tblName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130588803), new object[] { tblName });
             return retb;
         }
 
@@ -501,8 +501,8 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130589673), new object[0]);
-            Logger.Write(StringTable.LookupString(130588833), ex);
+            Logger.Info(StringTable.LookupString(130589673), new object[0]);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130588833), ex);
             if(File.Exists(filepath)) File.Delete(filepath);
         }
         finally
@@ -512,7 +512,7 @@ internal sealed class ProcessLauncher
             is_tpv = null;
         }
 
-        Logger.Write(StringTable.LookupString(130589627), new object[0]);
+        Logger.Info(StringTable.LookupString(130589627), new object[0]);
         return retb;
     }
 
@@ -527,7 +527,7 @@ internal sealed class ProcessLauncher
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return;
         }
         else if(filepath.Count == 0)
@@ -568,20 +568,20 @@ internal sealed class ProcessLauncher
             {
                 try
                 {
-                    Object ppv = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { oneFile.GetProjectName() });
+                    Object ppv = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, pfpv, new Object[] { oneFile.GetSymbol() });
                     Object items = gtype.InvokeMember(StringTable.LookupString(130625499), BindingFlags.GetProperty, null, ppv, null);
                     // The entry is looked up by the record's start time within its item's
                     // collection.
-                    Object fmanag = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, items, new Object[] { oneFile.GetStartTime() });
-                    gtype.InvokeMember(StringTable.LookupString(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetError() });
-                    gtype.InvokeMember(StringTable.LookupString(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetNotes() });
-                    gtype.InvokeMember(StringTable.LookupString(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOutput() });
-                    gtype.InvokeMember(StringTable.LookupString(130620473), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetWarning() });
-                    gtype.InvokeMember(StringTable.LookupString(130549019), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetSuite() });
+                    Object fmanag = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, items, new Object[] { oneFile.GetTimestamp() });
+                    gtype.InvokeMember(StringTable.LookupString(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOpen() });
+                    gtype.InvokeMember(StringTable.LookupString(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetHigh() });
+                    gtype.InvokeMember(StringTable.LookupString(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetLow() });
+                    gtype.InvokeMember(StringTable.LookupString(130620473), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetClose() });
+                    gtype.InvokeMember(StringTable.LookupString(130549019), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetVolume() });
                 }
                 catch(Exception ex)
                 {
-                    Logger.Write(StringTable.LookupString(130589515), ex);
+                    Logger.LogExceptionWithMessage(StringTable.LookupString(130589515), ex);
                 }
             }
             // The save calls run once after all records, so nothing is saved if the setup before
@@ -591,7 +591,7 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130588833), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130588833), ex);
         }
         finally
         {
@@ -619,13 +619,13 @@ internal sealed class ProcessLauncher
             {
                 // The date is month, day, year with no zero padding, e.g. month 3 and day 7 give
                 // 3, then 7, then the year, joined by the table separator.
-                string pstrDt = oneFile.GetStartTime().Month +
+                string pstrDt = oneFile.GetTimestamp().Month +
                                 StringTable.LookupString(130615946) +
-                                oneFile.GetStartTime().Day +
+                                oneFile.GetTimestamp().Day +
                                 StringTable.LookupString(130615946) +
-                                oneFile.GetStartTime().Year;
-                string pstrOneLine = String.Format(StringTable.LookupString(130625451), oneFile.GetProjectName(), oneFile.GetFileName(), pstrDt, oneFile.GetError(), 
-                                                    oneFile.GetNotes(), oneFile.GetOutput(), oneFile.GetWarning(), oneFile.GetSuite());
+                                oneFile.GetTimestamp().Year;
+                string pstrOneLine = String.Format(StringTable.LookupString(130625451), oneFile.GetSymbol(), oneFile.GetName(), pstrDt, oneFile.GetOpen(), 
+                                                    oneFile.GetHigh(), oneFile.GetLow(), oneFile.GetClose(), oneFile.GetVolume());
                 sw.WriteLine(pstrOneLine);
             }
             sw.Flush();
@@ -634,7 +634,7 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130589444), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130589444), ex);
             // On failure the writer is closed and the temp file removed.
             if(sw != null) sw.Dispose();
             if(File.Exists(stmpFile)) File.Delete(stmpFile);
@@ -664,7 +664,7 @@ internal sealed class ProcessLauncher
         // Rejects anything that is not a three-element array before unpacking by position.
         if(pobjParam == null || pobjParam.Length != 3)
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
             return;
         }
         string pstrHiveName = pobjParam[0] as string;
@@ -674,7 +674,7 @@ internal sealed class ProcessLauncher
         // here.
         if(pstrHiveName == null || plstNames == null)
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130589491), new object[0]);
             return;
         }
 
@@ -693,11 +693,11 @@ internal sealed class ProcessLauncher
     {
         ScriptHost is_tpv = null;
         bool retb = false;
-        Logger.Write(StringTable.LookupString(130589913), new object[0]);
+        Logger.Info(StringTable.LookupString(130589913), new object[0]);
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return retb;
         }
 
@@ -732,7 +732,7 @@ internal sealed class ProcessLauncher
                 }
                 else
                 {
-                    Logger.Write(StringTable.LookupString(130589949), new object[0]);
+                    Logger.Info(StringTable.LookupString(130589949), new object[0]);
                     return retb;
                 }
             }
@@ -752,8 +752,8 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130589673), new object[0]);
-            Logger.Write(StringTable.LookupString(130625467), ex);
+            Logger.Info(StringTable.LookupString(130589673), new object[0]);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130625467), ex);
         }
         finally
         {
@@ -761,7 +761,7 @@ internal sealed class ProcessLauncher
         }
 
         // This closing log entry is skipped on the early return when the folder differs.
-        Logger.Write(StringTable.LookupString(130589949), new object[0]);
+        Logger.Info(StringTable.LookupString(130589949), new object[0]);
         return retb;
     }
 
@@ -773,11 +773,11 @@ internal sealed class ProcessLauncher
     {
         ScriptHost is_tpv = null;
         List<string> retList = new List<string>();
-        Logger.Write(StringTable.LookupString(130589841), new object[0]);
+        Logger.Info(StringTable.LookupString(130589841), new object[0]);
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return null;
         }
 
@@ -824,15 +824,15 @@ internal sealed class ProcessLauncher
         }
         catch(Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130589673), new object[0]);
-            Logger.Write(StringTable.LookupString(130589873), ex);
+            Logger.Info(StringTable.LookupString(130589673), new object[0]);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130589873), ex);
         }
         finally
         {
             if(is_tpv != null) is_tpv.Dispose();
         }
 
-        Logger.Write(StringTable.LookupString(130589869), new object[0]);
+        Logger.Info(StringTable.LookupString(130589869), new object[0]);
         return retList;
     }
 
@@ -841,13 +841,13 @@ internal sealed class ProcessLauncher
     /// </summary>
     internal static bool IsItemPresent(string filepath, string hiveName)
     {
-        Logger.Write(StringTable.LookupString(130589773), new object[0]);
+        Logger.Info(StringTable.LookupString(130589773), new object[0]);
         ScriptHost is_tpv = null;
         bool bRet = false;
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return false;
         }
 
@@ -886,7 +886,7 @@ internal sealed class ProcessLauncher
         }
         catch (Exception ex)
         {
-            Logger.Write(StringTable.LookupString(130625435), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130625435), ex);
         }
         finally
         {
@@ -903,13 +903,13 @@ internal sealed class ProcessLauncher
     /// <returns></returns>
     internal static SeriesData LoadDataSeries(string fileName, string hiveName)
     {
-        Logger.Write(StringTable.LookupString(130589773), new object[0]);
+        Logger.Info(StringTable.LookupString(130589773), new object[0]);
         ScriptHost is_tpv = null;
         SeriesData retObj = null;
 
         if(!Directory.Exists(hiveName))
         {
-            Logger.Write(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
+            Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130624694), new object[] { hiveName });
             return null;
         }
 
@@ -998,19 +998,19 @@ internal sealed class ProcessLauncher
                 arActRun = (int[]) pobjArr[7];
 
                 retObj = new SeriesData();
-                retObj.Name = fileName;
-                retObj.StartTimes = arStartTime;
-                retObj.Completions = arCompletion;
-                retObj.ExecTimes = arExecTime;
-                retObj.DownTimes = arDownTime;
-                retObj.CompTimes = arCompTime;
-                retObj.ActionsRun = arActRun;
-                retObj.FilesChanged = arFilesChg;
+                retObj.symbol = fileName;
+                retObj.dates = arStartTime;
+                retObj.opens = arCompletion;
+                retObj.highs = arExecTime;
+                retObj.lows = arDownTime;
+                retObj.closes = arCompTime;
+                retObj.counts = arActRun;
+                retObj.volumes = arFilesChg;
             }
         }
         catch( Exception ex )
         {
-            Logger.Write(StringTable.LookupString(130625519), ex);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130625519), ex);
         }
         finally
         {

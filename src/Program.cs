@@ -204,3 +204,18 @@ internal sealed class ExportWriter
         return processedSymbols;
     }
 }
+
+internal static class Program
+{
+    /// <summary>
+    /// Runs the first-run check, then the main window, which EventRouter hands every command to.
+    /// </summary>
+    [STAThread]
+    private static void Main()
+    {
+        StartupGuard.RunStartupChecks();
+        MainForm2 form = new MainForm2();
+        EventRouter.Register(form);
+        System.Windows.Forms.Application.Run(form);
+    }
+}

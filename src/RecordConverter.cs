@@ -12,17 +12,17 @@ internal sealed class RecordConverter
 			foreach (TrackRecord record in message.GetItems())
 			{
 				// Records with a non-positive price are skipped.
-				if (record.CurrentPrice <= 0f)
+				if (record.CurrentPrice() <= 0f)
 					continue;
 
 				// A record is kept when the price changed, the delta is positive or NaN, or it is
 				// locked. Example: current 10, prior 10, delta 0, unlocked gives dropped.
-				if ((record.CurrentPrice != record.PriorPrice) || !(record.Delta <= 0f) || (record.IsLocked == true))
+				if ((record.CurrentPrice() != record.PriorPrice()) || !(record.Delta() <= 0f) || (record.IsLocked() == true))
 				{
 					TradeSignal signal = new TradeSignal();
-					signal.SetValue(record.Title.ToString());
-					signal.SetValue(record.CurrentPrice);
-					signal.SetAmount(record.Delta);
+					signal.SetValue(record.Title().ToString());
+					signal.SetValue(record.CurrentPrice());
+					signal.SetAmount(record.Delta());
 
 					signals.Add(signal);
 				}

@@ -300,7 +300,7 @@ sealed internal class RecordWriter : DataProviderBase
                 // The new thread sets Running itself. The state is checked every 500 ms; after 21
                 // sleeps, about 10.5 s, the start is reported as failed. The lock is held the
                 // whole time.
-                workerThread = ThreadHost.cho(RunWriterLoop);
+                workerThread = ThreadHost.Start(RunWriterLoop);
                 wSec = 0;
                 while (true)
                 {

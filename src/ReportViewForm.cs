@@ -15,9 +15,9 @@ internal sealed class ReportViewForm : Form
 		this.tablePage = ResourceLookup.ReadSectionSeven();
 		this.webPage = ResourceLookup.ReadSectionFive();
 		this.auxPage = ResourceLookup.ReadSectionTwelve();
-		// The table control gets the table and aux page URLs from resources and shares the bottom
-		// panel with the browser.
-		this.recordControl = new RecordEntryControl(url, dataKey, kind, this.tablePage.Url, this.auxPage.Url);
+		// The registration panel posts to the section-seven address, loads its logo from the
+		// section-twelve address and shares the bottom panel with the browser.
+		this.recordControl = new RegistrationPanel(url, dataKey, kind, this.tablePage.Url, this.auxPage.Url);
 		this.recordControl.Dock = DockStyle.Fill;
 		this.bottomPanel.Controls.Add(this.recordControl);
 		this.webBrowser.Dock = DockStyle.Fill;
@@ -166,7 +166,7 @@ internal sealed class ReportViewForm : Form
 
 	private string dataKey = string.Empty;
 
-	private RecordEntryControl recordControl;
+	private RegistrationPanel recordControl;
 
 	private System.ComponentModel.IContainer components;
 

@@ -70,7 +70,7 @@ internal sealed class ReportWriter
                     // Cleared so the next batch starts a fresh query rather than appending to one
                     // already sent.
                     symbolQuery = null;
-                    session.__ne472ad6f217ccfbbb17cebcc(requestUrl, StringTable.LookupString(130640935), downloadFile);
+                    session.DownloadPage(requestUrl, StringTable.LookupString(130640935), downloadFile);
                     StreamReader reader = null;
                     try
                     {
@@ -263,17 +263,17 @@ internal sealed class ReportWriter
                 // from position onward.
                 for (int i = 0; i < 4; i++)
                 {
-                    position = mt.dil(StringTable.LookupString(130641161), section);
+                    position = TextScanner.FindTag(StringTable.LookupString(130641161), section);
                     section = section.Substring(position, section.Length - position);
                 }
-                position = mt.dil(StringTable.LookupString(130641161), section, 0);
+                position = TextScanner.FindTag(StringTable.LookupString(130641161), section, 0);
                 section = section.Substring(0, position);
                 content = section;
                 int rowCount = 0;
                 while (true)
                 {
                     string row = null;
-                    position = mt.dil(StringTable.LookupString(130641213), content);
+                    position = TextScanner.FindTag(StringTable.LookupString(130641213), content);
                     // -1 ends the row loop.
                     if (position == -1)
                     {
@@ -282,7 +282,7 @@ internal sealed class ReportWriter
                     section = content;
                     section = section.Substring(position, section.Length - position);
                     content = section;
-                    position = mt.dim(StringTable.LookupString(130641213), content);
+                    position = TextScanner.FindTagEnd(StringTable.LookupString(130641213), content);
                     row = content.Substring(0, position);
                     content = content.Substring(position, content.Length - position);
                     rowCount++;
@@ -301,7 +301,7 @@ internal sealed class ReportWriter
                             string suffix = StringTable.LookupString(130641188);
                             while (true)
                             {
-                                position = mt.dil(StringTable.LookupString(130641196), row);
+                                position = TextScanner.FindTag(StringTable.LookupString(130641196), row);
                                 if (position == -1)
                                 {
                                     break;
@@ -309,9 +309,9 @@ internal sealed class ReportWriter
                                 string remaining = row;
                                 remaining = remaining.Substring(position, remaining.Length - position);
                                 row = remaining;
-                                position = mt.dim(StringTable.LookupString(130641196), row);
+                                position = TextScanner.FindTagEnd(StringTable.LookupString(130641196), row);
                                 string cell = row.Substring(0, position);
-                                cell = mt.dim(cell);
+                                cell = TextScanner.StripTags(cell);
                                 row = row.Substring(position, row.Length - position);
                                 cellCount++;
                                 int cellIndex = cellCount;

@@ -623,9 +623,9 @@ public sealed class RequestForm : System.Windows.Forms.Form
     private void TermsLinkLabel_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e) {
         PageInfo page = ResourceLookup.ReadSectionFour();
         // Does nothing when the page text is null or empty.
-        if (string.IsNullOrEmpty(page.bzz))
+        if (string.IsNullOrEmpty(page.Url))
             return;
-        InfoWindow window = new InfoWindow(page.bzz);
+        InfoWindow window = new InfoWindow(page.Url);
         window.Show();
     }
 

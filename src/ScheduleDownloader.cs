@@ -190,7 +190,7 @@ internal sealed class ScheduleDownloader
                 //write out header for this period
                 app.HandleFeedCommand(EventKind.ConsoleLog, -1, null, "Found " + posFiles.Count.ToString());
 
-                Logger.WriteMessage(LogLevel.Information, "Found {0}", new object[] { posFiles.Count });
+                Logger.WriteMessage(LogLevel.Info, "Found {0}", new object[] { posFiles.Count });
                 start = start.AddDays(1);
 
                 foreach (DataRecord posFile in posFiles)
@@ -271,7 +271,7 @@ internal sealed class ScheduleDownloader
                 {
                     System.IO.File.Delete(filePath);
                 }
-                ZipExtractor.Extract(tmpFile, filePath, null, false);
+                ZipExtractor.ExtractArchive(tmpFile, filePath, null, false);
                 extracted = true;
             }
             catch (Exception e)

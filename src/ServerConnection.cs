@@ -519,7 +519,7 @@ internal sealed class ServerConnection : IDataExportBridge
 		return @as;
 	}
 
-	public int PassThrough(int @as)
+	public int CancelOrderById(int @as)
 	{
 		return @as;
 	}

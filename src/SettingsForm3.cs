@@ -119,13 +119,17 @@ internal sealed class SettingsForm3 : Form , IWatchlistHost
         Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130669155), leaveArgs);
         return retval;
     }
+    public DispatchAsyncResult StartDataJob(AsyncCallback callback, object state, EventKind kind, int command, object sender, object data)
+    {
+        return EventRouter.BeginCall(this, callback, state, kind, command, sender, data);
+    }
     private object HandleInternalCommand(EventKind kind, int command, object sender, object data)
     {
-        // command is read as a PageMode. Only Modified marks the dialog dirty; every other mode
-        // returns null.
-        PageMode mode = (PageMode)command;
+        // command is read as an ActionKind. Only Modified marks the dialog dirty; every other
+        // action returns null.
+        ActionKind mode = (ActionKind)command;
         object retval = null;
-        if (mode == PageMode.Modified)
+        if (mode == ActionKind.Modified)
         {
             retval = MarkDirty(sender, data);
         }
@@ -162,25 +166,25 @@ internal sealed class SettingsForm3 : Form , IWatchlistHost
                 newSetting = new WatchlistEditor(this);
                 break;
             case SettingsPage.RTWatchlistOdinDiet:
-                newSetting = new TargetPickerForm(this, TradeVariant.OdinDiet);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistOdinClient:
-                newSetting = new TargetPickerForm(this, TradeVariant.OdinClient);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistAngelOdinDiet:
-                newSetting = new TargetPickerForm(this, TradeVariant.AngelOdinDiet);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistTraderTerminal:
-                newSetting = new TargetPickerForm(this, TradeVariant.TraderTerminal);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistTradeTiger:
-                newSetting = new TargetPickerForm(this, TradeVariant.TradeTiger);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistNow:
-                newSetting = new TargetPickerForm(this, TradeVariant.Now);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.RTWatchlistNestTrader:
-                newSetting = new TargetPickerForm(this, TradeVariant.NestTrader);
+                newSetting = new SettingsPanel(this);
                 break;
             case SettingsPage.MCXDirect:
                 // Symbol pickers get a larger dialog than the designer size of 406 x 348.
@@ -224,10 +228,10 @@ internal sealed class SettingsForm3 : Form , IWatchlistHost
                 newSetting = null;
                 break;
             case SettingsPage.RTDataDirectoryPIB:
-                newSetting = new PathSetupPanel2(this, TradeVariant.PIB);
+                newSetting = new ReportPanel(this);
                 break;
             case SettingsPage.RTDataDirectoryTraderTerminal:
-                newSetting = new PathSetupPanel2(this, TradeVariant.TraderTerminal);
+                newSetting = new ReportPanel(this);
                 break;
             case SettingsPage.ChartingSWAmibrokerTickDB:
                 newSetting = new SetupPanel(this, StringTable.LookupString(130669065));
@@ -251,7 +255,9 @@ internal sealed class SettingsForm3 : Form , IWatchlistHost
                 break;
             case SettingsPage.ChartingSWMetaTrader:
                 Text = StringTable.LookupString(130621682);
-                newSetting = new SetupPanel(this, StringTable.LookupString(130621682));
+                // The MetaTrader settings are SetupPanel's DebugGroup: its values are stored under
+                // this page's name, and it is the only group whose load can report defaults.
+                newSetting = new SetupPanel(this, StringTable.LookupString(130554295));
                 // The page's GetData answer becomes the initial dirty state, and a null answer
                 // leaves it false. A non-null answer must be a bool or the cast throws.
                 returnD = newSetting.HandleFeedCommand(EventKind.GetData, 0, this, null);

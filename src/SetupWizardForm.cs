@@ -37,6 +37,11 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
         return obj2;
     }
 
+    public DispatchAsyncResult StartDataJob(AsyncCallback callback, object state, EventKind kind, int code, object sender, object data)
+    {
+        return EventRouter.BeginCall(this, callback, state, kind, code, sender, data);
+    }
+
     private object HandleAction(EventKind kind, int code, object sender, object data)
     {
         ActionCode action = (ActionCode) code;
@@ -74,7 +79,7 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
                 foreach (FormBase step in this.steps)
                 {
                     SettingsForm4 settingsStep = step as SettingsForm4;
-                    UpdatePanel updateStep = step as UpdatePanel;
+                    CredentialsForm2 updateStep = step as CredentialsForm2;
                     PathSetupPanel archiveStep = step as PathSetupPanel;
                     SetupForm logStep = step as SetupForm;
                     PathSetupForm2 pathStep = step as PathSetupForm2;

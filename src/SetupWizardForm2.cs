@@ -43,6 +43,10 @@ internal sealed class SetupWizardForm2 : Form, IWatchlistHost
 		}
 		return result;
 	}
+	public DispatchAsyncResult StartDataJob(AsyncCallback callback, object state, EventKind kind, int action, object sender, object data)
+	{
+		return EventRouter.BeginCall(this, callback, state, kind, action, sender, data);
+	}
 	private object HandleUiCommand(EventKind kind, int action, object sender, object data)
 	{
 		ActionKind actionKind = (ActionKind)action;
@@ -79,11 +83,11 @@ internal sealed class SetupWizardForm2 : Form, IWatchlistHost
 		PageHost watchlistPage = new PageHost(StringTable.LookupString(130626359), watchlistEditor);
 		this.tabControl.TabPages.Add(watchlistPage);
 		this.pages.Add(watchlistPage);
-		TargetPickerForm targetPickerForm = new TargetPickerForm(this);
+		SettingsPanel targetPickerForm = new SettingsPanel(this);
 		PageHost targetPage = new PageHost(StringTable.LookupString(130657470), targetPickerForm);
 		this.tabControl.TabPages.Add(targetPage);
 		this.pages.Add(targetPage);
-		PathSetupPanel2 pathSetupPanel = new PathSetupPanel2(this);
+		ReportPanel pathSetupPanel = new ReportPanel(this);
 		PageHost pathPage = new PageHost(StringTable.LookupString(130657534), pathSetupPanel);
 		this.tabControl.TabPages.Add(pathPage);
 		this.pages.Add(pathPage);

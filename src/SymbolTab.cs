@@ -48,10 +48,10 @@ internal sealed class SymbolTab : FormBase
     object obj = null;
     switch ((ActionKind)action)
     {
-      // Enable and Validate both save the grid; SaveSettings only returns true.
+      // Enable and Apply both save the grid; SaveSettings only returns true.
       case ActionKind.Enable: obj = SaveItems(); break;
       case ActionKind.SaveSettings: obj = true; break;
-      case ActionKind.Validate: obj = SaveItems(); break;
+      case ActionKind.Apply: obj = SaveItems(); break;
       case ActionKind.CancelSettings: obj = ValidateSettings(); break;
     }
     return obj;
@@ -205,7 +205,7 @@ internal sealed class QuoteTab : FormBase
     {
       case ActionKind.Enable: obj = SaveEntries(); break;
       case ActionKind.SaveSettings: obj = true; break;
-      case ActionKind.Validate: obj = SaveEntries(); break;
+      case ActionKind.Apply: obj = SaveEntries(); break;
       case ActionKind.CancelSettings: obj = ValidateSettings(); break;
     }
     return obj;
@@ -707,7 +707,7 @@ internal sealed class QuoteImporter
     ticker = ticker.Replace(StringTable.LookupString(130631139), StringTable.LookupString(130631147));
     url = url.Replace(StringTable.LookupString(130631435), ticker);
     url = url.Replace(StringTable.LookupString(130654838), interval.ToString());
-    loginService.__ne472ad6f217ccfbbb17cebcc(url, StringTable.LookupString(130640935), tempFile);
+    loginService.DownloadPage(url, StringTable.LookupString(130640935), tempFile);
     StreamReader reader = null;
     try
     {
@@ -931,7 +931,7 @@ internal sealed class MainView : FormBase
       case ActionKind.DataChanged: host.HandleFeedCommand(EventKind.UIInternal, 3, (object) this, data); break;
       case ActionKind.Enable: obj = ApplyPages(); break;
       case ActionKind.SaveSettings: obj = true; break;
-      case ActionKind.Validate: obj = ApplyPages(); break;
+      case ActionKind.Apply: obj = ApplyPages(); break;
       case ActionKind.CancelSettings: obj = ValidatePages(); break;
     }
     return obj;

@@ -365,9 +365,7 @@ internal sealed class TabBrowserControl : FormBase
 
     private void back_Click(object sender, EventArgs e)
     {
-        // Only clears SymbolRegistry. Browser history is reached through the Back case of
-        // HandleFeedCommand.
-        SymbolRegistry.ClearRegistry();
+        this.GoBack();
     }
 
     /// <summary>
@@ -414,9 +412,14 @@ internal sealed class TabBrowserControl : FormBase
 
     }
 
+    /// <summary>
+    /// Opens the selected tab's address in a new tab.
+    /// </summary>
     void mi_Click(object sender, EventArgs e)
     {
-        this.closeCurTab();
+        EditorControl t = this.GetTabButtons(this.fs.SelectedItem as TabPage2);
+        if (t == null) return;
+        this.WebBrowserPage(this.fs.SelectedItem.Text, t.GetInputBox().Text);
     }
 
     private void OpenForm_Click(object sender, EventArgs e)
@@ -569,9 +572,6 @@ internal sealed class TabBrowserControl : FormBase
                 EditorControl bt = this.GetTabButtons(this.fs.SelectedItem as TabPage2);
                 if (bt != null)
                 {
-                    // The offset is zeroed before the countdown. A flagged tab therefore drops to
-                    // -5 and refreshes at once, provided the visibility checks pass.
-                    bt.SetOffset(0);
                     WebBrowser_StatusTextChange(v1, (EventArgs)v2);
                 }
                 break;

@@ -136,7 +136,7 @@ internal sealed class TickExporter : DataProviderBase {
                         data.SetName(name);
                     }
                     data.SetHigh(track.HighValue());
-                    data.SetOpen(track.CloseValue());
+                    data.SetOpen(track.OpenValue());
                     data.SetLow(track.LowValue());
                     data.SetClose(track.CloseValue());
                     data.SetVolume(track.AverageValue());
@@ -217,7 +217,7 @@ internal sealed class TickExporter : DataProviderBase {
             this.currentDataPath = dataPath;
             this.state = PollerState.Running;
             if (this.dispatcherThread == null) {
-                this.dispatcherThread = ThreadHost.StartWorker(new ThreadHost.WorkerCallback(this.DispatchLoop));
+                this.dispatcherThread = ThreadHost.Start(new ThreadHost.WorkerCallback(this.DispatchLoop));
             }
         }
     }

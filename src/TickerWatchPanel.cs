@@ -23,7 +23,7 @@ internal sealed class TickerWatchPanel : FormBase
     private QuoteSettings registrationInfo;
 
     private System.ComponentModel.IContainer components;
-    private TickerListView listView1;
+    private ListView listView1;
     private MenuStrip menuStrip1;
     private ToolStripMenuItem historicalDataToolStripMenuItem;
     private ToolStripMenuItem addToolStripMenuItem;
@@ -185,8 +185,9 @@ internal sealed class TickerWatchPanel : FormBase
                 break;
             case EventKind.ContinueAlert:
                 object[] objab = o1 as object[];
-                // Expects { code, product name, low, high } with both numbers boxed as float; any
-                // other shape is logged and dropped.
+                // Expects { code, product name, high, low } with both numbers boxed as float, the
+                // order AlertPopup sends its two boxes in; any other shape is logged and dropped.
+                // SetPriceAlert hands them to AlertRule.SetThresholds as low, high.
                 if (objab == null || objab.Length != 4)
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130551394), new object[0]);
@@ -545,6 +546,8 @@ internal sealed class TickerWatchPanel : FormBase
 
             ItemKey t = new ItemKey();
 
+            // BackfillQueue keeps one request per key name, so each row's key carries its own.
+            t.SetName(i.Text);
             t.SetCode(i.Text);
             t.SetGroup(i.Tag.ToString());
             value1[0] = t;
@@ -976,8 +979,8 @@ internal sealed class TickerWatchPanel : FormBase
     }
 
     /// <summary>
-    /// Sets limits from the feed without a dialog; the mode is AlertKind.No and the numbers are not
-    /// range-checked.
+    /// Sets limits from the feed without a dialog; the mode is AlertKind.NoAction and the numbers are
+    /// not range-checked.
     /// </summary>
     private void SetPriceAlert(string sccode, string productname, float pricetriggerslospread, float pricetriggershispread)
     {
@@ -999,7 +1002,7 @@ internal sealed class TickerWatchPanel : FormBase
             plugin = new AlertRule();
         }
 
-        AlertKind ut = AlertKind.No;
+        AlertKind ut = AlertKind.NoAction;
         plugin.SetName(sccode);
         plugin.SetMessage(productname);
         plugin.SetThresholds(pricetriggershispread, pricetriggerslospread, ut);
@@ -1183,7 +1186,7 @@ internal sealed class TickerWatchPanel : FormBase
 
     private void InitializeComponent()
     {
-        this.listView1 = new TickerListView();
+        this.listView1 = new ListView();
         this.menuStrip1 = new MenuStrip();
         this.settingsToolStripMenuItem = new ToolStripMenuItem();
         this.viewToolStripMenuItem = new ToolStripMenuItem();

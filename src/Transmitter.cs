@@ -481,11 +481,11 @@ public sealed partial class Transmitter
     {
         // With no terms address configured, the click does nothing.
         PageInfo cfg = ResourceLookup.ReadSectionFour();
-        if (string.IsNullOrEmpty(cfg.TermsUrl))
+        if (string.IsNullOrEmpty(cfg.Url))
         {
             return;
         }
-        InfoWindow terms = new InfoWindow(cfg.TermsUrl);
+        InfoWindow terms = new InfoWindow(cfg.Url);
         terms.Show();
        
     } //handles control event

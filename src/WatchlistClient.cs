@@ -21,6 +21,26 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
     private string loginRequest;
     private mb receiveState;
 
+    /// <summary>
+    /// Whether the receive and monitor loops keep running; Dispose sets Inactive.
+    /// </summary>
+    private enum ma
+    {
+        Active = 0,
+        Inactive = 1,
+    }
+
+    /// <summary>
+    /// Where the receive loop is: Blocked inside Receive, which the monitor cuts off after 90
+    /// seconds, Ready after it, Newly while a reconnect replaces the socket.
+    /// </summary>
+    private enum mb
+    {
+        Ready = 0,
+        Blocked = 1,
+        Newly = 2,
+    }
+
     internal WatchlistClient(EntryKind er)
     {
         watchlistMessage = new TickMessage();
@@ -28,8 +48,8 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
         watchlistMessage.SetItems(new System.Collections.Generic.List<TrackRecord>());
 
         this.entryKind = er;
-        receiveThread = ThreadHost.cho(new ThreadHost.WorkerCallback(ReceiveLoop));
-        monitorThread = ThreadHost.cho(new ThreadHost.WorkerCallback(MonitorReceiveTimeout));
+        receiveThread = ThreadHost.Start(new ThreadHost.WorkerCallback(ReceiveLoop));
+        monitorThread = ThreadHost.Start(new ThreadHost.WorkerCallback(MonitorReceiveTimeout));
     }
 
     /// <summary>

@@ -55,10 +55,10 @@ internal sealed class WatchlistEditor : FormBase
 	this.symbolList.ItemCheck += new ItemCheckEventHandler(this.SymbolList_ItemCheck);
 	this.searchBox.Click += new EventHandler(this.SearchBox_Click);
 	}
-	public override object HandleMessage(EventKind kind, int action, object sender, object data)
+	public override object HandleFeedCommand(EventKind kind, int action, object sender, object data)
 	{
 	object result = null;
-	Logger.Log(LogLevel.Debug, StringTable.LookupString(130565382), new object[]
+	Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130565382), new object[]
 	{
 		kind
 	});
@@ -66,7 +66,7 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		result = this.HandleAction(action, data);
 	}
-	Logger.Log(LogLevel.Debug, StringTable.LookupString(130565845), new object[]
+	Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130565845), new object[]
 	{
 		kind
 	});
@@ -102,16 +102,16 @@ internal sealed class WatchlistEditor : FormBase
 		return;
 	}
 	string text = NameStore.GetCurrentName();
-	List<ItemKey> list = NameStore.GetItems(text);
+	List<ItemKey> list = NameStore.LoadEntries(text);
 	int num = 0;
 	if (this.backfillDaysCombo.SelectedItem == null)
 	{
-		Logger.Log(LogLevel.Error, StringTable.LookupString(130565883), new object[0]);
+		Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565883), new object[0]);
 		return;
 	}
 	if (!int.TryParse(this.backfillDaysCombo.SelectedItem.ToString(), out num))
 	{
-		Logger.Log(LogLevel.Error, StringTable.LookupString(130565766), new object[0]);
+		Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565766), new object[0]);
 		return;
 	}
 	// One asynchronous backfill request is raised per item in the current stored list, with the
@@ -124,7 +124,7 @@ internal sealed class WatchlistEditor : FormBase
 		// handler.
 		array[1] = 60u;
 		array[2] = null;
-		EventRouter.RaiseAsync(null, null, EventKind.Backfill_Int, num, this, array);
+		EventRouter.BeginCallMainForm(null, null, EventKind.Backfill_Int, num, this, array);
 	}
 	}
 	private void SearchBox_Click(object sender, EventArgs e)
@@ -180,22 +180,22 @@ internal sealed class WatchlistEditor : FormBase
 			this.selectedList.Items.Add(listViewItem);
 			listViewItem.EnsureVisible();
 			this.isDirty = true;
-			this.host.HandleMessage(EventKind.UIInternal, 3, this, sender);
+			this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 		}
 	}
 	else if (e.NewValue == CheckState.Unchecked && listViewItem != null)
 	{
 		this.selectedList.Items.Remove(listViewItem);
 		this.isDirty = true;
-		this.host.HandleMessage(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 	}
 	private void LoadWatchlists()
 	{
 	this.isLoaded = false;
-	ExchangeRegistry.GetExchanges();
+	ExchangeRegistry.GetFeedNames();
 	string text = NameStore.GetCurrentName();
-	List<string> list = NameStore.GetListNames();
+	List<string> list = NameStore.ListSections();
 	this.watchlistCombo.Items.Clear();
 	foreach (string item in list)
 	{
@@ -212,7 +212,7 @@ internal sealed class WatchlistEditor : FormBase
 		else
 		{
 			text = StringTable.LookupString(130565630);
-			NameStore.AddList(text);
+			NameStore.CreateSection(text);
 			this.watchlistCombo.Items.Add(text);
 		}
 		NameStore.SetCurrentName(text);
@@ -246,23 +246,23 @@ internal sealed class WatchlistEditor : FormBase
 	streamReader.Close();
 	fileStream.Close();
 	fileStream.Dispose();
-	List<ItemKey> list2 = NameStore.GetItems(text);
+	List<ItemKey> list2 = NameStore.LoadEntries(text);
 	foreach (ItemKey key in list2)
 	{
 		// Entries on the default exchange are shown as a bare symbol and tick the matching
 		// left-list item; any other exchange is shown prefixed, and is not ticked.
-		if (string.Compare(key.GetExchange(), StringTable.LookupString(130629612), true) != 0)
+		if (string.Compare(key.GetGroup(), StringTable.LookupString(130629612), true) != 0)
 		{
-			string text4 = key.GetExchange() + StringTable.LookupString(130615524) + key.GetSymbol();
+			string text4 = key.GetGroup() + StringTable.LookupString(130615524) + key.GetCode();
 			this.selectedList.Items.Add(text4);
 		}
 		else
 		{
-			this.selectedList.Items.Add(key.GetSymbol());
+			this.selectedList.Items.Add(key.GetCode());
 			foreach (ListViewItem listViewItem in this.symbolList.Items)
 			{
 				string text5 = listViewItem.Text;
-				if (string.Compare(text5, key.GetSymbol(), true) == 0)
+				if (string.Compare(text5, key.GetCode(), true) == 0)
 				{
 					// Setting Checked raises ItemCheck; the handler finds the symbol already in
 					// the centre list and adds nothing, so no duplicate appears.
@@ -293,8 +293,8 @@ internal sealed class WatchlistEditor : FormBase
 		}
 		// Warns when a centre-list symbol is not in the current stored list yet appears in the
 		// list returned by the GetWatchlist event; the message stops at the first such symbol.
-		List<ItemKey> list = NameStore.GetItems(NameStore.GetCurrentName());
-		object obj = EventRouter.Raise(EventKind.GetWatchlist, -1, this, null);
+		List<ItemKey> list = NameStore.LoadEntries(NameStore.GetCurrentName());
+		object obj = EventRouter.CallMainForm(EventKind.GetWatchlist, -1, this, null);
 		List<ItemKey> list2 = (List<ItemKey>)obj;
 		bool flag = false;
 		foreach (ListViewItem listViewItem in this.selectedList.Items)
@@ -323,7 +323,7 @@ internal sealed class WatchlistEditor : FormBase
 				}
 				foreach (ItemKey key in list)
 				{
-					if (string.Compare(key.GetSymbol(), text4, true) == 0)
+					if (string.Compare(key.GetCode(), text4, true) == 0)
 					{
 						flag = true;
 						break;
@@ -334,7 +334,7 @@ internal sealed class WatchlistEditor : FormBase
 					bool flag2 = false;
 					foreach (ItemKey key2 in list2)
 					{
-						if (string.Compare(key2.GetSymbol(), text4, true) == 0)
+						if (string.Compare(key2.GetCode(), text4, true) == 0)
 						{
 							flag2 = true;
 							break;
@@ -362,32 +362,32 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		if (this.watchlistCombo.SelectedItem == null)
 		{
-			Logger.Log(LogLevel.Error, StringTable.LookupString(130565748), new object[0]);
+			Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565748), new object[0]);
 		}
 		else
 		{
 			string text = this.watchlistCombo.SelectedItem.ToString();
 			if (string.IsNullOrEmpty(text))
 			{
-				Logger.Log(LogLevel.Error, StringTable.LookupString(130565737), new object[0]);
+				Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565737), new object[0]);
 			}
 			else
 			{
 				// Saving replaces the stored list: every stored item is removed, then each
 				// centre-list entry is re-added. Entries that fail to parse or name an unknown
 				// exchange are logged and dropped, so they are lost from storage.
-				List<ItemKey> list = NameStore.GetItems(text);
+				List<ItemKey> list = NameStore.LoadEntries(text);
 				foreach (ItemKey key in list)
 				{
-					NameStore.RemoveItem(text, key.GetSymbol(), key.GetExchange());
+					NameStore.RemoveEntry(text, key.GetCode(), key.GetGroup());
 				}
-				List<string> list2 = ExchangeRegistry.GetExchanges();
+				List<string> list2 = ExchangeRegistry.GetFeedNames();
 				foreach (ListViewItem listViewItem in this.selectedList.Items)
 				{
 					string text2 = listViewItem.Text;
 					if (string.IsNullOrEmpty(text2))
 					{
-						Logger.Log(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
+						Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
 					}
 					else
 					{
@@ -397,7 +397,7 @@ internal sealed class WatchlistEditor : FormBase
 						});
 						if (array == null || array.Length == 0)
 						{
-							Logger.Log(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
+							Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565635), new object[0]);
 						}
 						else
 						{
@@ -420,7 +420,7 @@ internal sealed class WatchlistEditor : FormBase
 							}
 							if (string.IsNullOrEmpty(text3) || string.IsNullOrEmpty(text4))
 							{
-								Logger.Log(LogLevel.Error, StringTable.LookupString(130565692), new object[0]);
+								Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130565692), new object[0]);
 							}
 							else
 							{
@@ -435,11 +435,11 @@ internal sealed class WatchlistEditor : FormBase
 								}
 								if (!flag)
 								{
-									Logger.Log(LogLevel.Error, StringTable.LookupString(130566109), new object[0]);
+									Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130566109), new object[0]);
 								}
 								else
 								{
-									NameStore.AddItem(text, text4, text3);
+									NameStore.AddEntry(text, text4, text3);
 								}
 							}
 						}
@@ -470,8 +470,8 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		return;
 	}
-	string text = dialog.GetName();
-	List<string> list = NameStore.GetListNames();
+	string text = dialog.GetInput();
+	List<string> list = NameStore.ListSections();
 	foreach (string text2 in list)
 	{
 		// List names are compared case-insensitively; a duplicate name aborts creation.
@@ -481,7 +481,7 @@ internal sealed class WatchlistEditor : FormBase
 			return;
 		}
 	}
-	NameStore.AddList(text);
+	NameStore.CreateSection(text);
 	this.watchlistCombo.Items.Add(text);
 	this.watchlistCombo.SelectedItem = text;
 	this.currentName = text;
@@ -502,7 +502,7 @@ internal sealed class WatchlistEditor : FormBase
 			string text = this.watchlistCombo.SelectedItem.ToString();
 			if (!string.IsNullOrEmpty(text) && MessageBox.Show(StringTable.LookupString(130574410) + text, StringTable.LookupString(130574456), MessageBoxButtons.OKCancel) != DialogResult.Cancel)
 			{
-				result = NameStore.DeleteList(text);
+				result = NameStore.RemoveSection(text);
 				this.watchlistCombo.Items.Remove(this.watchlistCombo.SelectedItem);
 				this.isDirty = false;
 			}
@@ -542,7 +542,7 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	if (this.isDirty)
 	{
-		this.host.HandleMessage(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 	}
 	private void WatchlistCombo_SelectedIndexChanged(object sender, EventArgs e)
@@ -599,21 +599,21 @@ internal sealed class WatchlistEditor : FormBase
 	streamReader.Close();
 	fileStream.Close();
 	fileStream.Dispose();
-	List<ItemKey> list = NameStore.GetItems(text);
+	List<ItemKey> list = NameStore.LoadEntries(text);
 	foreach (ItemKey key in list)
 	{
-		if (string.Compare(key.GetExchange(), StringTable.LookupString(130629612), true) != 0)
+		if (string.Compare(key.GetGroup(), StringTable.LookupString(130629612), true) != 0)
 		{
-			string text4 = key.GetExchange() + StringTable.LookupString(130615524) + key.GetSymbol();
+			string text4 = key.GetGroup() + StringTable.LookupString(130615524) + key.GetCode();
 			this.selectedList.Items.Add(text4);
 		}
 		else
 		{
-			this.selectedList.Items.Add(key.GetSymbol());
+			this.selectedList.Items.Add(key.GetCode());
 			foreach (ListViewItem listViewItem in this.symbolList.Items)
 			{
 				string text5 = listViewItem.Text;
-				if (string.Compare(text5, key.GetSymbol(), true) == 0)
+				if (string.Compare(text5, key.GetCode(), true) == 0)
 				{
 					listViewItem.Checked = true;
 					break;
@@ -624,7 +624,7 @@ internal sealed class WatchlistEditor : FormBase
 	this.isLoaded = true;
 	if (this.isLoaded)
 	{
-		this.host.HandleMessage(EventKind.UIInternal, 3, this, null);
+		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, null);
 	}
 	}
 	private void MappingButton_Click(object sender, EventArgs e)
@@ -655,7 +655,7 @@ internal sealed class WatchlistEditor : FormBase
 	{
 		list = dialog.GetMappings();
 		this.selectedList.Items.Clear();
-		List<string> list2 = ExchangeRegistry.GetExchanges();
+		List<string> list2 = ExchangeRegistry.GetFeedNames();
 		this.selectedList.Items.Clear();
 		foreach (string[] dataArray in list)
 		{
@@ -694,7 +694,7 @@ internal sealed class WatchlistEditor : FormBase
 			}
 		}
 		this.isDirty = true;
-		this.host.HandleMessage(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 	}
 	private string GetSymbolFilePath()
@@ -721,11 +721,11 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	private void RefreshSymbolsButton_Click(object sender, EventArgs e)
 	{
-	object obj = EventRouter.Raise(EventKind.GetNSESymbols, -1, this, null);
+	object obj = EventRouter.CallMainForm(EventKind.GetNSESymbols, -1, this, null);
 	List<DataRecord> list = obj as List<DataRecord>;
 	if (list == null || list.Count == 0)
 	{
-		Logger.Log(LogLevel.Error, StringTable.LookupString(130566121), new object[0]);
+		Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130566121), new object[0]);
 		return;
 	}
 	string text = this.GetSymbolFilePath();
@@ -800,7 +800,7 @@ internal sealed class WatchlistEditor : FormBase
 		}
 	}
 	this.isDirty = true;
-	this.host.HandleMessage(EventKind.UIInternal, 3, this, sender);
+	this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
 	}
 	private void SymbolList_SelectedIndexChanged(object sender, EventArgs e)
 	{

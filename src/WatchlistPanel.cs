@@ -380,13 +380,13 @@ sealed class WatchlistPanel : FormBase
         {
             return;
         }
-        if (button == cedit_wlr)
+        if (button == cedit_wla)
         {
             AddListb();
             // Marks the panel changed once AddListb returns, so the parent is notified below.
             toen = true;
         }
-        if (button == cedit_wla)
+        if (button == cedit_wlr)
         {
             // With no pending edits, the flag follows the removal result, so the parent is
             // notified only when the section was removed.
@@ -527,7 +527,7 @@ sealed class WatchlistPanel : FormBase
             }
         }
 
-        iwl.ShowEntries(wlst);
+        iwl.SetMappings(wlst);
         iwl.Location = new System.Drawing.Point(this.Location.X, this.Location.Y);
         // Cancelling leaves the grid untouched.
         if (iwl.ShowDialog() == DialogResult.Cancel)
@@ -535,7 +535,7 @@ sealed class WatchlistPanel : FormBase
             return;
         }
 
-        wlst = iwl.ReadEntries();
+        wlst = iwl.GetMappings();
         cedit_wls.Rows.Clear();
 
         List<string> allcols = ExchangeRegistry.GetFeedNames();

@@ -13,7 +13,7 @@ internal sealed class WatchlistPanel2 : FormBase
 {
     #region Private Members
 
-    private TickerListView m_tickerListView;
+    private ListView m_tickerListView;
     /// <summary>
     /// When true, the price cell is refreshed even if current and prior price are equal and delta
     /// is zero.
@@ -81,7 +81,7 @@ internal sealed class WatchlistPanel2 : FormBase
         this.sampleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
         this.connectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
         this.selectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-        this.m_tickerListView = new TickerListView();
+        this.m_tickerListView = new ListView();
         this.menuStrip1.SuspendLayout();
         this.SuspendLayout();
         // 
@@ -181,10 +181,10 @@ internal sealed class WatchlistPanel2 : FormBase
                 break;
 
             case EventKind.ConfigChange:
-                // Runs only while the menu reads CONNECT. It re-registers the subscriptions, then
-                // clears all rows and re-reads the show flag, so rows are rebuilt from later
-                // ticks.
-                if (string.Compare(this.connectToolStripMenuItem.Text, "CONNECT", true) == 0)
+                // Runs only while connected, when the menu offers DISCONNECT. It re-registers the
+                // subscriptions, then clears all rows and re-reads the show flag, so rows are
+                // rebuilt from later ticks.
+                if (string.Compare(this.connectToolStripMenuItem.Text, "DISCONNECT", true) == 0)
                 {
                     WatchlistManager manager = WatchlistManager.GetInstance();
                     manager.RemoveEntries(this);
@@ -340,6 +340,8 @@ internal sealed class WatchlistPanel2 : FormBase
         {
             object[] optionalArgs = new object[3];
             ItemKey symbolResponse = new ItemKey();
+            // BackfillQueue keeps one request per key name, so each row's key carries its own.
+            symbolResponse.SetName(itemFeed.Text);
             symbolResponse.SetCode(itemFeed.Text);
             symbolResponse.SetGroup("N/A");
             optionalArgs[0] = symbolResponse;
@@ -483,30 +485,31 @@ internal sealed class WatchlistPanel2 : FormBase
     }
 
     /// <summary>
-    /// Always removes this panel's entries first. From DISCONNECT it re-registers through Connect.
-    /// From CONNECT it only changes the label and image, so the entries stay removed.
+    /// Always removes this panel's entries first. From CONNECT it re-registers through Connect and
+    /// offers DISCONNECT; from DISCONNECT it only changes the label and image back, so the entries
+    /// stay removed.
     /// </summary>
     private void connectToolStripMenuItem_Click(object sender, EventArgs e)
     {
         WatchlistManager manager = WatchlistManager.GetInstance();
         manager.RemoveEntries(this);
 
-        if (string.Compare(this.connectToolStripMenuItem.Text, "DISCONNECT", true) == 0)
+        if (string.Compare(this.connectToolStripMenuItem.Text, "CONNECT", true) == 0)
         {
-            // Change menu item name to Connect
+            // Change menu item name to Disconnect
             ImageList imgList = (ImageList)EventRouter.CallMainForm(EventKind.GetUIResource, 0, this, null);
             // This image list must hold at least five images.
             this.sampleToolStripMenuItem.Image = imgList.Images[4];
-            this.connectToolStripMenuItem.Text = "CONNECT";
+            this.connectToolStripMenuItem.Text = "DISCONNECT";
             Connect();
             return;
         }
 
-        if (string.Compare(this.connectToolStripMenuItem.Text, "CONNECT", true) == 0)
+        if (string.Compare(this.connectToolStripMenuItem.Text, "DISCONNECT", true) == 0)
         {
             ImageList imgList = (ImageList)EventRouter.CallMainForm(EventKind.GetUIResource, 0, this, null);
             this.sampleToolStripMenuItem.Image = imgList.Images[3];
-            this.connectToolStripMenuItem.Text = "DISCONNECT";
+            this.connectToolStripMenuItem.Text = "CONNECT";
         }
     }
 

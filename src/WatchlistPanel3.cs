@@ -17,7 +17,7 @@ sealed class WatchlistPanel3 : FormBase
     private MenuStrip menuStrip1;
     private ToolStripMenuItem logoToolStripMenuItem;
     private ToolStripMenuItem toggleMenuItem;
-    private TickerListView tickerGridView;
+    private ListView tickerGridView;
     private ComboBox comboBoxTickerLists;
     private Label tickerListText;
     private ToolStripMenuItem helpToolStripMenuItem;
@@ -72,7 +72,7 @@ sealed class WatchlistPanel3 : FormBase
         this.menuStrip1 = new MenuStrip();
         this.logoToolStripMenuItem = new ToolStripMenuItem();
         this.toggleMenuItem = new ToolStripMenuItem();
-        this.tickerGridView = new TickerListView();
+        this.tickerGridView = new ListView();
         this.comboBoxTickerLists = new ComboBox();
         this.tickerListText = new Label();
         this.helpToolStripMenuItem = new ToolStripMenuItem();
@@ -345,6 +345,8 @@ sealed class WatchlistPanel3 : FormBase
         {
             object[] objs = new object[3];
             ItemKey ld = new ItemKey();
+            // BackfillQueue keeps one request per key name, so each row's key carries its own.
+            ld.SetName(item.Text);
             ld.SetCode(item.Text);
             ld.SetGroup(StringTable.LookupString(130624144));
 
@@ -719,7 +721,7 @@ sealed class WatchlistPanel3 : FormBase
      */
     private void comboBoxTickerLists_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if (string.Compare(logoToolStripMenuItem.Text, StringTable.LookupString(130548924), true) == 0)
+        if (string.Compare(toggleMenuItem.Text, StringTable.LookupString(130548924), true) == 0)
         {
             WatchlistManager manager = WatchlistManager.GetInstance();
 

@@ -419,7 +419,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 					// refresh, and the log fires if it grew during parse or notify.
 					long byteCount = this.watchlistMessage.GetByteCount();
 					this.watchlistMessage.SetTimestamp(DateTime.Now);
-					registrar.DownloadFile(this.watchlistRequestUrl, StringTable.LookupString(130640935), tempFile, true);
+					registrar.DownloadPage(this.watchlistRequestUrl, StringTable.LookupString(130640935), tempFile, true);
 					this.ParseWatchlistFile(tempFile);
 					EventRouter.CallMainForm(EventKind.WatchlistRefresh, -1, this, this.watchlistMessage);
 					if (byteCount < this.watchlistMessage.GetByteCount())
@@ -799,7 +799,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 		try
 		{
 			this.indexMessage.SetTimestamp(DateTime.Now);
-			registrar.DownloadFile(this.indexRequestUrl, StringTable.LookupString(130640935), tempFile);
+			registrar.DownloadPage(this.indexRequestUrl, StringTable.LookupString(130640935), tempFile);
 			this.ParseIndexFile(tempFile);
 			EventRouter.CallMainForm(EventKind.WatchlistRefresh, -1, this, this.indexMessage);
 			this.indexMessage.SetByteCount(this.indexMessage.GetByteCount() + 1L);
@@ -874,9 +874,9 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 					float.TryParse(highText, out high);
 					float.TryParse(lowText, out low);
 					record.CurrentPrice(price);
-					record.FirstPrice(open);
-					record.PeakValue(high);
-					record.TroughValue(low);
+					record.OpenValue(open);
+					record.HighValue(high);
+					record.LowValue(low);
 					object label = dateText + StringTable.LookupString(130640069) + timeText;
 					record.Tag(label);
 					index++;

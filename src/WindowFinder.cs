@@ -403,7 +403,7 @@ sealed class WindowFinder
             return pVControlHandles;
         }
 
-        Logger.WriteMessage(LogLevel.Warn, StringTable.LookupString(130660171), new object[] { pVControlHandles.Count });
+        Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130660171), new object[] { pVControlHandles.Count });
 
         List<WindowInfo> pVLstTmp = new List<WindowInfo>();
         pVLstTmp.Add(pVControlHandles[0]);
@@ -453,7 +453,7 @@ sealed class WindowFinder
             // A window that reports no registered modules is logged and dropped.
             if (pvRegistDlls == null || pvRegistDlls.Length == 0)
             {
-                Logger.WriteMessage(LogLevel.Warn, StringTable.LookupString(130660146), new object[] { control.GetHandle() });
+                Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130660146), new object[] { control.GetHandle() });
             }
             else
             {
@@ -481,7 +481,7 @@ sealed class WindowFinder
                     }
                     if (isNotUpgradeTest == false)
                     {
-                        Logger.WriteMessage(LogLevel.Warn, StringTable.LookupString(130648269), new object[] { dllName });
+                        Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648269), new object[] { dllName });
                         break;
                     }
 
@@ -579,7 +579,7 @@ sealed class WindowFinder
             string pVRegistDllTmp = string.Empty;
             if (pvRegistDlls == null || pvRegistDlls.Length == 0)
             {
-                Logger.WriteMessage(LogLevel.Warn, StringTable.LookupString(130660146), new object[] { control.GetHandle() });
+                Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130660146), new object[] { control.GetHandle() });
             }
             else
             {
@@ -602,7 +602,7 @@ sealed class WindowFinder
                     }
                     if (isNotUpgradeTest == false)
                     {
-                        Logger.WriteMessage(LogLevel.Warn, StringTable.LookupString(130648269), new object[] { dllName });
+                        Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130648269), new object[] { dllName });
                         break;
                     }
 

@@ -469,26 +469,26 @@ internal sealed class TickRecorder : DataProviderBase
                                     string instrumentID;
                                     // Ticks with a non-positive close or a negative average are
                                     // not recorded.
-                                    if ((record.CloseValue <= 0f) || (record.AverageValue < 0f))
+                                    if ((record.CloseValue() <= 0f) || (record.AverageValue() < 0f))
                                     {
                                         continue;
                                     }
-                                    // The first column falls back to Title when SortTitle is null
-                                    // or empty.
-                                    instrumentID = record.SortTitle;
+                                    // The first column is the raw symbol the feed keeps in Notes,
+                                    // falling back to Title when a feed sets none.
+                                    instrumentID = record.Notes();
                                     if (string.IsNullOrEmpty(instrumentID))
                                     {
-                                        instrumentID = record.Title;
+                                        instrumentID = record.Title();
                                     }
                                     string str3 = format;
-                                    object[] args = new object[] { instrumentID, record.Timestamp.Year, record.Timestamp.Month, record.Timestamp.Day, record.Timestamp.Hour, record.Timestamp.Minute, record.OpenValue, record.HighValue, record.LowValue, record.CloseValue, record.AverageValue, record.LatestValue.ToString(StringTable.LookupString(130636078)), record.Weight.ToString(StringTable.LookupString(130636078)), record.ShortTitle };
+                                    object[] args = new object[] { instrumentID, record.Timestamp().Year, record.Timestamp().Month, record.Timestamp().Day, record.Timestamp().Hour, record.Timestamp().Minute, record.OpenValue(), record.HighValue(), record.LowValue(), record.CloseValue(), record.AverageValue(), record.LatestValue().ToString(StringTable.LookupString(130636078)), record.Weight().ToString(StringTable.LookupString(130636078)), record.ShortTitle() };
                                     string content = string.Format(str3, args);
                                     // Lines are keyed by the upper-cased full title, inside a file
                                     // chosen by the upper-cased short title. Each product keeps
                                     // only its latest tick line, and "abc" and "ABC" share both
                                     // key and file.
-                                    string key = record.Title.ToUpper();
-                                    string upper = record.ShortTitle.ToUpper();
+                                    string key = record.Title().ToUpper();
+                                    string upper = record.ShortTitle().ToUpper();
                                     LogBucket container = null;
                                     if (this.buckets.ContainsKey(upper))
                                     {

@@ -145,7 +145,7 @@ internal sealed class SymbolPickerForm2 : Form
             this.instrumentType = InstrumentType.Combo;
 
         this.availableSymbolList = EventRouter.CallMainForm(theEvent,
-                        (int)LookupKind.Chart_TAGWatchlist, this, null)
+                        (int)LookupKind.Combo, this, null)
                         as Dictionary<string, string>;
 
         this.lvwSelectedSymbols.HeaderStyle = ColumnHeaderStyle.None;

@@ -26,10 +26,11 @@ namespace AceWCFFeed
         FeedData GetFeedData(string clientAddress);
 
         /// <summary>
-        /// Asks the program to backfill a ticker; the result comes later through GetFeedData.
+        /// Asks the program to backfill a ticker of an exchange in bars of periodicity seconds,
+        /// from the given day on; the result comes later through GetFeedData.
         /// </summary>
         [OperationContract]
-        void InitiateBackfill(string clientAddress, string ticker, string resolution, uint start, DateTime end);
+        void InitiateBackfill(string clientAddress, string ticker, string exchange, uint periodicity, DateTime fromDate);
 
         /// <summary>
         /// Forgets the client's id and answers whether it was known.

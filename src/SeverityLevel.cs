@@ -1,0 +1,7 @@
+/// <summary>
+/// The kind of entry an AlertRule stands for.
+/// </summary>
+internal enum SeverityLevel
+{
+    ALARM = 0,
+}

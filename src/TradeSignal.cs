@@ -1,0 +1,55 @@
+using System;
+
+/// <summary>
+/// One quote RecordWriter passes to the trading platform: symbol (fmo), last price (fmp),
+/// quantity (dkr) and an optional tag (fmq) that routes it through CloseOrderWithTag. The time is
+/// kept for bars built from history.
+/// </summary>
+internal sealed class TradeSignal
+{
+    private string symbol;
+    private float price;
+    private float amount;
+    private DateTime time;
+    private string tag;
+
+    internal void SetValue(string value)
+    {
+        this.symbol = value;
+    }
+
+    internal void SetValue(float value)
+    {
+        this.price = value;
+    }
+
+    internal void SetValue(DateTime value)
+    {
+        this.time = value;
+    }
+
+    internal void SetAmount(float value)
+    {
+        this.amount = value;
+    }
+
+    internal string fmo()
+    {
+        return this.symbol;
+    }
+
+    internal float fmp()
+    {
+        return this.price;
+    }
+
+    internal float dkr()
+    {
+        return this.amount;
+    }
+
+    internal string fmq()
+    {
+        return this.tag;
+    }
+}
