@@ -580,7 +580,7 @@ internal sealed class SetupForm : FormBase
 	{
 		bool cancelled = false;
 
-		string selectedDirectory = DataFolder.SelectDirectory(out cancelled);
+		string selectedDirectory = DataFolder.SelectFolder(out cancelled);
 
 		// A cancelled selection keeps the current directory.
 		if (!cancelled)

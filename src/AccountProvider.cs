@@ -67,6 +67,23 @@ internal sealed class AccountProvider : ConfigStore2
     }
     #endregion
 
+    #region GetAccountType
+    /// <summary>
+    /// The account's kind as the watchlist page compares it: the first text for a trial licence,
+    /// whose backfill the main form caps at five days, the second for any other. The licence is
+    /// the main form's registration info.
+    /// </summary>
+    internal static string GetAccountType()
+    {
+        QuoteSettings registration = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, null, null) as QuoteSettings;
+        if (registration != null && (registration.GetProvider() & EntryKind.Trial) == EntryKind.Trial)
+        {
+            return StringTable.LookupString(130645506);
+        }
+        return StringTable.LookupString(130565792);
+    }
+    #endregion
+
     #region GetPrimaryEntry
     public static KeyValueEntry GetPrimaryEntry()
     {
@@ -1375,6 +1392,16 @@ internal sealed class AccountProvider : ConfigStore2
         string section = StringTable.LookupString(130621863);
         // value must not be null, because ToString is called on it.
         WriteSettingValues(section, new string[] { StringTable.LookupString(130627129) }, new string[] { value.ToString() });
+    }
+    #endregion
+
+    #region GetApplicationPath
+    /// <summary>
+    /// The charting program's executable as stored in its own section; null when none is stored.
+    /// </summary>
+    public static string GetApplicationPath()
+    {
+        return ReadSettingValues("ApplicationPath", new string[] { StringTable.LookupString(130629184) })[0];
     }
     #endregion
 

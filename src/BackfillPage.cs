@@ -72,13 +72,13 @@ internal sealed class BackfillPage : FormBase
 		//	初始化各项；
 
 		//	1.数据目录配置项；
-		String gPlotPath = DelimitedStore.ReadFirstEntry();
+		String gPlotPath = EntryStore.ReadFirstValue();
 		// If no value is stored, InstallLocator.Initialize runs and the value is read once more.
 		// The result may still be empty.
 		if (String.IsNullOrEmpty(gPlotPath))
 		{
 			InstallLocator.Initialize();
-			gPlotPath = DelimitedStore.ReadFirstEntry();
+			gPlotPath = EntryStore.ReadFirstValue();
 		}
 
 		String useLocalData = AccountProvider.GetStringF();
@@ -726,7 +726,7 @@ internal sealed class BackfillPage : FormBase
 		{
 			this.mChanged = false;
 			AccountProvider.SetStringF(txtSLTradeReportPath.Text);
-			DelimitedStore.WriteEntry(this.gpPath.Text);
+			EntryStore.WriteValue(this.gpPath.Text);
 			AccountProvider.SetStringG(this.txtHKPath.Text);
 		}
 

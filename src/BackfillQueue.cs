@@ -96,9 +96,12 @@ internal sealed class BackfillQueue : DataProviderBase
 				{
 					break;
 				}
-				QueuedEvent item = _queue[0];
+				// Taken and removed under one lock, so an Enqueue that drops a stale request
+				// cannot slip in between.
+				QueuedEvent item = null;
 				lock (this)
 				{
+					item = _queue[0];
 					_queue.RemoveAt(0);
 				}
 				if (item != null)

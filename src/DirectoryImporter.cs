@@ -17,7 +17,7 @@ internal sealed class DirectoryImporter {
 		if(string.IsNullOrEmpty(path) || !Directory.Exists(path)) {
 			// If the setting is empty or the folder is missing, this fallback is stored back into
 			// the setting before use.
-			path = IntegrityChecker.byh();
+			path = IntegrityChecker.GetHKData();
 			AccountProvider.SetStringG(path);
 		}
 		

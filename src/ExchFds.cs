@@ -45,37 +45,37 @@ internal sealed class WatchlistService : DataProviderBase
         exchSegment = exchSeg;
         if (exchSeg == EntryKind.FnODirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130629612));
             return;
         }
         else if (exchSeg == EntryKind.MCXDirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130620576));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130620576));
             return;
         }
         else if (exchSeg == EntryKind.NCDEXDirect)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130621495));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130621495));
             return;
         }
         else if (exchSeg == EntryKind.CurrencyDer)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130619053));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130619053));
             return;
         }
         else if (exchSeg == EntryKind.Equity)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130629612));
             return;
         }
         else if (exchSeg == EntryKind.Forex)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130624236));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130624236));
             return;
         }
         else if (exchSeg == EntryKind.Yahoo)
         {
-            sessionFilter = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
+            sessionFilter = SettingsCache.GetExchangeFilter(StringTable.LookupString(130629612));
             return;
         }
     }

@@ -54,7 +54,7 @@ internal sealed class SymbolSeries : IDisposable
         string exchange = StringTable.LookupString(130558792);
         if (ClientTag.IsOfflineAllowed)
         {
-            exchange = IntegrityChecker.GetExchangePath();
+            exchange = IntegrityChecker.GetFolderName();
         }
         path = Path.Combine(path, StringTable.LookupString(130558841));
         path = Path.Combine(path, exchange);

@@ -14,7 +14,7 @@ internal sealed class ForecastReader
     {
         Logger.WriteMessage(LogLevel.Info, "Requesting MapFile Data from Server", new object[0]);
         string isid = symbolId;
-        MarketSessionFilter platInfo = SymbolCatalog.GetSymbol(symbolId);
+        MarketSessionFilter platInfo = SettingsCache.GetExchangeFilter(symbolId);
         long currentUnixTime = TimeHelper.UnixTimeMilliseconds();
         if (string.IsNullOrEmpty(server) || string.IsNullOrEmpty(isid))
         {
@@ -339,7 +339,7 @@ internal sealed class ForecastReader
                                 // Only new records whose minute of day lies inside the symbol's
                                 // window, bounds included, are added; merged rows also take the
                                 // logging branch.
-                                if (isNew && ((minuteOfDay >= platInfo.GetSettings().vu()) && (minuteOfDay <= platInfo.GetSettings().vv())))
+                                if (isNew && ((minuteOfDay >= platInfo.GetSettings().FirstValue()) && (minuteOfDay <= platInfo.GetSettings().SecondValue())))
                                 {
                                     list.Add(mapData);
                                 }

@@ -425,7 +425,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
                 List<HistoryRecord> fresh = null;
                 if (string.Compare(originalExchange, StringTable.LookupString(130629612), true) == 0)
                 {
-                    MarketSessionFilter session = SymbolCatalog.GetSymbol(StringTable.LookupString(130629612));
+                    MarketSessionFilter session = SettingsCache.GetExchangeFilter(StringTable.LookupString(130629612));
                     string contract = null;
                     string baseName = null;
                     symbol = SymbolMap.FindKey(symbol);
@@ -655,7 +655,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
                 if (string.Compare(originalExchange, StringTable.LookupString(130620576), true) == 0)
                 {
-                    MarketSessionFilter session = SymbolCatalog.GetSymbol(StringTable.LookupString(130620576));
+                    MarketSessionFilter session = SettingsCache.GetExchangeFilter(StringTable.LookupString(130620576));
                     symbol = SymbolMap.FindKey(symbol);
                     string mapped = null;
                     Hashtable labels = TimetableCache.GetLabels();
@@ -742,7 +742,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
                 if (string.Compare(originalExchange, StringTable.LookupString(130621495), true) == 0)
                 {
-                    MarketSessionFilter session = SymbolCatalog.GetSymbol(StringTable.LookupString(130621495));
+                    MarketSessionFilter session = SettingsCache.GetExchangeFilter(StringTable.LookupString(130621495));
                     symbol = SymbolMap.FindKey(symbol);
                     symbol = StringTable.LookupString(130621495) + symbol;
                     bool closed = false;
@@ -770,7 +770,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
                 if (string.Compare(originalExchange, StringTable.LookupString(130619053), true) == 0)
                 {
-                    MarketSessionFilter session = SymbolCatalog.GetSymbol(StringTable.LookupString(130619053));
+                    MarketSessionFilter session = SettingsCache.GetExchangeFilter(StringTable.LookupString(130619053));
                     symbol = SymbolMap.FindKey(symbol);
                     symbol = originalExchange + symbol;
                     bool weekend = false;
@@ -798,7 +798,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
                 if (string.Compare(originalExchange, StringTable.LookupString(130624236), true) == 0)
                 {
-                    MarketSessionFilter session = SymbolCatalog.GetSymbol(StringTable.LookupString(130624236));
+                    MarketSessionFilter session = SettingsCache.GetExchangeFilter(StringTable.LookupString(130624236));
                     symbol = SymbolMap.FindKey(symbol);
                     symbol = originalExchange + symbol;
 

@@ -82,6 +82,41 @@ internal static class IntegrityChecker
     {
     }
 
+    /// <summary>
+    /// Whether the program was started by its installer to finish an update, with the update
+    /// switch on its command line. The setup wizard then hands over to the data installer.
+    /// </summary>
+    internal static bool byi()
+    {
+        return IsFlagged("update");
+    }
+
+    /// <summary>
+    /// No default folder of the outside data store is known, so the user chooses it: empty.
+    /// </summary>
+    internal static string GetHKData()
+    {
+        return string.Empty;
+    }
+
+    /// <summary>
+    /// A monthly expiry the exchange moved: the dated value listed in the settings file's custom
+    /// expiry section for the same year and month. False when none is listed.
+    /// </summary>
+    internal static bool TryGetOverrideDate(DateTime expiry, out DateTime moved)
+    {
+        foreach (DateLabel entry in ExchangeRegistry.LoadDatedValues(ReferenceDataKind.FNOCustomExpiry.ToString()))
+        {
+            if (entry.Stamp().Year == expiry.Year && entry.Stamp().Month == expiry.Month)
+            {
+                moved = entry.Stamp();
+                return true;
+            }
+        }
+        moved = expiry;
+        return false;
+    }
+
     private static bool ReadServerDate(string url, out DateTime utc)
     {
         utc = DateTime.MinValue;

@@ -254,7 +254,7 @@ internal sealed class AlertOptionsPanel : FormBase
         string text = AccountProvider.GetStringF();
         if (string.IsNullOrEmpty(text))
         {
-            text = IntegrityChecker.GetAppDataPath();
+            text = ConfigStore2.GetFolderPath();
             text = Path.Combine(text, StringTable.LookupString(130634361));
             if (!Directory.Exists(text))
             {

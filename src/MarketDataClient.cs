@@ -363,7 +363,7 @@ private void StartNorthStarProc(object state)
             string sNorthStarDirectory = AccountProvider.GetTokenC();
             if (!Directory.Exists(sNorthStarDirectory))
             {
-                sNorthStarDirectory = IntegrityChecker.GetInstallFolder();
+                sNorthStarDirectory = IntegrityChecker.GetInstallDirectory();
                 sNorthStarDirectory = Path.Combine(sNorthStarDirectory, StringTable.LookupString(130633929));
                 sNorthStarDirectory = Path.Combine(sNorthStarDirectory, StringTable.LookupString(130624841));
                 sNorthStarDirectory = Path.Combine(sNorthStarDirectory, StringTable.LookupString(130626795));
@@ -377,7 +377,7 @@ private void StartNorthStarProc(object state)
             // tried, and nothing is started if that also fails.
             if (string.IsNullOrEmpty(sNorthStarFolderPath) || !File.Exists(sNorthStarFolderPath))
             {
-                sNorthStarFolderPath = AppPaths.CopyConfigFile();
+                sNorthStarFolderPath = ProcessLauncher.FindInstallPath();
                 if (string.IsNullOrEmpty(sNorthStarFolderPath) || !File.Exists(sNorthStarFolderPath))
                     return;
             }

@@ -1,8 +1,8 @@
 /// <summary>
 /// Fixed texts of the Indian-market feeds: segment and instrument codes, the symbol-list request,
 /// the server's reply when it has no contracts, and the symbol-mapping page's messages. They are
-/// constants because the code switches on them; the segment codes are upper case because they are
-/// matched against upper-cased text.
+/// constants because the code switches on them; the segment codes and the download-config choices are
+/// upper case because they are matched against upper-cased text (the choices are SettingsForm2's combo items).
 /// </summary>
 internal static class MartketStrings
 {
@@ -31,18 +31,18 @@ internal static class MartketStrings
 
     internal const string NIFTY = "NIFTY";
     internal const string BANKNIFTY = "BANKNIFTY";
-    internal const string M_NIFTY = "MINIFTY";
-    internal const string C_USDINR = "USDINR";
-    internal const string C_EURINR = "EURINR";
-    internal const string C_JPYINR = "JPYINR";
-    internal const string Index = "Index";
-    internal const string FnO = "FnO";
+    internal const string M_NIFTY = "M_NIFTY";
+    internal const string C_USDINR = "C_USDINR";
+    internal const string C_EURINR = "C_EURINR";
+    internal const string C_JPYINR = "C_JPYINR";
+    internal const string Index = "INDEX";
+    internal const string FnO = "FNO";
     internal const string CDS = "CDS";
-    internal const string Comm = "Comm";
-    internal const string FnO100K = "FnO100K";
-    internal const string ComboType1 = "ComboType1";
-    internal const string ComboType2 = "ComboType2";
-    internal const string ComboType3 = "ComboType3";
+    internal const string Comm = "COMM";
+    internal const string FnO100K = "FNO100K";
+    internal const string ComboType1 = "COMBOTYPE1";
+    internal const string ComboType2 = "COMBOTYPE2";
+    internal const string ComboType3 = "COMBOTYPE3";
     internal const string MissingInput = "Choose an instrument, a contract and an exchange.";
     internal const string InvalidInput = "This contract does not trade for the chosen instrument.";
     internal const string IsWrong = " is not a valid choice.";

@@ -56,10 +56,10 @@ internal sealed class PathSetupForm2 : FormBase
         lblFolderPath.Text = StringTable.LookupString(130635626);
 
         // The second default folder is used only when the first is null or empty.
-        string configuredPath = DefaultPaths.bxw();
+        string configuredPath = ConfigStore2.GetFolderPath();
         if (string.IsNullOrEmpty(configuredPath))
         {
-            configuredPath = DefaultPaths.bxv();
+            configuredPath = IntegrityChecker.GetInstallDirectory();
         }
         txFolerPath.Text = configuredPath;
     }

@@ -22,7 +22,7 @@ internal sealed class PathSetupPanel : FormBase {
         host = p;
         InitializeComponent();
 
-        string tempPath = AppPaths.GetLogFolder();
+        string tempPath = ConfigStore2.GetFolderPath();
         // For product id 84, the default folder is replaced by a fixed lookup string.
         if (ClientTag.ProductId == 84)
             tempPath = StringTable.LookupString(130635423);

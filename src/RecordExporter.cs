@@ -33,11 +33,11 @@ internal sealed class RecordExporter
 		string exchange = config.GetValue().ToUpper();
 		if (exchange == "MCX")
 		{
-			symbolList = WebDownloader.DownloadString(AppPaths2.GetServerUrl() + "MCXFilesInUpdate");
+			symbolList = WebDownloader.DownloadString(ServerLocator.GetServerUrl() + "MCXFilesInUpdate");
 		}
 		else if (exchange == "NCDEX")
 		{
-			symbolList = WebDownloader.DownloadString(AppPaths2.GetServerUrl() + "NCDEXFilesInUpdate");
+			symbolList = WebDownloader.DownloadString(ServerLocator.GetServerUrl() + "NCDEXFilesInUpdate");
 		}
 		char[] separators = new char[1];
 		separators[0] = ',';
@@ -190,17 +190,17 @@ internal sealed class RecordExporter
 	{
 		// Both exchanges use the same URL template. Any other exchange returns an empty list and
 		// makes no request.
-		string url = AppPaths2.GetServerUrl() + "MCXFNOUpdate";
+		string url = ServerLocator.GetServerUrl() + "MCXFNOUpdate";
 		string fileName = null;
 		List<DataRecord> list = new List<DataRecord>();
 		string upperExchange = exchange.ToUpper();
 		if (upperExchange == "MCX")
 		{
-			url = AppPaths2.GetServerUrl() + "MCXFNOUpdate";
+			url = ServerLocator.GetServerUrl() + "MCXFNOUpdate";
 		}
 		else if (upperExchange == "NCDEX")
 		{
-			url = AppPaths2.GetServerUrl() + "MCXFNOUpdate";
+			url = ServerLocator.GetServerUrl() + "MCXFNOUpdate";
 		}
 		else
 		{

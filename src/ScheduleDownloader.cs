@@ -61,7 +61,7 @@ internal sealed class ScheduleDownloader
             DateTime chkDate;
             // An adjusted date from IntegrityChecker takes precedence, and the holiday list is not
             // consulted for that slot.
-            if (IntegrityChecker.TryGetAdjustedDate(tmpDay, out chkDate))
+            if (IntegrityChecker.TryGetOverrideDate(tmpDay, out chkDate))
             {
                 results[i] = chkDate;
                 continue;

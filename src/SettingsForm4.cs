@@ -28,7 +28,7 @@ internal sealed class SettingsForm4 : FormBase
         this.host = host;
         this.InitializeComponent();
         this.folderPath.Text = AppPaths.GetInstallFolder();
-        this.filePath.Text = AppPaths.CopyConfigFile();
+        this.filePath.Text = ProcessLauncher.FindInstallPath();
     }
 
     public override object HandleFeedCommand(EventKind kind, int code, object sender, object data)

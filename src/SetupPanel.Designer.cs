@@ -97,7 +97,7 @@ sealed class SetupPanel : FormBase
             string filePath = AccountProvider.GetTokenD();
             if (string.IsNullOrEmpty(filePath))
             {
-                filePath = AppPaths.CopyConfigFile();
+                filePath = ProcessLauncher.FindInstallPath();
                 AccountProvider.SaveTokenPairAlt(filePath);
             }
 
@@ -1026,7 +1026,7 @@ sealed class SetupPanel : FormBase
 
             if (string.IsNullOrEmpty(path))
             {
-                path = DefaultPaths.GetDataRoot();
+                path = ConfigStore2.GetFolderPath();
 
                 if (!string.IsNullOrEmpty(path) && Directory.Exists(path))
                 {

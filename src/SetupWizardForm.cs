@@ -207,7 +207,7 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
     private void LaunchInstaller()
     {
         string str;
-        str = IntegrityChecker.fho();
+        str = IntegrityChecker.GetInstallDirectory();
         bool isUpdate = IntegrityChecker.byi();
         if (isUpdate)
         {

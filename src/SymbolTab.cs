@@ -346,7 +346,7 @@ internal sealed class BarAggregator2
           foreach (HistoryRecord record in records)
           {
               System.DateTime time = new System.DateTime((int)record.GetYear(), (int)record.GetMonth(), (int)record.GetDay(), (int)record.GetHour(), (int)record.GetMinute(), (int)record.GetSecond(), (int)record.GetMillisecond());
-              MarketSessionFilter filter = SymbolCatalog.GetSymbol(record.GetSymbol());
+              MarketSessionFilter filter = SettingsCache.GetExchangeFilter(record.GetSymbol());
               // Records whose symbol matches this one skip the session check entirely.
               if (string.Compare(record.GetSymbol(), StringTable.LookupString(130624236), true) != 0)
               {
@@ -714,7 +714,7 @@ internal sealed class QuoteImporter
           reader = new StreamReader(tempFile);
           // Returning here still runs the finally block, which closes the reader and deletes the
           // temporary file.
-          if ((filter = SymbolCatalog.GetSymbol(source)) == null)
+          if ((filter = SettingsCache.GetExchangeFilter(source)) == null)
           {
               Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130658882), new object[] { source });
               return records;
@@ -749,13 +749,13 @@ internal sealed class QuoteImporter
           // When the header value is not a number, offset comes from the session settings instead.
           if (!long.TryParse(fields[1], out offset))
           {
-              offset = filter.GetSettings().vw() * 60;
+              offset = filter.GetSettings().ThirdValue() * 60;
           }
           // For this source the header offset is always replaced by the one from the session
           // settings.
           if (string.Compare(sourceName, StringTable.LookupString(130624236), true) == 0)
           {
-              offset = filter.GetSettings().vw() * 60;
+              offset = filter.GetSettings().ThirdValue() * 60;
           }
           while ((line = reader.ReadLine()) != null)
           {
@@ -819,7 +819,7 @@ internal sealed class QuoteImporter
                       // Minute of the day, for example 09:15 gives 555; both ends of the session
                       // window are inclusive.
                       int minuteOfDay = (barTime.Hour * 60) + barTime.Minute;
-                      if ((minuteOfDay >= filter.GetSettings().vu()) && (minuteOfDay <= filter.GetSettings().vv()))
+                      if ((minuteOfDay >= filter.GetSettings().FirstValue()) && (minuteOfDay <= filter.GetSettings().SecondValue()))
                       {
                           HistoryRecord item = new HistoryRecord();
                           item.SetName(symbol);

@@ -699,7 +699,7 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	private string GetSymbolFilePath()
 	{
-	string text = IntegrityChecker.GetDataFolder();
+	string text = ConfigStore2.GetFolderPath();
 	text = Path.Combine(text, StringTable.LookupString(130566134));
 	return text;
 	}

@@ -192,7 +192,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 			foreach (ItemKey current in this.entries)
 			{
 				bool isOpen = false;
-				MarketSessionFilter session = SymbolCatalog.GetSymbol(current.GetGroup());
+				MarketSessionFilter session = SettingsCache.GetExchangeFilter(current.GetGroup());
 				if (session != null)
 				{
 					isOpen = session.IsOpenNow();

@@ -83,7 +83,7 @@ internal sealed class PathSetupForm : Form
     {
         InitializeComponent();
         string folder = AppPaths.GetInstallFolder();
-        string file = AppPaths.CopyConfigFile();
+        string file = ProcessLauncher.FindInstallPath();
 
         folderpath.Text = folder;
         filepath.Text = file;

@@ -139,10 +139,10 @@ internal sealed class ZenranixWriter : IDisposable
 		System.Security.Principal.WindowsPrincipal AdministratorPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
 		bool HasAdministratorRights = AdministratorPrincipal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
 
-		bool sys64bit = IntegrityChecker.Is64BitSystem();
-		bool func64bit = IntegrityChecker.Is64BitFunc();
+		bool sys64bit = Environment.Is64BitOperatingSystem;
+		bool func64bit = Environment.Is64BitProcess;
 
-		// On a 64-bit system where Is64BitFunc is true, the 64-bit variant does the whole job,
+		// On a 64-bit system in a 64-bit process, the 64-bit variant does the whole job,
 		// including its own rights check.
 		if (sys64bit == true)
 		{
@@ -250,9 +250,6 @@ internal sealed class ZenranixWriter : IDisposable
 
 		System.Security.Principal.WindowsPrincipal AdministratorPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
 		bool HasAdministratorRights = AdministratorPrincipal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
-
-		IntegrityChecker.Is64BitSystem();
-		IntegrityChecker.Is64BitFunc();
 
 		if (!HasAdministratorRights)
 		{
@@ -985,11 +982,11 @@ internal sealed class ZenranixWriter : IDisposable
 
 				if (writer.get_bSymbolExistsEx2(containerReference, MyInterval) == false)
 				{
-					MarketSessionFilter containerSource2 = SymbolCatalog.GetSymbol(containerSource);
-					// IntervalStart and IntervalEnd are treated as minutes and turned into hhmm
+					MarketSessionFilter containerSource2 = SettingsCache.GetExchangeFilter(containerSource);
+					// FirstValue and SecondValue are treated as minutes and turned into hhmm
 					// integers: 570 gives 9 h 30 min, "0930", then 930; 960 gives 1600.
-					int HH = containerSource2.GetSettings().IntervalStart();
-					int MM = containerSource2.GetSettings().IntervalEnd();
+					int HH = containerSource2.GetSettings().FirstValue();
+					int MM = containerSource2.GetSettings().SecondValue();
 					int CC = HH / 60;
 					int DD = MM / 60;
 					HH = HH - (CC * 60);

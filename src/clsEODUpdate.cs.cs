@@ -364,7 +364,7 @@ internal sealed class HistoryCommandHandler : DataProviderBase
             return;
         }
 
-        MarketSessionFilter oFilter = SymbolCatalog.GetSymbol(oEntry.GetValue());
+        MarketSessionFilter oFilter = SettingsCache.GetExchangeFilter(oEntry.GetValue());
         // The check uses server time, not local time. Weekends and hours before 9 on the server
         // clock are rejected; for example, 08:30 server time on a Monday logs an error and
         // returns.

@@ -37,6 +37,40 @@ public class HistoryTests
     }
 
     [Fact]
+    public void BackfillQueueHandsOnOnlyTheNewestRequestPerSymbol()
+    {
+        RecordingHost form = new RecordingHost();
+        EventRouter.Register(form);
+        BackfillQueue queue = new BackfillQueue();
+        MethodInfo enqueue = typeof(BackfillQueue).GetMethod("Enqueue", BindingFlags.NonPublic | BindingFlags.Instance);
+        try
+        {
+            // Held as one burst, so the worker takes none of them before the last arrives.
+            lock (queue)
+            {
+                enqueue.Invoke(queue, new object[] { EventKind.Backfill_Int, 5, this, Request("INFY") });
+                enqueue.Invoke(queue, new object[] { EventKind.Backfill_Int, 7, this, Request("TCS") });
+                enqueue.Invoke(queue, new object[] { EventKind.Backfill_Int, 9, this, Request("infy") });
+            }
+            for (int i = 0; i < 50 && form.Calls.Count < 2; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(600);
+
+            Assert.Equal(2, form.Calls.Count);
+            Assert.Equal(new object[] { EventKind.Backfill, 7 }, new[] { form.Calls[0][0], form.Calls[0][1] });
+            Assert.Equal(new object[] { EventKind.Backfill, 9 }, new[] { form.Calls[1][0], form.Calls[1][1] });
+            Assert.Equal("infy", ((ItemKey)((object[])form.Calls[1][2])[0]).GetName());
+        }
+        finally
+        {
+            typeof(BackfillQueue).GetField("_stop", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queue, true);
+            EventRouter.Register(null);
+        }
+    }
+
+    [Fact]
     public void AttemptTrackerDownloadsEachStartOnceAndPausesAfterAnEmptyDownload()
     {
         string symbol = Guid.NewGuid().ToString();
@@ -84,6 +118,45 @@ public class HistoryTests
             Assert.Equal(3.5f, (float)rows[0]["close"].Value);
             Assert.Equal((byte)0, (byte)rows[1]["flag"].Value);
         }
+    }
+
+    [Fact]
+    public void SeriesFileOverwritesTheLastBarAndReadsBackEveryBar()
+    {
+        string folder = TempFolder();
+        FileHeader header = new FileHeader();
+        header.SetSymbol(string.Empty);
+        header.SetPeriod("INFY");
+        File.WriteAllBytes(Path.Combine(folder, "INFY2024.hst"), header.ToBytes());
+        DateTime time = new DateTime(2024, 3, 4, 9, 15, 0);
+
+        using (SymbolSeries series = new SymbolSeries(folder, "INFY2024.hst"))
+        {
+            foreach (DateTime t in new[] { time, time.AddMinutes(1), time.AddMinutes(1), time.AddMinutes(2) })
+            {
+                Bar bar = new Bar();
+                bar.Time(t);
+                series.AppendRecord(bar);
+            }
+        }
+
+        FileHeader read;
+        List<Bar> bars = SymbolSeries.ReadRecords(folder, "INFY2024.hst", out read);
+        Assert.Equal("INFY", read.GetPeriod());
+        Assert.Equal(new[] { time, time.AddMinutes(1), time.AddMinutes(2) }, bars.ConvertAll(b => b.Time()));
+    }
+
+    [Fact]
+    public void PayloadCodecUnpacksAServerReply()
+    {
+        byte[] data = System.Text.Encoding.ASCII.GetBytes("INFY,20240304,1510.5,1522,1501.25,1519.75,120000\r\n");
+        MemoryStream packed = new MemoryStream();
+        LzmaEncoder encoder = new LzmaEncoder();
+        encoder.SaveToStream(packed);
+        packed.Write(BitConverter.GetBytes((long)data.Length), 0, 8);
+        encoder.CopyStream(new MemoryStream(data), packed, -1, -1, null);
+
+        Assert.Equal(data, PayloadCodec.Decompress(packed.ToArray()));
     }
 
     [Fact]

@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using Xunit;
 
+[Collection("EventRouter")]
 public class LiveFeedTests
 {
+    private sealed class Panel : DataProviderBase
+    {
+    }
+
     private static TrackRecord Quote(string title, float prior, float price, float delta, bool locked)
     {
         TrackRecord record = new TrackRecord();
@@ -21,6 +26,90 @@ public class LiveFeedTests
         TickMessage message = new TickMessage();
         message.SetItems(new List<TrackRecord>(records));
         return message;
+    }
+
+    private static HistoryRecord Minute(int minute, float open, float high, float low, float close)
+    {
+        HistoryRecord record = new HistoryRecord();
+        record.SetName("infy");
+        record.SetSymbol("NSE");
+        record.SetYear(2024);
+        record.SetMonth(3);
+        record.SetDay(15);
+        record.SetHour(9);
+        record.SetMinute((byte)minute);
+        record.SetSecond(40);
+        record.SetOpen(open);
+        record.SetHigh(high);
+        record.SetLow(low);
+        record.SetClose(close);
+        record.SetVolume(500f);
+        return record;
+    }
+
+    private static double[] Prices(Bar bar)
+    {
+        byte[] bytes = bar.Serialize();
+        Assert.Equal(Bar.RecordSize(), bytes.Length);
+        return new[] { BitConverter.ToDouble(bytes, 4), BitConverter.ToDouble(bytes, 12), BitConverter.ToDouble(bytes, 20), BitConverter.ToDouble(bytes, 28), BitConverter.ToDouble(bytes, 36) };
+    }
+
+    [Fact]
+    public void BarsWriteOpenLowHighCloseVolumeAndDropInconsistentRows()
+    {
+        List<HistoryRecord> records = new List<HistoryRecord> { Minute(31, 10f, 12f, 9f, 11f), Minute(32, 10f, 9f, 12f, 11f) };
+        List<Bar> bars = BarAggregator.ToSummaryRows(records);
+        Assert.Single(bars);
+        Assert.Equal(new double[] { 10, 9, 12, 11, 500 }, Prices(bars[0]));
+        Assert.Equal(new DateTime(2024, 3, 15, 9, 31, 0), Bar.Deserialize(0, bars[0].Serialize()).Time());
+
+        List<Tick> ticks = new List<Tick> { new Tick("INFY", "NSE", new DateTime(2024, 3, 15, 9, 31, 0), 10f, 12f, 9f, 11f, 500f, 0f), new Tick("X", "NSE", DateTime.Now, 10f, 9f, 12f, 11f, 1f, 0f) };
+        bars = BarAggregator.ToSummaryRows(ticks);
+        Assert.Single(bars);
+        Assert.Equal(new double[] { 10, 9, 12, 11, 500 }, Prices(bars[0]));
+        Assert.Null(Bar.Deserialize(1, bars[0].Serialize()));
+    }
+
+    [Fact]
+    public void QuoteSubscriptionsAreListedAndDroppedByTheirHost()
+    {
+        WatchlistManager manager = WatchlistManager.GetInstance();
+        Panel panel = new Panel();
+        manager.AddEntry(Message(Quote("VOD.L", 0f, 1f, 0f, false)), "quotes", panel, int.MaxValue, SourceKind.Stock);
+        try
+        {
+            Assert.Contains(manager.GetWatchEntries(), key => key.GetCode() == "VOD.L" && key.GetGroup() == "NSE");
+        }
+        finally
+        {
+            manager.RemoveEntries(panel);
+        }
+        Assert.DoesNotContain(manager.GetWatchEntries(), key => key.GetCode() == "VOD.L");
+    }
+
+    [Fact]
+    public void QuoteTimesShiftByTheMarketOfTheSymbolSuffix()
+    {
+        Assert.Equal(0, MarketCodeResolver.GetMarketCode("VOD.L"));
+        Assert.Equal(19800, MarketCodeResolver.GetMarketCode("infy.ns"));
+        Assert.True(MarketCodeResolver.GetMarketCode("ABC.ZZ") <= -36000);
+    }
+
+    [Fact]
+    public void ScriptGuardHoldsItsNameForOneHolderUntilDisposed()
+    {
+        ScriptHost first = new ScriptHost("live-feed-test");
+        Assert.False(SessionTracker.Lock(first));
+        first.Dispose();
+
+        // Still held, this would wait a minute and throw.
+        ScriptHost second = new ScriptHost("live-feed-test");
+        first.Dispose();
+        SessionTracker.Release(first);
+        Assert.False(SessionTracker.Lock(first));
+        second.Dispose();
+        Assert.True(SessionTracker.Lock(first));
+        SessionTracker.Release(first);
     }
 
     [Fact]

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 
 public class MainWindowTests
@@ -45,5 +48,37 @@ public class MainWindowTests
 
         Assert.Empty(session.Calls);
         Assert.Single(writer.Calls);
+    }
+
+    /// <summary>
+    /// A main form whose constructor has not run (it starts with a string lookup), holding only the
+    /// licence state given.
+    /// </summary>
+    private static MainForm2 FormWithLicence(bool authorized, LicenseStatus status, EntryKind features, DateTime buildExpiry)
+    {
+        MainForm2 form = (MainForm2)FormatterServices.GetUninitializedObject(typeof(MainForm2));
+        GC.SuppressFinalize(form);
+        foreach (KeyValuePair<string, object> field in new Dictionary<string, object> { { "isAuthorized", authorized }, { "licenseStatus", status }, { "enabledFeatures", features }, { "buildExpiry", buildExpiry } })
+        {
+            typeof(MainForm2).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, field.Value);
+        }
+        return form;
+    }
+
+    [Fact]
+    public void MainFormDispatchesNothingUntilTheLicenceHasStartedItsServices()
+    {
+        MainForm2 form = FormWithLicence(false, LicenseStatus.Allow, EntryKind.Equity, DateTime.Now.AddDays(30));
+
+        Assert.Null(form.HandleFeedCommand(EventKind.GetMainWindow, -1, null, null));
+    }
+
+    [Fact]
+    public void LifetimeLicenceOutlivesTheBuildExpiry()
+    {
+        MainForm2 form = FormWithLicence(true, LicenseStatus.Allow, EntryKind.LifeTimePackage, DateTime.Now.AddDays(-1));
+
+        Assert.Same(form, form.HandleFeedCommand(EventKind.GetMainWindow, -1, null, null));
+        Assert.True(form.IsAuthorized());
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using Xunit;
 
+[Collection("EventRouter")]
 public class SharedTypesTests
 {
     private sealed class RecordingHost : DataProviderBase
