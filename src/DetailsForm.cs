@@ -11,7 +11,6 @@ sealed partial class DetailsForm
 {
   string version = string.Empty;
   string program = string.Empty;
-  EntryKind kind = EntryKind.Invalid;
 
   /// <summary>
   /// Builds the help window with the support page shown; the send and submission panels are created
@@ -21,7 +20,6 @@ sealed partial class DetailsForm
   {
     this.version = version;
     this.program = program;
-    this.kind = kind;
     InitializeComponent();
     txtProgram.Text = program;
     txtVersion.Text = version;
@@ -73,7 +71,7 @@ sealed partial class DetailsForm
     PageInfo browserPage = ResourceLookup.ReadSectionTwo();
     if (!string.IsNullOrEmpty(browserPage.Url))
     {
-      BrowserForm browserForm = new BrowserForm(version, program, kind, browserPage.Url);
+      AutoCloseBrowserForm browserForm = new AutoCloseBrowserForm(version, program);
       browserForm.Show();
       return;
     }

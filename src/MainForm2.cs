@@ -45,6 +45,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     private IWatchlistHost forexFeed;
     private IWatchlistHost yahooFeed;
     private WatchlistClient comboFeed;
+    private WatchlistUpdater worldFeed;
     private bool useSyncTimer;
 
     /// <summary>
@@ -1103,6 +1104,14 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         {
             this.comboFeed.StartDataJob(null, null, EventKind.Dispose, -1, null, null);
         }
+        if (this.worldFeed != null)
+        {
+            this.worldFeed.StartDataJob(null, null, EventKind.Dispose, -1, null, null);
+        }
+        if (this.marketDataClient != null)
+        {
+            this.marketDataClient.StartDataJob(null, null, EventKind.Dispose, -1, null, null);
+        }
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130662419), new object[0]);
     }
 
@@ -1148,6 +1157,10 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
             {
                 this.fnoFeed.StartDataJob(null, null, EventKind.Timer, -1, null, null);
             }
+            if (this.worldFeed != null)
+            {
+                this.worldFeed.StartDataJob(null, null, EventKind.Timer, -1, null, null);
+            }
         }
         else
         {
@@ -1178,6 +1191,10 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
             if ((this.enabledFeatures & EntryKind.FnODirect) == EntryKind.FnODirect && this.fnoFeed != null && !ClientTag.FnoDirectEnabled)
             {
                 this.fnoFeed.HandleFeedCommand(EventKind.Timer, -1, null, null);
+            }
+            if (this.worldFeed != null)
+            {
+                this.worldFeed.HandleFeedCommand(EventKind.Timer, -1, null, null);
             }
         }
     }
@@ -1372,6 +1389,10 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         if (this.yahooFeed != null)
                         {
                             this.yahooFeed.HandleFeedCommand(kind, -1, this, null);
+                        }
+                        if (this.worldFeed != null)
+                        {
+                            this.worldFeed.HandleFeedCommand(kind, -1, this, null);
                         }
                         this.historyProvider.HandleFeedCommand(kind, -1, this, null);
                         this.dashboard.HandleFeedCommand(kind, -1, this, null);
@@ -1786,7 +1807,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         List<ItemKey> items = null;
         object reply = null;
         IWatchlistHost[] feeds = new IWatchlistHost[] { this.mcxFeed, this.fnoFeed, this.equityFeed, this.forexFeed,
-            this.ncdexFeed, this.currencyFeed, this.yahooFeed, this.comboFeed };
+            this.ncdexFeed, this.currencyFeed, this.yahooFeed, this.comboFeed, this.worldFeed };
         // The array order sets precedence: when two feeds report the same code, differing only in
         // letter case, the first feed's item is kept. Example: "abc" from the MCX feed and "ABC"
         // from the equity feed give only the MCX item.
@@ -1930,7 +1951,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                 }
                 else
                 {
-                    FeedbackForm frm = new FeedbackForm(this.licenseId);
+                    CodeDisplayForm frm = new CodeDisplayForm(this.licenseId, false, null);
                     frm.ShowDialog();
                 }
                 ok = false;
@@ -2204,6 +2225,9 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                 {
                     this.yahooFeed = new WatchlistService(EntryKind.Yahoo);
                 }
+                // The world indices and the current watchlist are polled through the Yahoo
+                // session as well.
+                this.worldFeed = new WatchlistUpdater();
             }
         }
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130664017), new object[0]);

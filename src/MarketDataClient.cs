@@ -373,8 +373,8 @@ private void StartNorthStarProc(object state)
                 return;
 
             string sNorthStarFolderPath = AccountProvider.GetTokenD();
-            // The executable path must name an existing file; otherwise a copied config path is
-            // tried, and nothing is started if that also fails.
+            // The executable path must name an existing file; otherwise the installed program's
+            // executable is tried, and nothing is started if that also fails.
             if (string.IsNullOrEmpty(sNorthStarFolderPath) || !File.Exists(sNorthStarFolderPath))
             {
                 sNorthStarFolderPath = ProcessLauncher.FindInstallPath();
