@@ -82,6 +82,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     /// </summary>
     public MainForm2()
     {
+        // Registered first, so that commands the services send while they are built reach it.
+        EventRouter.Register(this);
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130665877), new object[0]);
         EventRouter.HandleSplashCommand(StringTable.LookupString(130665870));
         this.InitializeComponent();

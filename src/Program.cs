@@ -214,8 +214,6 @@ internal static class Program
     private static void Main()
     {
         StartupGuard.RunStartupChecks();
-        MainForm2 form = new MainForm2();
-        EventRouter.Register(form);
-        System.Windows.Forms.Application.Run(form);
+        System.Windows.Forms.Application.Run(new MainForm2());
     }
 }
