@@ -1,0 +1,5 @@
+internal enum CommandArgs
+{
+    Backfill = 0,
+    Work = 1,
+}
