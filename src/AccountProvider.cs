@@ -1395,16 +1395,6 @@ internal sealed class AccountProvider : ConfigStore2
     }
     #endregion
 
-    #region GetApplicationPath
-    /// <summary>
-    /// The charting program's executable as stored in its own section; null when none is stored.
-    /// </summary>
-    public static string GetApplicationPath()
-    {
-        return ReadSettingValues("ApplicationPath", new string[] { StringTable.LookupString(130629184) })[0];
-    }
-    #endregion
-
     #region ReadSettingValues
     protected static string[] ReadSettingValues(string section, string[] keys)
     {

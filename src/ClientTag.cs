@@ -23,7 +23,7 @@ internal sealed class ClientTag : ConfigStore2
     public static int ProductId = ConstantTable.Option05;
     public static bool IsDemoMode = false;
     /// <summary>
-    /// The program's version, the one sent with licence requests.
+    /// The running program's version; DetailsForm names its page cache files with it.
     /// </summary>
     public static Version AppVersion = Assembly.GetExecutingAssembly().GetName().Version;
     public static bool McxDirectEnabled = true;

@@ -4,7 +4,7 @@
 internal static class ConstantTable
 {
     /// <summary>
-    /// The edition id ClientTag.ProductId starts with: 0 is the base product.
+    /// The edition id ClientTag.ProductId starts with. No edition is built in here, so it is 0.
     /// </summary>
     internal static int Option05 = 0;
 }

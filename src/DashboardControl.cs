@@ -92,9 +92,8 @@ internal sealed class DashboardControl : FormBase
             case EventKind.GetTickerList:
                 result = this.tickerWatchPanel.HandleFeedCommand(kind, code, arg1, arg2);
                 break;
-            case EventKind.SetAllert:
             case EventKind.ContinueAlert:
-                // Price alerts live in the ticker panel; ContinueAlert comes back from AlertPopup.
+                // AlertPopup sends the limits of a price alert, which the ticker panel keeps.
                 this.tickerWatchPanel.HandleFeedCommand(kind, code, arg1, arg2);
                 break;
             case EventKind.GetWatchlist:

@@ -16,7 +16,7 @@ internal sealed class DataFeed : DataProviderBase
 
     /// <summary>
     /// TickData adds the message to the open bars and writes the changed ones; Backfill rewrites
-    /// each symbol's file tail from the bars it is given; ConfigChange rereads the folder;
+    /// the symbol's file tail from the bars of one backfill; ConfigChange rereads the folder;
     /// Dispose closes the files.
     /// </summary>
     public override object HandleFeedCommand(EventKind kind, int code, object sender, object data)
@@ -26,25 +26,21 @@ internal sealed class DataFeed : DataProviderBase
             switch (kind)
             {
                 case EventKind.TickData:
-                    TickMessage message = data as TickMessage;
-                    if (message != null)
+                    this.aggregator.AddRecords((TickMessage)data);
+                    foreach (Tick tick in this.aggregator.GetPendingRecords())
                     {
-                        this.aggregator.AddRecords(message);
-                        foreach (Tick tick in this.aggregator.GetPendingRecords())
+                        foreach (Bar bar in BarAggregator.ToSummaryRows(new List<Tick> { tick }))
                         {
-                            foreach (Bar bar in BarAggregator.ToSummaryRows(new List<Tick> { tick }))
-                            {
-                                this.GetFile(tick.title.ToUpper(), bar.Time().Year).AppendRecord(bar);
-                            }
+                            this.GetFile(tick.title.ToUpper(), bar.Time().Year).AppendRecord(bar);
                         }
-                        this.aggregator.ClearPendingFlags();
                     }
+                    this.aggregator.ClearPendingFlags();
                     break;
                 case EventKind.Backfill:
                     List<HistoryRecord> records = data as List<HistoryRecord>;
-                    if (records != null)
+                    if (records != null && records.Count > 0)
                     {
-                        this.WriteHistory(records);
+                        this.WriteHistory(records[0].GetName().ToUpper(), BarAggregator.ToSummaryRows(records));
                     }
                     break;
                 case EventKind.ConfigChange:
@@ -64,37 +60,24 @@ internal sealed class DataFeed : DataProviderBase
     }
 
     /// <summary>
-    /// The records of each symbol, in the order given, become bars; every run of bars in one year
-    /// replaces the tail of that year's file.
+    /// The bars of one symbol's backfill, in time order: every run of bars in one year replaces
+    /// the tail of that year's file.
     /// </summary>
-    private void WriteHistory(List<HistoryRecord> records)
+    private void WriteHistory(string symbol, List<Bar> bars)
     {
-        Dictionary<string, List<HistoryRecord>> bySymbol = new Dictionary<string, List<HistoryRecord>>();
-        foreach (HistoryRecord record in records)
+        List<Bar> run = new List<Bar>();
+        foreach (Bar bar in bars)
         {
-            string name = record.GetName().ToUpper();
-            if (!bySymbol.ContainsKey(name))
+            if (run.Count > 0 && run[0].Time().Year != bar.Time().Year)
             {
-                bySymbol.Add(name, new List<HistoryRecord>());
+                this.GetFile(symbol, run[0].Time().Year).ReplaceTail(run);
+                run = new List<Bar>();
             }
-            bySymbol[name].Add(record);
+            run.Add(bar);
         }
-        foreach (KeyValuePair<string, List<HistoryRecord>> pair in bySymbol)
+        if (run.Count > 0)
         {
-            List<Bar> run = new List<Bar>();
-            foreach (Bar bar in BarAggregator.ToSummaryRows(pair.Value))
-            {
-                if (run.Count > 0 && run[0].Time().Year != bar.Time().Year)
-                {
-                    this.GetFile(pair.Key, run[0].Time().Year).ReplaceTail(run);
-                    run = new List<Bar>();
-                }
-                run.Add(bar);
-            }
-            if (run.Count > 0)
-            {
-                this.GetFile(pair.Key, run[0].Time().Year).ReplaceTail(run);
-            }
+            this.GetFile(symbol, run[0].Time().Year).ReplaceTail(run);
         }
     }
 

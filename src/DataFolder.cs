@@ -15,27 +15,19 @@ internal static class DataFolder
     private const string Section = "Settings";
 
     /// <summary>
-    /// The exchanges ConfigStore maps the plug-in databases to, each once; null with the reason in
-    /// error when the store cannot be read.
+    /// The exchanges ConfigStore maps the plug-in databases to, each once. error stays null: a
+    /// store that cannot be read throws from ConfigStore.LoadEntries.
     /// </summary>
     internal static List<string> GetAllMappedExchanges(out string error)
     {
         error = null;
         List<string> exchanges = new List<string>();
-        try
+        foreach (ConfigEntry2 entry in ConfigStore.LoadEntries())
         {
-            foreach (ConfigEntry2 entry in ConfigStore.LoadEntries())
+            if (!string.IsNullOrEmpty(entry.GetValue()) && !exchanges.Contains(entry.GetValue()))
             {
-                if (!string.IsNullOrEmpty(entry.GetValue()) && !exchanges.Contains(entry.GetValue()))
-                {
-                    exchanges.Add(entry.GetValue());
-                }
+                exchanges.Add(entry.GetValue());
             }
-        }
-        catch (Exception ex)
-        {
-            error = ex.Message;
-            return null;
         }
         return exchanges;
     }

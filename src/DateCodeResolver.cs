@@ -96,7 +96,7 @@ internal sealed class DateCodeResolver
 		}
 		if (date.Year == expiries[month].Year && date.Month == expiries[month].Month && date.Day == expiries[month].Day)
 		{
-			code = ContractCode.NearMonth;
+			code = ContractCode.Current;
 		}
 		month += 1;
 		// Wraps December to January. The match still compares the year, so it succeeds only when
@@ -107,7 +107,7 @@ internal sealed class DateCodeResolver
 		}
 		if (date.Year == expiries[month].Year && date.Month == expiries[month].Month && date.Day == expiries[month].Day)
 		{
-			code = ContractCode.NextMonth;
+			code = ContractCode.Next;
 		}
 		month += 1;
 		if (month >= 12)
@@ -116,7 +116,7 @@ internal sealed class DateCodeResolver
 		}
 		if (date.Year == expiries[month].Year && date.Month == expiries[month].Month && date.Day == expiries[month].Day)
 		{
-			code = ContractCode.FarMonth;
+			code = ContractCode.Far;
 		}
 		if (code == ContractCode.None)
 		{
@@ -127,13 +127,13 @@ internal sealed class DateCodeResolver
 		result = label;
 		switch (code)
 		{
-		case ContractCode.NearMonth:
+		case ContractCode.Current:
 			result += StringTable.LookupString(130642990);
 			break;
-		case ContractCode.NextMonth:
+		case ContractCode.Next:
 			result += StringTable.LookupString(130643409);
 			break;
-		case ContractCode.FarMonth:
+		case ContractCode.Far:
 			result += StringTable.LookupString(130643416);
 			break;
 		}

@@ -31,8 +31,8 @@ internal sealed class FeedMainService : IFeedMain {
 		return ans;
 	}
 
-	public void InitiateBackfill(string clientAddress, string ticker, string exchange, uint periodicity, DateTime fromDate) {
-		host.RequestBackfill(clientAddress, ticker, exchange, periodicity, fromDate);
+	public void InitiateBackfill(string clientAddress, string ticker, string resolution, uint start, DateTime end) {
+		host.RequestBackfill(clientAddress, ticker, resolution, start, end);
 	}
 
 	public bool Disconnect(string clientAddress) {

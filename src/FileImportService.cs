@@ -416,8 +416,8 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 				myImp1.SelectItem(parkName);
 
 				if(myImp1.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-					// The user's choices replace the parsed values. GetChosenName goes in as the
-					// symbol and GetValue as the market.
+					// The user's choices replace the parsed values. GetChosenName (the market)
+					// goes in as importsymbol and GetValue (the symbol) as importpark.
 					BaseLoader(myImp1.GetChosenName(), myImp1.GetValue(), file, dateIdx, useIdx, rateidx, compIdx, subIdx, groupIdx, childIdx);
 				}
 			}
@@ -573,8 +573,8 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 					}
 
 					HistoryRecord mfResponse = new HistoryRecord();
-					mfResponse.SetName(importsymbol);
-					mfResponse.SetSymbol(importpark);
+					mfResponse.SetName(importpark);
+					mfResponse.SetSymbol(importsymbol);
 
 					// The casts are unchecked, so out-of-range numbers wrap. For example, an hour
 					// of 300 becomes 44.
@@ -616,9 +616,9 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PreQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetName(importsymbol);
-		myOpt.SetCode(importsymbol);
-		myOpt.SetGroup(importpark);
+		myOpt.SetName(importpark);
+		myOpt.SetCode(importpark);
+		myOpt.SetGroup(importsymbol);
 
 		PreQue[0] = myOpt;
 		// The payload is always key, 1u, then the record list.
@@ -744,8 +744,8 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 					}
 
 					HistoryRecord mfResponse = new HistoryRecord();
-					mfResponse.SetName(importsymbol);
-					mfResponse.SetSymbol(importpark);
+					mfResponse.SetName(importpark);
+					mfResponse.SetSymbol(importsymbol);
 
 					mfResponse.SetYear((ushort)realYear);
 					mfResponse.SetMonth((byte)realMonth);
@@ -782,9 +782,9 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PostloadQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetName(importsymbol);
-		myOpt.SetCode(importsymbol);
-		myOpt.SetGroup(importpark);
+		myOpt.SetName(importpark);
+		myOpt.SetCode(importpark);
+		myOpt.SetGroup(importsymbol);
 
 		PostloadQue[0] = myOpt;
 		PostloadQue[1] = 1u;

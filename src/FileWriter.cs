@@ -30,14 +30,12 @@ internal sealed class FileWriter
     }
 
     /// <summary>
-    /// Creates the folder where it is missing; one writer at a time, since the feed server writes
-    /// from its own thread.
+    /// One writer at a time, since the feed server writes from its own thread.
     /// </summary>
     private static void Append(string folder, string fileName, string text)
     {
         lock (typeof(FileWriter))
         {
-            Directory.CreateDirectory(folder);
             File.AppendAllText(Path.Combine(folder, fileName), text);
         }
     }

@@ -535,15 +535,20 @@ internal sealed class HistoryPanel : FormBase
     }
 
     /// <summary>
-    /// GetCurrent takes three slots and reads only slot 0, the database that keys the stored entry.
+    /// This uses a different layout from StartHistoryJob: slot 1 is null and slot 2 holds the table
+    /// value instead of an end date.
     /// </summary>
     private void btnAllSammiDescription_Click(object sender, EventArgs e)
     {
         HistoryCommandHandler handler = new HistoryCommandHandler();
-        object[] args = new object[3];
+        object[] args = new object[7];
         args[0] = lblDatabase.Text;
         args[1] = null;
         args[2] = StringTable.LookupString(130643996);
+        args[3] = StringTable.LookupString(130643996);
+        args[4] = GetType();
+        args[5] = GetInterval();
+        args[6] = GetField();
         handler.StartDataJob(null, null, EventKind.GetCurrent, -1, this, args);
     }
 

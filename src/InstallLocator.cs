@@ -1,5 +1,3 @@
-using System.IO;
-
 /// <summary>
 /// Fills in the data directory setting (EntryStore) of a first start from the installed charting
 /// program.
@@ -11,15 +9,15 @@ internal sealed class InstallLocator
     }
 
     /// <summary>
-    /// Stores the folder of the charting program that ProcessLauncher.FindInstallPath finds; with
-    /// no installation found the setting stays empty.
+    /// Stores the folder of the charting program that AppPaths.GetInstallFolder finds; with no
+    /// installation found the setting stays empty.
     /// </summary>
     internal static void Initialize()
     {
-        string program = ProcessLauncher.FindInstallPath();
-        if (!string.IsNullOrEmpty(program))
+        string folder = AppPaths.GetInstallFolder();
+        if (folder != null)
         {
-            EntryStore.WriteValue(Path.GetDirectoryName(program));
+            EntryStore.WriteValue(folder);
         }
     }
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Info, Warning and Error rise in severity; the kinds after them mark messages by their source.
+/// Info, Warning and Error rise in severity; the kinds after them are labels in no order of severity.
 /// </summary>
 public enum LogLevel
 {

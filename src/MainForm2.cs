@@ -423,9 +423,29 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
 
     private void OnReportsClick(object sender, EventArgs e)
     {
-        // The products with their own report window get ReportViewForm, and unlisted ids get
-        // DetailsForm. Every form receives the licence id, customer name and feature flags.
-        if (ClientTag.ProductId == 83 || ClientTag.ProductId == 6 || ClientTag.ProductId == 52 || ClientTag.ProductId == 65 || ClientTag.ProductId == 66)
+        // Each listed product id gets ReportViewForm, and unlisted ids get DetailsForm. Every form
+        // receives the licence id, customer name and feature flags.
+        if (ClientTag.ProductId == 83)
+        {
+            ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
+            frm.ShowDialog();
+        }
+        else if (ClientTag.ProductId == 6)
+        {
+            ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
+            frm.ShowDialog();
+        }
+        else if (ClientTag.ProductId == 52)
+        {
+            ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
+            frm.ShowDialog();
+        }
+        else if (ClientTag.ProductId == 65)
+        {
+            ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
+            frm.ShowDialog();
+        }
+        else if (ClientTag.ProductId == 66)
         {
             ReportViewForm frm = new ReportViewForm(this.licenseId, this.customerName, this.enabledFeatures);
             frm.ShowDialog();
@@ -1315,7 +1335,6 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     break;
                 case EventKind.BackfillDialog:
                 case EventKind.ContinueAlert:
-                case EventKind.SetAllert:
                     this.dashboard.HandleFeedCommand(kind, index, sender, data);
                     break;
                 case EventKind.ConfigChange:
@@ -1602,8 +1621,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         // data is {database path, end date, exchange}. The stored entry of that
                         // database gives the handler's value, scope and category; a database with
                         // no entry is not downloaded. Progress goes to this window's console log.
-                        object[] args = data as object[];
-                        ConfigEntry2 entry = args != null ? ConfigStore.FindEntry(args[0] as string) : null;
+                        object[] args = (object[])data;
+                        ConfigEntry2 entry = ConfigStore.FindEntry(args[0] as string);
                         if (entry != null)
                         {
                             new HistoryCommandHandler().StartDataJob(null, null, kind, -1, this, new object[] { args[0], args[1], args[1], args[2], entry.GetValue(), entry.GetScope(), entry.GetCategory() });
@@ -1618,8 +1637,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     {
                         // data is {ItemKey, interval, null}; the item joins the current watchlist,
                         // the counterpart of DeleteTickWatch.
-                        object[] args = data as object[];
-                        key = args != null ? args[0] as ItemKey : null;
+                        key = ((object[])data)[0] as ItemKey;
                         if (key != null)
                         {
                             result = NameStore.AddEntry(this.currentWatchlistName, key.GetCode(), key.GetGroup());

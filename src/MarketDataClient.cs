@@ -248,7 +248,8 @@ private void DataChannelProcThread()
                     if (dbPath != null && dbPath.EndsWith(StringTable.LookupString(130552334)))
                         dbPath = dbPath.Substring(0, dbPath.Length - 1);
 
-                    // With no path of its own set, the user takes the plugin's.
+                    // A user with no database path of its own accepts any plug-in; its store then
+                    // runs the charting program in the background for the plug-in's database.
                     if (!string.IsNullOrEmpty(dbPath) && string.Compare(dbPath, pathFromMsg, true) != 0)
                     {
                         // The dialog is shown only once per instance; later mismatches only

@@ -27,7 +27,7 @@ internal sealed class ProcessLauncher
         // object is created.
         if(procKilled == 0)
         {
-            string exePath = AccountProvider.GetApplicationPath();
+            string exePath = AccountProvider.GetTokenD();
             // The configured path is used only if it names an existing file; otherwise the
             // registry search decides.
             if(String.IsNullOrEmpty(exePath) || !File.Exists(exePath))

@@ -59,18 +59,18 @@ internal sealed class SelectionDialog : Form
     }
 
     /// <summary>
-    /// The symbol.
+    /// The market chosen.
     /// </summary>
     internal string GetChosenName()
     {
-        return symbolBox.Text.Trim();
+        return marketBox.Text.Trim();
     }
 
     /// <summary>
-    /// The market.
+    /// The symbol typed.
     /// </summary>
     internal string GetValue()
     {
-        return marketBox.Text.Trim();
+        return symbolBox.Text.Trim();
     }
 }

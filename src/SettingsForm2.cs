@@ -340,20 +340,6 @@ internal sealed class SettingsForm2 : Form
         DialogResult = DialogResult.OK;
     }
 
-    /// <summary>
-    /// Raised when the dialog has closed; the flag is true unless it closed with OK.
-    /// </summary>
-    internal event MainTabsControl.EditorClosedHandler EditorClosed;
-
-    protected override void OnFormClosed(FormClosedEventArgs e)
-    {
-        base.OnFormClosed(e);
-        if (EditorClosed != null)
-        {
-            EditorClosed(this, DialogResult != DialogResult.OK);
-        }
-    }
-
     private void Button2_Click(object sender, EventArgs e)
     {
         DialogResult = DialogResult.Cancel;

@@ -281,8 +281,20 @@ internal sealed class TickerWatchPanel : FormBase
         }
     }
 
+    /// <summary>
+    /// The list's double-click and the Add menu item: opens the price alert of the first selected
+    /// row, at the price it shows. Does nothing while no row is selected.
+    /// </summary>
     private void ShowMenu(object sender, EventArgs e)
     {
+        if (listView1.SelectedItems.Count == 0)
+        {
+            return;
+        }
+        ListViewItem item = listView1.SelectedItems[0];
+        float price;
+        float.TryParse(item.SubItems[1].Text, out price);
+        SetPriceAlert(item.Text, item.Tag.ToString(), price);
     }
 
     /// <summary>

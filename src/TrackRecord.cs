@@ -67,11 +67,6 @@ internal sealed class TrackRecord
         this.tag = value;
     }
 
-    internal bool IsActive()
-    {
-        return this.isActive;
-    }
-
     internal void IsActive(bool value)
     {
         this.isActive = value;

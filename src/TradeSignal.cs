@@ -1,9 +1,8 @@
 using System;
 
 /// <summary>
-/// One quote RecordWriter passes to the trading platform: symbol (fmo), last price (fmp),
-/// quantity (dkr) and an optional tag (fmq) that routes it through CloseOrderWithTag. The time is
-/// kept for bars built from history.
+/// One quote RecordWriter passes to the trading platform: symbol (fmo), last price (fmp) and
+/// quantity (dkr). The time is kept for bars built from history.
 /// </summary>
 internal sealed class TradeSignal
 {
@@ -11,7 +10,6 @@ internal sealed class TradeSignal
     private float price;
     private float amount;
     private DateTime time;
-    private string tag;
 
     internal void SetValue(string value)
     {
@@ -48,8 +46,12 @@ internal sealed class TradeSignal
         return this.amount;
     }
 
+    /// <summary>
+    /// The tag that would route the quote through CloseOrderWithTag. No caller gives a quote a
+    /// tag, so this is always null and every quote goes through CloseOrder.
+    /// </summary>
     internal string fmq()
     {
-        return this.tag;
+        return null;
     }
 }

@@ -473,8 +473,8 @@ internal sealed class TickRecorder : DataProviderBase
                                     {
                                         continue;
                                     }
-                                    // The first column is the raw symbol the feed keeps in Notes,
-                                    // falling back to Title when a feed sets none.
+                                    // The first column is the instrument as the feed names it in
+                                    // Notes, falling back to Title when a feed sets none.
                                     instrumentID = record.Notes();
                                     if (string.IsNullOrEmpty(instrumentID))
                                     {

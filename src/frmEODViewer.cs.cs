@@ -314,9 +314,32 @@ internal sealed class MainTabsControl : FormBase
     private void scheduledJobsToolStripMenuItem_Click(object sender, EventArgs e)
     {
         SettingsForm2 oSettingsForm = new SettingsForm2();
-        // Cancel adds nothing. Otherwise frmMain_ImportClick saves the entry and adds its tab.
-        oSettingsForm.EditorClosed += new EditorClosedHandler(frmMain_ImportClick);
-        oSettingsForm.ShowDialog();
+        // Cancel adds nothing. Otherwise the entry is saved before its tab is added.
+        if (oSettingsForm.ShowDialog() == DialogResult.Cancel)
+        {
+            return;
+        }
+
+        string strSymbol = oSettingsForm.GetSymbolText();
+        string strProduct = oSettingsForm.GetSelectedProduct();
+        string strExchange = oSettingsForm.GetSelectedExchange();
+        string strRegion = oSettingsForm.GetSelectedRegion();
+        ConfigStore.SetEntry(strSymbol, strProduct, strExchange, strRegion);
+
+        string sTabName = strProduct + " - " + strExchange;
+
+        if (string.Compare(strRegion, StringTable.LookupString(130624841), true) == 0)
+        {
+            sTabName = "[TOP10 " + sTabName;
+        }
+        else if (string.Compare(strRegion, StringTable.LookupString(130621623), true) == 0)
+        {
+            sTabName = "[CHARTS " + sTabName;
+        }
+
+        HistoryPanel oHistoryPanel = new HistoryPanel(panel1, strSymbol, strProduct, strExchange, strRegion);
+        TabPage2 oTabPage = new TabPage2(sTabName, oHistoryPanel);
+        faTabStrip1.Items.Add(oTabPage);
     }
 
     /// <summary>

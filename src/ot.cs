@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 /// <summary>
 /// The feed dispatcher: consumers subscribe with an ItemBinding, and every WatchlistRefresh message
@@ -10,10 +9,10 @@ using System.IO;
 internal sealed class ot : DataProviderBase
 {
     /// <summary>
-    /// The date this build stops working unless the licence is a lifetime package: one year after
-    /// the program file was built.
+    /// The date this build stops working unless the licence is a lifetime package. It is fixed in
+    /// the code, so no file date or setting moves it.
     /// </summary>
-    internal static DateTime dxj = File.GetLastWriteTime(typeof(ot).Assembly.Location).Date.AddYears(1);
+    internal static DateTime dxj = new DateTime(2027, 8, 1);
 
     private List<ItemBinding> bindings = new List<ItemBinding>();
 
@@ -27,21 +26,15 @@ internal sealed class ot : DataProviderBase
         switch (kind)
         {
             case EventKind.SubscribeWatch:
-                if (binding != null && binding.GetTarget() != null)
+                lock (this.bindings)
                 {
-                    lock (this.bindings)
-                    {
-                        this.bindings.Add(binding);
-                    }
+                    this.bindings.Add(binding);
                 }
                 break;
             case EventKind.UnsubscribeWatch:
-                if (binding != null)
+                lock (this.bindings)
                 {
-                    lock (this.bindings)
-                    {
-                        this.bindings.RemoveAll(b => b.GetTarget() == binding.GetTarget());
-                    }
+                    this.bindings.RemoveAll(b => b.GetTarget() == binding.GetTarget());
                 }
                 break;
             case EventKind.WatchlistRefresh:

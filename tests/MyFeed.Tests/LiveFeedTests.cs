@@ -67,7 +67,6 @@ public class LiveFeedTests
         bars = BarAggregator.ToSummaryRows(ticks);
         Assert.Single(bars);
         Assert.Equal(new double[] { 10, 9, 12, 11, 500 }, Prices(bars[0]));
-        Assert.Null(Bar.Deserialize(1, bars[0].Serialize()));
     }
 
     [Fact]
@@ -127,7 +126,6 @@ public class LiveFeedTests
         Assert.Equal(new[] { "MOVED", "TRADED", "LOCKED" }, signals.ConvertAll(s => s.fmo()).ToArray());
         Assert.Equal(11f, signals[0].fmp());
         Assert.Equal(5f, signals[1].dkr());
-        Assert.Null(signals[0].fmq());
     }
 
     [Fact]

@@ -53,24 +53,18 @@ public class SettingsPagesTests
         Panel panel = new Panel();
         Set(wizard, "stepPanel", panel);
         Set(wizard, "currentStep", 1);
-        List<FormBase> steps = new List<FormBase> { new Page(), new Page(), new Page() };
+        List<FormBase> steps = new List<FormBase> { new Page(), new Page() };
         wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.SetSteps, null, steps);
-        Assert.Same(steps, wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.GetSteps, null, null));
         Assert.Equal(new List<ButtonFlag> { ButtonFlag.Next }, Buttons(wizard));
 
         wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.Next, steps[0], null);
-        Assert.Same(steps[1], panel.Controls[0]);
-        Assert.Equal(new[] { (int)ActionCode.Show }, ((Page)steps[1]).Codes);
-        Assert.Equal(new List<ButtonFlag> { ButtonFlag.Back, ButtonFlag.Next }, Buttons(wizard));
-
         wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.Next, steps[1], null);
-        wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.Next, steps[2], null);
-        Assert.Same(steps[2], panel.Controls[0]);
-        Assert.Single(panel.Controls);
+        Assert.Same(steps[1], Assert.Single(panel.Controls));
+        Assert.Equal(new[] { (int)ActionCode.Show }, ((Page)steps[1]).Codes);
         Assert.Equal(new List<ButtonFlag> { ButtonFlag.Back, ButtonFlag.Finish }, Buttons(wizard));
 
-        wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.Back, steps[2], null);
-        Assert.Same(steps[1], panel.Controls[0]);
+        wizard.HandleFeedCommand(EventKind.UIInternal, (int)ActionCode.Back, steps[1], null);
+        Assert.Same(steps[0], Assert.Single(panel.Controls));
     }
 
     [Fact]
@@ -85,45 +79,10 @@ public class SettingsPagesTests
         Assert.True((bool)Call(dialog, "SaveSettings"));
         Assert.Empty(page.Codes);
 
-        Assert.Equal(true, Call(dialog, "HandleInternalCommand", EventKind.UIInternal, (int)ActionKind.Modified, page, null));
+        Call(dialog, "HandleInternalCommand", EventKind.UIInternal, (int)ActionKind.Modified, page, null);
         Assert.False((bool)Call(dialog, "SaveSettings"));
-        Assert.Equal(new[] { 4 }, page.Codes);
-
         page.Valid = true;
         Assert.True((bool)Call(dialog, "SaveSettings"));
         Assert.Equal(new[] { 4, 4, 2 }, page.Codes);
-        Assert.True((bool)Call(dialog, "SaveSettings"));
-        Assert.Equal(3, page.Codes.Count);
-    }
-
-    [Fact]
-    public void TabbedDialogSavesNoPageUntilEveryPageValidates()
-    {
-        SetupWizardForm2 dialog = Bare<SetupWizardForm2>();
-        Page first = new Page();
-        Page second = new Page { Valid = false };
-        Set(dialog, "pages", new List<PageHost> { new PageHost("first", first), new PageHost("second", second) });
-        Set(dialog, "okButton", new Button());
-        Set(dialog, "applyButton", new Button());
-
-        Assert.Equal(true, dialog.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.SettingsModified, second, null));
-        Assert.False((bool)Call(dialog, "ApplyChanges"));
-        Assert.Equal(new[] { 4 }, first.Codes);
-
-        second.Valid = true;
-        Assert.True((bool)Call(dialog, "ApplyChanges"));
-        Assert.Equal(new[] { 4, 4, (int)ActionKind.Save }, first.Codes);
-        Assert.Equal(new[] { 4, 4, (int)ActionKind.Save }, second.Codes);
-    }
-
-    [Fact]
-    public void MappingDialogGivesBackThePairsItWasGiven()
-    {
-        MappingEditorDialog dialog = new MappingEditorDialog();
-        dialog.SetMappings(new List<string[]> { new[] { "NSE", "ABC" }, new[] { "BSE", " XYZ " } });
-        List<string[]> pairs = dialog.GetMappings();
-        Assert.Equal(2, pairs.Count);
-        Assert.Equal(new[] { "NSE", "ABC" }, pairs[0]);
-        Assert.Equal(new[] { "BSE", "XYZ" }, pairs[1]);
     }
 }

@@ -14,8 +14,8 @@ public class SettingsStoreTests
     [Fact]
     public void StoredSecretsReadBackOnlyWithTheirOwnKey()
     {
-        byte[] data = SymmetricDecryptor.EncryptToBytes("key;2031/1/2;client;128", "pass", Salt, "SHA1", 2, InitVector, 256);
-        Assert.Equal("key;2031/1/2;client;128", SymmetricDecryptor.DecryptToString(data, "pass", Salt, "SHA1", 2, InitVector, 256));
+        byte[] data = SymmetricDecryptor.EncryptToBytes("stored text", "pass", Salt, "SHA1", 2, InitVector, 256);
+        Assert.Equal("stored text", SymmetricDecryptor.DecryptToString(data, "pass", Salt, "SHA1", 2, InitVector, 256));
         Assert.Equal("abc", SymmetricDecryptor.DecryptFromBase64(Convert.ToBase64String(SymmetricDecryptor.EncryptToBytes("abc", "p", Salt, "SHA1", 2, InitVector, 256)), "p", Salt, "SHA1", 2, InitVector, 256));
         Assert.ThrowsAny<CryptographicException>(() => SymmetricDecryptor.DecryptToString(data, "other", Salt, "SHA1", 2, InitVector, 256));
 

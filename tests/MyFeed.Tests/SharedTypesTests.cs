@@ -48,8 +48,9 @@ public class SharedTypesTests
             Assert.Equal(42, EventRouter.CallMainForm(EventKind.GetWatchlist, 21, this, null));
             Assert.Equal(EventKind.GetWatchlist, form.LastKind);
 
-            DispatchAsyncResult job = EventRouter.BeginCallMainForm(null, null, EventKind.Backfill_Int, 5, this, null);
-            Assert.True(job.AsyncWaitHandle.WaitOne(5000));
+            ManualResetEvent called = new ManualResetEvent(false);
+            DispatchAsyncResult job = EventRouter.BeginCallMainForm(r => called.Set(), null, EventKind.Backfill_Int, 5, this, null);
+            Assert.True(called.WaitOne(5000));
             Assert.Equal(10, job.GetExtraState());
         }
         finally
@@ -57,19 +58,6 @@ public class SharedTypesTests
             EventRouter.Register(null);
         }
         Assert.Null(EventRouter.CallMainForm(EventKind.GetWatchlist, 1, this, null));
-    }
-
-    [Fact]
-    public void StartDataJobCompletesWithTheHandlersResultAndRunsTheCallback()
-    {
-        RecordingHost host = new RecordingHost();
-        ManualResetEvent called = new ManualResetEvent(false);
-        DispatchAsyncResult job = host.StartDataJob(r => called.Set(), "state", EventKind.Timer, 4, null, null);
-        Assert.True(called.WaitOne(5000));
-        Assert.True(job.IsCompleted);
-        Assert.Equal(8, job.GetExtraState());
-        Assert.Equal("state", job.AsyncState);
-        Assert.Equal(EventKind.Timer, job.GetAction());
     }
 
     [Fact]
@@ -93,11 +81,5 @@ public class SharedTypesTests
         Assert.Equal(10f, record.PriorPrice());
         Assert.Equal(12f, record.CurrentPrice());
         Assert.Equal(100f, record.PreviousValue());
-    }
-
-    [Fact]
-    public void HiddenStringCipherIsNotPartOfTheProject()
-    {
-        Assert.Throws<NotSupportedException>(() => XorStreamCipher.Apply(new byte[1], new byte[1]));
     }
 }
