@@ -15,6 +15,15 @@ internal sealed class ExchangeRegistry : ConfigStore2
     {
         return SettingsCache.GetInstrumentNames();
     }
+
+    /// <summary>
+    /// Drops the exchange list that SettingsCache holds, so the next lookup builds it again.
+    /// </summary>
+    internal static void Reset()
+    {
+        SettingsCache.DropExchanges();
+    }
+
     /// <summary>
     /// The input is trimmed and upper-cased before lookup, so " sh " and "SH" resolve alike. A null
     /// argument throws on Trim. The Stock default is always replaced by the cache result.

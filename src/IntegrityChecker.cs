@@ -47,7 +47,7 @@ internal static class IntegrityChecker
 
     /// <summary>
     /// The time of the program's data server, from the Date header of its answer, as UTC. False
-    /// when the server does not answer.
+    /// when it can't be had: no server known, no answer, or no date.
     /// </summary>
     internal static bool byf(out DateTime utc)
     {
@@ -63,15 +63,11 @@ internal static class IntegrityChecker
     }
 
     /// <summary>
-    /// Logs the server time beside the local one, for the main window when logging is on.
+    /// Called by the main window on each settings change while FlagA is on. What it did is not
+    /// recoverable from that call, so it does nothing.
     /// </summary>
     internal static void byf()
     {
-        DateTime utc;
-        if (byf(out utc))
-        {
-            Logger.WriteMessage(LogLevel.Info, "Server time {0:u}, local time {1:u}", new object[] { utc, DateTime.UtcNow });
-        }
     }
 
     /// <summary>
@@ -130,7 +126,7 @@ internal static class IntegrityChecker
                 return DateTime.TryParseExact(response.Headers["Date"], "r", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out utc);
             }
         }
-        catch (System.Net.WebException)
+        catch (Exception)
         {
             return false;
         }

@@ -379,6 +379,8 @@ internal sealed class ItemListEditor : FormBase
 		items = dialog.ReadLines();
 
 		itemGrid.Rows.Clear();
+		// The exchange registry is reset before the grid is refilled from the dialog's result.
+		ExchangeRegistry.Reset();
 		foreach (string item in items)
 		{
 			DataGridViewRow row = new DataGridViewRow();

@@ -171,6 +171,20 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         this.ApplyLayout();
     }
 
+    /// <summary>
+    /// Hands a settings change to the dashboard on the window's thread, since its panels rebuild
+    /// their controls.
+    /// </summary>
+    private void NotifyDashboard()
+    {
+        if (this.InvokeRequired)
+        {
+            this.Invoke(new VoidAction(this.NotifyDashboard));
+            return;
+        }
+        this.dashboard.HandleFeedCommand(EventKind.ConfigChange, -1, this, null);
+    }
+
     private void ShowYahooRelogin()
     {
         // Invoke blocks the calling thread until the dialog is closed.
@@ -1416,7 +1430,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                             this.worldFeed.HandleFeedCommand(kind, -1, this, null);
                         }
                         this.historyProvider.HandleFeedCommand(kind, -1, this, null);
-                        this.dashboard.HandleFeedCommand(kind, -1, this, null);
+                        this.NotifyDashboard();
                         this.auxiliaryService.HandleFeedCommand(kind, -1, this, null);
                         // The data feed follows the settings in both directions. It is created and
                         // subscribed when flag L is set and its folder exists, and it is disposed
@@ -1618,14 +1632,15 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     }
                 case EventKind.GetEODHistory:
                     {
-                        // data is {database path, end date, exchange}. The stored entry of that
+                        // data is {database path, end date, exchange}. The request starts one day
+                        // before the end, as HistoryPanel's does. The stored entry of that
                         // database gives the handler's value, scope and category; a database with
                         // no entry is not downloaded. Progress goes to this window's console log.
                         object[] args = (object[])data;
                         ConfigEntry2 entry = ConfigStore.FindEntry(args[0] as string);
                         if (entry != null)
                         {
-                            new HistoryCommandHandler().StartDataJob(null, null, kind, -1, this, new object[] { args[0], args[1], args[1], args[2], entry.GetValue(), entry.GetScope(), entry.GetCategory() });
+                            new HistoryCommandHandler().StartDataJob(null, null, kind, -1, this, new object[] { args[0], ((DateTime)args[1]).AddDays(-1d), args[1], args[2], entry.GetValue(), entry.GetScope(), entry.GetCategory() });
                         }
                         break;
                     }
@@ -1816,7 +1831,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     }
 
     /// <summary>
-    /// Merges the watchlists of all existing feeds, removing duplicate codes. It returns an empty
+    /// Merges the watchlists of all existing feeds and the dashboard, removing duplicate codes. It returns an empty
     /// list when no feed contributes.
     /// </summary>
     private List<ItemKey> CollectWatchlist(object sender, object data)
@@ -1827,7 +1842,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         List<ItemKey> items = null;
         object reply = null;
         IWatchlistHost[] feeds = new IWatchlistHost[] { this.mcxFeed, this.fnoFeed, this.equityFeed, this.forexFeed,
-            this.ncdexFeed, this.currencyFeed, this.yahooFeed, this.comboFeed, this.worldFeed };
+            this.ncdexFeed, this.currencyFeed, this.yahooFeed, this.comboFeed, this.worldFeed, this.dashboard };
         // The array order sets precedence: when two feeds report the same code, differing only in
         // letter case, the first feed's item is kept. Example: "abc" from the MCX feed and "ABC"
         // from the equity feed give only the MCX item.

@@ -366,6 +366,17 @@ internal sealed class SettingsCache : ConfigStore2
     }
 
     #region Exchange Values Code
+    /// <summary>
+    /// Forgets the exchange list, which the next GetExchangeFilter builds again.
+    /// </summary>
+    internal static void DropExchanges()
+    {
+        lock (typeof(SettingsCache))
+        {
+            m_exchanges = null;
+        }
+    }
+
     internal static MarketSessionFilter GetExchangeFilter(string aName)
     {
         MarketSessionFilter result = null;

@@ -2,12 +2,12 @@ using System.Threading;
 
 /// <summary>
 /// Downloads over HTTP through RetryWebClient. Each failed attempt uses up one try and waits one
-/// second; failures are not thrown but reported as null or false.
+/// second; failures are not thrown but reported as empty text or false.
 /// </summary>
 internal static class WebDownloader
 {
     /// <summary>
-    /// One attempt. Returns null when it fails.
+    /// One attempt. Returns empty text when it fails.
     /// </summary>
     internal static string DownloadString(string url)
     {
@@ -15,11 +15,11 @@ internal static class WebDownloader
     }
 
     /// <summary>
-    /// Up to retries attempts of 60 seconds each. Returns null when all fail.
+    /// Up to retries attempts of 60 seconds each. Returns empty text when all fail.
     /// </summary>
     internal static string DownloadStringWithRetry(string url, int retries)
     {
-        return RetryWebClient.DownloadStringWithRetry(url, retries, 60);
+        return RetryWebClient.DownloadStringWithRetry(url, retries, 60) ?? string.Empty;
     }
 
     /// <summary>

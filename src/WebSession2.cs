@@ -10,8 +10,8 @@ internal sealed class WebSession2
     }
 
     /// <summary>
-    /// The reply to body posted as a form to url with the given referer, or null when the request
-    /// fails.
+    /// The reply to body posted as a form to url with the given referer, through the proxy when the
+    /// settings enable one, or null when the request fails.
     /// </summary>
     internal static string SendPost(string url, string body, string referer)
     {
@@ -19,6 +19,11 @@ internal sealed class WebSession2
         {
             using (WebClient client = new WebClient())
             {
+                ProxySettings proxySettings = AccountProvider.LoadProxyConfig();
+                if (proxySettings.IsEnabled())
+                {
+                    client.Proxy = proxySettings.CreateProxy();
+                }
                 client.Headers[HttpRequestHeader.Referer] = referer;
                 client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
                 return client.UploadString(url, body);
