@@ -702,7 +702,6 @@ internal sealed class WatchlistManager
                         default:
                             {
                                 Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130549563), new object[0]);
-                                index++;
                                 break;
                             }
                     }

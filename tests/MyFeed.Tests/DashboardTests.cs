@@ -1,7 +1,13 @@
+using System;
 using Xunit;
 
+[Collection("EventRouter")]
 public class DashboardTests
 {
+    private sealed class Host : DataProviderBase
+    {
+    }
+
     [Fact]
     public void PriceAlertFiresAtOrBeyondItsLimitsAndNotBetweenThem()
     {
@@ -24,5 +30,28 @@ public class DashboardTests
         rule.SetThresholds(10f, 0f, AlertKind.NoAction);
         Assert.False(rule.CheckValue(1000f));
         Assert.True(rule.CheckValue(10f));
+    }
+
+    [Fact]
+    public void QuoteEntryWithIntervalTwoRefreshesOnEveryThirdPoll()
+    {
+        // A refresh starts with the login, whose settings lookup throws here, so a poll that
+        // refreshes the entry throws and a poll that only counts does not.
+        WatchlistManager manager = WatchlistManager.GetInstance();
+        Host host = new Host();
+        manager.AddEntry(new TickMessage(), "quotes", host, 2, SourceKind.Subscription);
+        try
+        {
+            for (int round = 0; round < 2; round++)
+            {
+                manager.PollAll();
+                manager.PollAll();
+                Assert.ThrowsAny<Exception>(() => manager.PollAll());
+            }
+        }
+        finally
+        {
+            manager.RemoveEntries(host);
+        }
     }
 }
