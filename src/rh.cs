@@ -3,48 +3,35 @@ using System.Drawing;
 using System.Windows.Forms;
 
 /// <summary>
-/// The registration window of the main form: shows the licence it is given (id, customer,
-/// expiry, whether it is in force, and its feature flags) and closes with OK.
+/// The registration window of the main form: hosts the registration panel, given the licence's
+/// id, token and feature flags, and closes with OK. As in ReportViewForm, the panel posts to the
+/// section-seven address and loads its logo from the section-twelve address.
 /// </summary>
 internal sealed class rh : Form
 {
-    private TextBox txtDetails;
+    private RegistrationPanel registrationPanel;
     private Button btnOk;
 
     internal rh(QuoteSettings licence)
     {
         this.InitializeComponent();
-        this.txtDetails.Lines = new string[]
-        {
-            "Licence: " + licence.GetTicker(),
-            "Customer: " + licence.GetCurrency(),
-            "Expires: " + licence.GetLastUpdated().ToShortDateString(),
-            "Active: " + (licence.GetEnabled() ? "yes" : "no"),
-            "Features: " + licence.GetProvider(),
-        };
+        this.registrationPanel = new RegistrationPanel(licence.GetTicker(), licence.GetMarket(), licence.GetProvider(), ResourceLookup.ReadSectionSeven().Url, ResourceLookup.ReadSectionTwelve().Url);
+        this.Controls.Add(this.registrationPanel);
     }
 
     private void InitializeComponent()
     {
-        this.txtDetails = new TextBox();
         this.btnOk = new Button();
         this.SuspendLayout();
-        this.txtDetails.Location = new Point(12, 12);
-        this.txtDetails.Size = new Size(360, 100);
-        this.txtDetails.Multiline = true;
-        this.txtDetails.ReadOnly = true;
-        this.btnOk.Location = new Point(297, 122);
+        this.btnOk.Location = new Point(505, 471);
         this.btnOk.Size = new Size(75, 23);
-        this.btnOk.Text = "OK";
+        this.btnOk.Text = StringTable.LookupString(130614833);
         this.btnOk.DialogResult = DialogResult.OK;
-        this.AcceptButton = this.btnOk;
-        this.ClientSize = new Size(384, 157);
-        this.Controls.Add(this.txtDetails);
+        this.ClientSize = new Size(592, 506);
         this.Controls.Add(this.btnOk);
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
         this.MaximizeBox = false;
         this.MinimizeBox = false;
-        this.Text = "Registration";
         this.ResumeLayout(false);
         this.PerformLayout();
     }
