@@ -3,8 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 /// <summary>
-/// Tells the user that the licence runs out soon (or has run out): the expiry date, the licence
-/// id and the customer, with an OK button.
+/// Tells the user that the licence runs out soon (or has run out): shows the licence id, the
+/// customer and the expiry date, one a line, with an OK button.
 /// </summary>
 internal sealed class DateNoticeForm : Form
 {
@@ -14,7 +14,7 @@ internal sealed class DateNoticeForm : Form
     internal DateNoticeForm(DateTime expiry, string licenceId, string customer)
     {
         this.InitializeComponent();
-        this.lblNotice.Text = "The licence " + licenceId + " of " + customer + " expires on " + expiry.ToShortDateString() + ".";
+        this.lblNotice.Text = string.Join(Environment.NewLine, licenceId, customer, expiry.ToShortDateString());
     }
 
     private void InitializeComponent()
@@ -26,7 +26,7 @@ internal sealed class DateNoticeForm : Form
         this.lblNotice.Size = new Size(360, 60);
         this.btnOk.Location = new Point(297, 82);
         this.btnOk.Size = new Size(75, 23);
-        this.btnOk.Text = "OK";
+        this.btnOk.Text = StringTable.LookupString(130614833);
         this.btnOk.DialogResult = DialogResult.OK;
         this.AcceptButton = this.btnOk;
         this.ClientSize = new Size(384, 117);
@@ -35,7 +35,6 @@ internal sealed class DateNoticeForm : Form
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
         this.MaximizeBox = false;
         this.MinimizeBox = false;
-        this.Text = "Licence expiry";
         this.ResumeLayout(false);
     }
 }

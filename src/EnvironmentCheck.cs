@@ -17,6 +17,6 @@ internal sealed class EnvironmentCheck
     internal static void ReportStaleProcess()
     {
         int count = Interlocked.Increment(ref staleProcesses);
-        Logger.WriteMessage(LogLevel.Warning, nameof(ReportStaleProcess) + " {0}", count);
+        Logger.WriteMessage(LogLevel.Warning, count);
     }
 }

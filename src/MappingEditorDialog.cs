@@ -65,15 +65,15 @@ internal sealed class MappingEditorDialog : Form
         this.SuspendLayout();
         grid.Dock = DockStyle.Fill;
         grid.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-        grid.Columns.Add("Exchange", "Exchange");
-        grid.Columns.Add("Symbol", "Symbol");
+        grid.Columns.Add(StringTable.LookupString(130615770), StringTable.LookupString(130615770));
+        grid.Columns.Add(StringTable.LookupString(130629304), StringTable.LookupString(130629304));
         okButton.Location = new System.Drawing.Point(104, 3);
         okButton.Size = new System.Drawing.Size(75, 23);
-        okButton.Text = "OK";
+        okButton.Text = StringTable.LookupString(130614833);
         okButton.Click += new EventHandler(OnOkClick);
         cancelButton.Location = new System.Drawing.Point(185, 3);
         cancelButton.Size = new System.Drawing.Size(75, 23);
-        cancelButton.Text = "Cancel";
+        cancelButton.Text = StringTable.LookupString(130619510);
         cancelButton.Click += new EventHandler(OnCancelClick);
         buttonPanel.Controls.Add(okButton);
         buttonPanel.Controls.Add(cancelButton);
@@ -85,7 +85,6 @@ internal sealed class MappingEditorDialog : Form
         this.Controls.Add(grid);
         this.Controls.Add(buttonPanel);
         this.StartPosition = FormStartPosition.Manual;
-        this.Text = "Exchange and symbol";
         buttonPanel.ResumeLayout(false);
         this.ResumeLayout(false);
     }

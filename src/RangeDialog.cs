@@ -9,9 +9,6 @@ using System.Windows.Forms;
 /// </summary>
 internal sealed class RangeDialog : Form
 {
-    private Label lblMin;
-    private Label lblMax;
-    private Label lblMode;
     private NumericUpDown numMin;
     private NumericUpDown numMax;
     private ComboBox cmbMode;
@@ -53,32 +50,20 @@ internal sealed class RangeDialog : Form
 
     private void InitializeComponent()
     {
-        this.lblMin = new Label();
-        this.lblMax = new Label();
-        this.lblMode = new Label();
         this.numMin = new NumericUpDown();
         this.numMax = new NumericUpDown();
         this.cmbMode = new ComboBox();
         this.btnOk = new Button();
         this.btnCancel = new Button();
         this.SuspendLayout();
-        this.lblMin.Location = new Point(12, 15);
-        this.lblMin.Size = new Size(60, 13);
-        this.lblMin.Text = "Low";
         this.numMin.Location = new Point(80, 12);
         this.numMin.Size = new Size(120, 20);
         this.numMin.DecimalPlaces = 4;
         this.numMin.Maximum = 1000000000m;
-        this.lblMax.Location = new Point(12, 41);
-        this.lblMax.Size = new Size(60, 13);
-        this.lblMax.Text = "High";
         this.numMax.Location = new Point(80, 38);
         this.numMax.Size = new Size(120, 20);
         this.numMax.DecimalPlaces = 4;
         this.numMax.Maximum = 1000000000m;
-        this.lblMode.Location = new Point(12, 67);
-        this.lblMode.Size = new Size(60, 13);
-        this.lblMode.Text = "Alert";
         this.cmbMode.DropDownStyle = ComboBoxStyle.DropDownList;
         this.cmbMode.Location = new Point(80, 64);
         this.cmbMode.Size = new Size(120, 21);
@@ -87,15 +72,15 @@ internal sealed class RangeDialog : Form
         this.btnOk.DialogResult = DialogResult.OK;
         this.btnOk.Location = new Point(44, 96);
         this.btnOk.Size = new Size(75, 23);
-        this.btnOk.Text = "OK";
+        this.btnOk.Text = StringTable.LookupString(130614833);
         this.btnCancel.DialogResult = DialogResult.Cancel;
         this.btnCancel.Location = new Point(125, 96);
         this.btnCancel.Size = new Size(75, 23);
-        this.btnCancel.Text = "Cancel";
+        this.btnCancel.Text = StringTable.LookupString(130619510);
         this.AcceptButton = this.btnOk;
         this.CancelButton = this.btnCancel;
         this.ClientSize = new Size(214, 131);
-        this.Controls.AddRange(new Control[] { this.lblMin, this.numMin, this.lblMax, this.numMax, this.lblMode, this.cmbMode, this.btnOk, this.btnCancel });
+        this.Controls.AddRange(new Control[] { this.numMin, this.numMax, this.cmbMode, this.btnOk, this.btnCancel });
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
         this.MaximizeBox = false;
         this.MinimizeBox = false;
