@@ -52,7 +52,7 @@ internal sealed class BackfillQueue : DataProviderBase
 
 	private void Enqueue(EventKind kind, int action, object sender, object data)
 	{
-		// Adding a request first drops any queued request whose key has the same name, ignoring
+		// Adding a request first drops any queued request whose key has the same code, ignoring
 		// case, so each instrument keeps only its newest request.
 		lock (this)
 		{
@@ -66,7 +66,7 @@ internal sealed class BackfillQueue : DataProviderBase
 					ItemKey queuedKey = values[0] as ItemKey;
 					values = data as object[];
 					ItemKey newKey = values[0] as ItemKey;
-					if (string.Compare(newKey.GetName(), queuedKey.GetName(), true) == 0)
+					if (string.Compare(newKey.GetCode(), queuedKey.GetCode(), true) == 0)
 					{
 						_queue.RemoveAt(index);
 					}

@@ -616,7 +616,6 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PreQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetName(importpark);
 		myOpt.SetCode(importpark);
 		myOpt.SetGroup(importsymbol);
 
@@ -782,7 +781,6 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 		object[] PostloadQue = new object[3];
 
 		ItemKey myOpt = new ItemKey();
-		myOpt.SetName(importpark);
 		myOpt.SetCode(importpark);
 		myOpt.SetGroup(importsymbol);
 

@@ -209,7 +209,7 @@ internal sealed class SymbolSeries : IDisposable
             while (true)
             {
                 pos = pos - Bar.RecordSize();
-                if (pos <= FileHeader.HeaderSize())
+                if (pos < FileHeader.HeaderSize())
                 {
                     break; // We reach the end
                 }
@@ -236,8 +236,8 @@ internal sealed class SymbolSeries : IDisposable
             additionays.Clear(); 
 
             // Continues from where that scan stopped until a record older than the first new bar,
-            // or an unreadable one. The file is cut at that offset.
-            for (; pos > FileHeader.HeaderSize(); pos = pos - Bar.RecordSize())
+            // or an unreadable one. The file is cut just after it, or at the header.
+            for (; pos >= FileHeader.HeaderSize(); pos = pos - Bar.RecordSize())
             {
                 fs.Seek(pos, SeekOrigin.Begin);
                 byte[] buffer = new byte[Bar.RecordSize()];
@@ -245,11 +245,11 @@ internal sealed class SymbolSeries : IDisposable
                 Bar message = Bar.Deserialize(0, buffer);
                 if (message == null || message.Time() < messages[0].Time())
                 {
-                    break; // It will be overwritten
+                    break; // It is kept
                 }
             }
             if (pos < 0) pos = 0;
-            fs.SetLength(pos);
+            fs.SetLength(pos + Bar.RecordSize());
             fs.Seek(0, SeekOrigin.End);
 
             MemoryStream stream = new MemoryStream();

@@ -558,8 +558,6 @@ internal sealed class TickerWatchPanel : FormBase
 
             ItemKey t = new ItemKey();
 
-            // BackfillQueue keeps one request per key name, so each row's key carries its own.
-            t.SetName(i.Text);
             t.SetCode(i.Text);
             t.SetGroup(i.Tag.ToString());
             value1[0] = t;

@@ -340,8 +340,6 @@ internal sealed class WatchlistPanel2 : FormBase
         {
             object[] optionalArgs = new object[3];
             ItemKey symbolResponse = new ItemKey();
-            // BackfillQueue keeps one request per key name, so each row's key carries its own.
-            symbolResponse.SetName(itemFeed.Text);
             symbolResponse.SetCode(itemFeed.Text);
             symbolResponse.SetGroup("N/A");
             optionalArgs[0] = symbolResponse;

@@ -345,8 +345,6 @@ sealed class WatchlistPanel3 : FormBase
         {
             object[] objs = new object[3];
             ItemKey ld = new ItemKey();
-            // BackfillQueue keeps one request per key name, so each row's key carries its own.
-            ld.SetName(item.Text);
             ld.SetCode(item.Text);
             ld.SetGroup(StringTable.LookupString(130624144));
 

@@ -29,9 +29,27 @@ public class HistoryTests
         return folder;
     }
 
-    private static object[] Request(string name)
+    // Like the keys of the watch lists and the ticker list, these carry a code and a group only.
+    private static object[] Request(string code)
     {
-        return new object[] { new ItemKey(name, name, "NSE"), 60u, null };
+        return new object[] { new ItemKey(null, code, "NSE"), 60u, null };
+    }
+
+    private static string SeriesFolder()
+    {
+        string folder = TempFolder();
+        FileHeader header = new FileHeader();
+        header.SetSymbol(string.Empty);
+        header.SetPeriod("INFY");
+        File.WriteAllBytes(Path.Combine(folder, "INFY2024.hst"), header.ToBytes());
+        return folder;
+    }
+
+    private static Bar NewBar(DateTime time)
+    {
+        Bar bar = new Bar();
+        bar.Time(time);
+        return bar;
     }
 
     [Fact]
@@ -59,7 +77,7 @@ public class HistoryTests
             Assert.Equal(2, form.Calls.Count);
             Assert.Equal(new object[] { EventKind.Backfill, 7 }, new[] { form.Calls[0][0], form.Calls[0][1] });
             Assert.Equal(new object[] { EventKind.Backfill, 9 }, new[] { form.Calls[1][0], form.Calls[1][1] });
-            Assert.Equal("infy", ((ItemKey)((object[])form.Calls[1][2])[0]).GetName());
+            Assert.Equal("infy", ((ItemKey)((object[])form.Calls[1][2])[0]).GetCode());
         }
         finally
         {
@@ -71,20 +89,14 @@ public class HistoryTests
     [Fact]
     public void SeriesFileOverwritesTheLastBarAndReadsBackEveryBar()
     {
-        string folder = TempFolder();
-        FileHeader header = new FileHeader();
-        header.SetSymbol(string.Empty);
-        header.SetPeriod("INFY");
-        File.WriteAllBytes(Path.Combine(folder, "INFY2024.hst"), header.ToBytes());
+        string folder = SeriesFolder();
         DateTime time = new DateTime(2024, 3, 4, 9, 15, 0);
 
         using (SymbolSeries series = new SymbolSeries(folder, "INFY2024.hst"))
         {
             foreach (DateTime t in new[] { time, time.AddMinutes(1), time.AddMinutes(1), time.AddMinutes(2) })
             {
-                Bar bar = new Bar();
-                bar.Time(t);
-                series.AppendRecord(bar);
+                series.AppendRecord(NewBar(t));
             }
         }
 
@@ -92,5 +104,27 @@ public class HistoryTests
         List<Bar> bars = SymbolSeries.ReadRecords(folder, "INFY2024.hst", out read);
         Assert.Equal("INFY", read.GetPeriod());
         Assert.Equal(new[] { time, time.AddMinutes(1), time.AddMinutes(2) }, bars.ConvertAll(b => b.Time()));
+    }
+
+    [Fact]
+    public void BackfillReplacesTheTailAndKeepsEveryOlderBar()
+    {
+        string folder = SeriesFolder();
+        DateTime time = new DateTime(2024, 3, 4, 9, 14, 0);
+
+        using (SymbolSeries series = new SymbolSeries(folder, "INFY2024.hst"))
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                series.AppendRecord(NewBar(time.AddMinutes(i)));
+            }
+            // 09:16-09:17 into 09:14-09:18, then a bar older than the first record.
+            series.ReplaceTail(new List<Bar> { NewBar(time.AddMinutes(2)), NewBar(time.AddMinutes(3)) });
+            series.ReplaceTail(new List<Bar> { NewBar(time.AddMinutes(-1)) });
+        }
+
+        FileHeader read;
+        List<Bar> bars = SymbolSeries.ReadRecords(folder, "INFY2024.hst", out read);
+        Assert.Equal(new[] { -1, 0, 1, 2, 3, 4 }, bars.ConvertAll(b => (int)(b.Time() - time).TotalMinutes));
     }
 }
