@@ -31,6 +31,7 @@ internal sealed class DataFeed : DataProviderBase
                     {
                         foreach (Bar bar in BarAggregator.ToSummaryRows(new List<Tick> { tick }))
                         {
+                            bar.Time(bar.Time().AddTicks(-(bar.Time().Ticks % TimeSpan.TicksPerMinute)));
                             this.GetFile(tick.title.ToUpper(), bar.Time().Year).AppendRecord(bar);
                         }
                     }
