@@ -573,9 +573,9 @@ internal sealed class ProcessLauncher
                     // The entry is looked up by the record's start time within its item's
                     // collection.
                     Object fmanag = gtype.InvokeMember(StringTable.LookupString(130625489), BindingFlags.GetProperty, null, items, new Object[] { oneFile.GetTimestamp() });
-                    gtype.InvokeMember(StringTable.LookupString(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOpen() });
-                    gtype.InvokeMember(StringTable.LookupString(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetHigh() });
-                    gtype.InvokeMember(StringTable.LookupString(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetLow() });
+                    gtype.InvokeMember(StringTable.LookupString(130620441), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetLow() });
+                    gtype.InvokeMember(StringTable.LookupString(130620418), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetOpen() });
+                    gtype.InvokeMember(StringTable.LookupString(130620471), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetHigh() });
                     gtype.InvokeMember(StringTable.LookupString(130620473), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetClose() });
                     gtype.InvokeMember(StringTable.LookupString(130549019), BindingFlags.PutDispProperty, null, fmanag, new Object[] { oneFile.GetVolume() });
                 }
@@ -624,8 +624,8 @@ internal sealed class ProcessLauncher
                                 oneFile.GetTimestamp().Day +
                                 StringTable.LookupString(130615946) +
                                 oneFile.GetTimestamp().Year;
-                string pstrOneLine = String.Format(StringTable.LookupString(130625451), oneFile.GetSymbol(), oneFile.GetName(), pstrDt, oneFile.GetOpen(), 
-                                                    oneFile.GetHigh(), oneFile.GetLow(), oneFile.GetClose(), oneFile.GetVolume());
+                string pstrOneLine = String.Format(StringTable.LookupString(130625451), oneFile.GetSymbol(), oneFile.GetName(), pstrDt, oneFile.GetLow(), 
+                                                    oneFile.GetOpen(), oneFile.GetHigh(), oneFile.GetClose(), oneFile.GetVolume());
                 sw.WriteLine(pstrOneLine);
             }
             sw.Flush();
