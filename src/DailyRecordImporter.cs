@@ -53,10 +53,9 @@ internal sealed class DailyRecordImporter
                     // Dates are written as month/day/four-digit year without padding. Month 3, day
                     // 5 gives "3/5/" then the year.
                     string dateText = record.GetTimestamp().Month + "/" + record.GetTimestamp().Day + "/" + record.GetTimestamp().Year;
-                    // Column order: symbol quoted, name unquoted, date, then low, open and high
-                    // quoted, then close and volume unquoted. Numbers are formatted with the
-                    // current culture.
-                    string line = string.Format("\"{0}\",{1},{2},\"{3}\",\"{4}\",\"{5}\",{6},{7}", new object[]{record.GetSymbol(),
+                    // Column order: symbol, name, date, low, open, high, close, volume, unquoted.
+                    // Numbers are formatted with the current culture.
+                    string line = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", new object[]{record.GetSymbol(),
                         record.GetName(), dateText, record.GetLow(), record.GetOpen(),
                         record.GetHigh(), record.GetClose(), record.GetVolume()});
                     writer.WriteLine(line);
@@ -143,7 +142,7 @@ internal sealed class DailyRecordImporter
                     foreach (DataRecord record in dailyRecords)
                     {
                         string dateText = record.GetTimestamp().Month + "/" + record.GetTimestamp().Day + "/" + record.GetTimestamp().Year;
-                        string line = string.Format("\"{0}\",{1},{2},\"{3}\",\"{4}\",\"{5}\",{6},{7}", new object[]{record.GetSymbol(),
+                        string line = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", new object[]{record.GetSymbol(),
                             record.GetName(), dateText, record.GetLow(), record.GetOpen(),
                             record.GetHigh(), record.GetClose(), record.GetVolume()});
                         writer.WriteLine(line);
@@ -390,7 +389,7 @@ internal sealed class DailyRecordImporter
         foreach (DataRecord record in records)
         {
             string dateText = record.GetTimestamp().Month + "/" + record.GetTimestamp().Day + "/" + record.GetTimestamp().Year;
-            string line = string.Format("\"{0}\",{1},{2},\"{3}\",\"{4}\",\"{5}\",{6},{7}", new object[]{record.GetSymbol(),
+            string line = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", new object[]{record.GetSymbol(),
                 record.GetName(), dateText, record.GetLow(), record.GetOpen(),
                 record.GetHigh(), record.GetClose(), record.GetVolume()});
             writer.WriteLine(line);
@@ -863,7 +862,7 @@ internal sealed class DailyRecordImporter
         foreach (DataRecord record in records)
         {
             string dateText = record.GetTimestamp().Month + "/" + record.GetTimestamp().Day + "/" + record.GetTimestamp().Year;
-            string line = string.Format("\"{0}\",{1},{2},\"{3}\",\"{4}\",\"{5}\",{6},{7}", new object[]{record.GetSymbol(),
+            string line = string.Format("{0},{1},{2},{3},{4},{5},{6},{7}", new object[]{record.GetSymbol(),
                 record.GetName(), dateText, record.GetLow(), record.GetOpen(),
                 record.GetHigh(), record.GetClose(), record.GetVolume()});
             writer.WriteLine(line);

@@ -195,11 +195,11 @@ internal sealed class ScheduleDownloader
 
                 foreach (DataRecord posFile in posFiles)
                 {
-                    // The date is written as month-day-year without zero padding, such as
-                    // 3-7-2024. It comes from the record timestamp, which is the file date, not
-                    // the row's own date.
-                    string tmpdate = posFile.GetTimestamp().Month.ToString() + "-"
-                            + posFile.GetTimestamp().Day.ToString() + "-"
+                    // The date is written as month, day and year without zero padding, joined by
+                    // the table separator. It comes from the record timestamp, which is the file
+                    // date, not the row's own date.
+                    string tmpdate = posFile.GetTimestamp().Month.ToString() + StringTable.LookupString(130615946)
+                            + posFile.GetTimestamp().Day.ToString() + StringTable.LookupString(130615946)
                             + posFile.GetTimestamp().Year.ToString();
 
                     string outfile = String.Format(StringTable.LookupString(130643226),
