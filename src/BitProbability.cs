@@ -39,25 +39,4 @@ internal struct BitProbability
         }
         return bit;
     }
-
-    public void Encode(RangeEncoder encoder, uint bit)
-    {
-        uint bound = (encoder.Range >> NumTotalBits) * prob;
-        if (bit == 0)
-        {
-            encoder.Range = bound;
-            prob += (Total - prob) >> NumMoveBits;
-        }
-        else
-        {
-            encoder.Low += bound;
-            encoder.Range -= bound;
-            prob -= prob >> NumMoveBits;
-        }
-        if (encoder.Range < RangeDecoder.TopValue)
-        {
-            encoder.Range <<= 8;
-            encoder.ShiftLow();
-        }
-    }
 }

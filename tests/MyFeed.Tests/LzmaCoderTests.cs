@@ -1,34 +1,9 @@
 using System;
-using System.IO;
 using System.Text;
 using Xunit;
 
 public class LzmaCoderTests
 {
-    [Fact]
-    public void DecoderRestoresWhatTheEncoderCompressed()
-    {
-        StringBuilder text = new StringBuilder();
-        for (int i = 0; i < 3000; i++)
-            text.Append("NIFTY,").Append(i % 7).Append(",1").Append(i * i % 11).Append(".25,").Append(i % 13).Append("00\r\n");
-        text.Append('0', 5000);
-        byte[] random = new byte[65536];
-        new Random(7).NextBytes(random);
-        byte[][] inputs = { new byte[0], Encoding.ASCII.GetBytes("quote quote"), Encoding.ASCII.GetBytes(text.ToString()), random };
-        foreach (byte[] data in inputs)
-        {
-            MemoryStream packed = new MemoryStream();
-            LzmaEncoder encoder = new LzmaEncoder();
-            // The server's layout that PayloadCodec reads: the five property bytes, the length, the data.
-            encoder.SaveToStream(packed);
-            packed.Write(BitConverter.GetBytes((long)data.Length), 0, 8);
-            encoder.CopyStream(new MemoryStream(data), packed, -1, -1, null);
-            Assert.Equal(data, PayloadCodec.Decompress(packed.ToArray()));
-            if (data == inputs[2])
-                Assert.True(packed.Length < data.Length / 20);
-        }
-    }
-
     [Fact]
     public void ServerPayloadUnpacksToItsText()
     {
