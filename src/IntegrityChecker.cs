@@ -135,4 +135,20 @@ internal static class IntegrityChecker
             return false;
         }
     }
+
+    /// <summary>
+    /// Whether the operating system is 64-bit.
+    /// </summary>
+    internal static bool Is64BitSystem()
+    {
+        return Environment.Is64BitOperatingSystem;
+    }
+
+    /// <summary>
+    /// Whether this process runs as 64-bit code.
+    /// </summary>
+    internal static bool Is64BitFunc()
+    {
+        return Environment.Is64BitProcess;
+    }
 }

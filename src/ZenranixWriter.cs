@@ -139,10 +139,10 @@ internal sealed class ZenranixWriter : IDisposable
 		System.Security.Principal.WindowsPrincipal AdministratorPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
 		bool HasAdministratorRights = AdministratorPrincipal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
 
-		bool sys64bit = Environment.Is64BitOperatingSystem;
-		bool func64bit = Environment.Is64BitProcess;
+		bool sys64bit = IntegrityChecker.Is64BitSystem();
+		bool func64bit = IntegrityChecker.Is64BitFunc();
 
-		// On a 64-bit system in a 64-bit process, the 64-bit variant does the whole job,
+		// On a 64-bit system where Is64BitFunc is true, the 64-bit variant does the whole job,
 		// including its own rights check.
 		if (sys64bit == true)
 		{
@@ -250,6 +250,9 @@ internal sealed class ZenranixWriter : IDisposable
 
 		System.Security.Principal.WindowsPrincipal AdministratorPrincipal = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
 		bool HasAdministratorRights = AdministratorPrincipal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+
+		IntegrityChecker.Is64BitSystem();
+		IntegrityChecker.Is64BitFunc();
 
 		if (!HasAdministratorRights)
 		{
