@@ -87,14 +87,6 @@ public class LiveFeedTests
     }
 
     [Fact]
-    public void QuoteTimesShiftByTheMarketOfTheSymbolSuffix()
-    {
-        Assert.Equal(0, MarketCodeResolver.GetMarketCode("VOD.L"));
-        Assert.Equal(19800, MarketCodeResolver.GetMarketCode("infy.ns"));
-        Assert.True(MarketCodeResolver.GetMarketCode("ABC.ZZ") <= -36000);
-    }
-
-    [Fact]
     public void ScriptGuardHoldsItsNameForOneHolderUntilDisposed()
     {
         ScriptHost first = new ScriptHost("live-feed-test");

@@ -67,22 +67,43 @@ public class SettingsPagesTests
         Assert.Same(steps[0], Assert.Single(panel.Controls));
     }
 
+    private sealed class MainFormHost : DataProviderBase
+    {
+        internal List<EventKind> Kinds = new List<EventKind>();
+
+        public override object HandleFeedCommand(EventKind kind, int code, object sender, object data)
+        {
+            this.Kinds.Add(kind);
+            return null;
+        }
+    }
+
     [Fact]
-    public void SettingsDialogSavesAChangedPageOnlyOnceItValidates()
+    public void SettingsDialogSavesAChangedPageOnlyOnceItValidatesAndThenTellsTheMainForm()
     {
         SettingsForm3 dialog = Bare<SettingsForm3>();
         Page page = new Page { Valid = false };
         Set(dialog, "currentSetting", page);
         Set(dialog, "buttonOk", new Button());
         Set(dialog, "buttonApply", new Button());
+        MainFormHost mainForm = new MainFormHost();
+        EventRouter.Register(mainForm);
+        try
+        {
+            Assert.True((bool)Call(dialog, "SaveSettings"));
+            Assert.Empty(page.Codes);
 
-        Assert.True((bool)Call(dialog, "SaveSettings"));
-        Assert.Empty(page.Codes);
-
-        Call(dialog, "HandleInternalCommand", EventKind.UIInternal, (int)ActionKind.Modified, page, null);
-        Assert.False((bool)Call(dialog, "SaveSettings"));
-        page.Valid = true;
-        Assert.True((bool)Call(dialog, "SaveSettings"));
-        Assert.Equal(new[] { 4, 4, 2 }, page.Codes);
+            Call(dialog, "HandleInternalCommand", EventKind.UIInternal, (int)ActionKind.Modified, page, null);
+            Assert.False((bool)Call(dialog, "SaveSettings"));
+            Assert.Empty(mainForm.Kinds);
+            page.Valid = true;
+            Assert.True((bool)Call(dialog, "SaveSettings"));
+            Assert.Equal(new[] { 4, 4, 2 }, page.Codes);
+            Assert.Equal(EventKind.ConfigChange, Assert.Single(mainForm.Kinds));
+        }
+        finally
+        {
+            EventRouter.Register(null);
+        }
     }
 }

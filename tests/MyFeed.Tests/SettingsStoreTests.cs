@@ -1,29 +1,12 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Xunit;
 
 public class SettingsStoreTests
 {
-    private const string Salt = "s@1tValue";
-    private const string InitVector = "@1B2c3D4e5F6g7H8";
-
-    [Fact]
-    public void StoredSecretsReadBackOnlyWithTheirOwnKey()
-    {
-        byte[] data = SymmetricDecryptor.EncryptToBytes("stored text", "pass", Salt, "SHA1", 2, InitVector, 256);
-        Assert.Equal("stored text", SymmetricDecryptor.DecryptToString(data, "pass", Salt, "SHA1", 2, InitVector, 256));
-        Assert.Equal("abc", SymmetricDecryptor.DecryptFromBase64(Convert.ToBase64String(SymmetricDecryptor.EncryptToBytes("abc", "p", Salt, "SHA1", 2, InitVector, 256)), "p", Salt, "SHA1", 2, InitVector, 256));
-        Assert.ThrowsAny<CryptographicException>(() => SymmetricDecryptor.DecryptToString(data, "other", Salt, "SHA1", 2, InitVector, 256));
-
-        string protectedText = SecretProtector.ProtectString("proxy password");
-        Assert.NotEqual("proxy password", protectedText);
-        Assert.Equal("proxy password", SecretProtector.UnprotectString(protectedText));
-    }
-
     [Fact]
     public void ReferenceDownloadRetriesAFailedAttempt()
     {

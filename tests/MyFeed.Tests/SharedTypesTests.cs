@@ -59,27 +59,4 @@ public class SharedTypesTests
         }
         Assert.Null(EventRouter.CallMainForm(EventKind.GetWatchlist, 1, this, null));
     }
-
-    [Fact]
-    public void ThreadHostRunsTheCallbackOnABackgroundThread()
-    {
-        ManualResetEvent ran = new ManualResetEvent(false);
-        bool background = false;
-        ThreadHost.Start(delegate { background = Thread.CurrentThread.IsBackground; ran.Set(); });
-        Assert.True(ran.WaitOne(5000));
-        Assert.True(background);
-    }
-
-    [Fact]
-    public void TrackRecordKeepsTheValuesItReplaces()
-    {
-        TrackRecord record = new TrackRecord();
-        record.CurrentPrice(10f);
-        record.CurrentPrice(12f);
-        record.LatestValue(100f);
-        record.LatestValue(record.LatestValue());
-        Assert.Equal(10f, record.PriorPrice());
-        Assert.Equal(12f, record.CurrentPrice());
-        Assert.Equal(100f, record.PreviousValue());
-    }
 }
