@@ -47,7 +47,7 @@ internal sealed class TimetableCache
             String FileData = WebDownloader.DownloadStringWithRetry(cryptoCommodityDataFile, 2);
             cryptoCommodityToNameLogo = new Hashtable();
             cryptiCommodityToDisplay = new Hashtable();
-            if (FileData == null)
+            if (string.IsNullOrEmpty(FileData))
             {
                 Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130655391), new object[0]);
                 return;
