@@ -407,12 +407,13 @@ public sealed class AddTickerForm : Form {
         }
         QuoteSettings settings = null;
         object info;
-        // Later steps read the provider flags, so settings must be non-null. The query repeats on
-        // the UI thread until a QuoteSettings comes back.
-        do {
-            info = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
-            settings = info as QuoteSettings;
-        } while (settings == null);
+        // Later steps read the provider flags, so settings must be non-null. No request is made
+        // when the query does not return a QuoteSettings.
+        info = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
+        settings = info as QuoteSettings;
+        if (settings == null) {
+            return;
+        }
         // Trial licences are capped at five days. The value is lowered after the message, and the
         // request goes on instead of returning, so "12" becomes 5.
         if ((settings.GetProvider() & EntryKind.Trial) == EntryKind.Trial && days > 5) {
