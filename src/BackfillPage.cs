@@ -979,6 +979,10 @@ internal sealed class BackfillPage : FormBase
 			return;
 		}
 		gpPath.Text = fb.SelectedPath;
+		this.hkGV.Rows.Clear();
+		this.shGV.Rows.Clear();
+		if (!this.TA.TabPages.Contains(tbpHK)) this.TA.TabPages.Insert(0, tbpHK);
+		if (!this.TA.TabPages.Contains(tbpSH)) this.TA.TabPages.Insert(1, tbpSH);
 		this.ReInit();
 	}
 	#endregion
