@@ -12,6 +12,7 @@ internal sealed class ConfigEntry {
     internal ConfigEntry(string code, string label, string note) {
         this.code = code;
         this.label = label;
+        this.note = note;
     }
 
     // Methods
