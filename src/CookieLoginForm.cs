@@ -36,6 +36,10 @@ internal sealed class CookieLoginForm : FormBase
 		// Sign-in stays pending until a login succeeds, and any change to the credentials makes it
 		// pending again.
 		_signInPending = true;
+		if (!IsHandleCreated)
+		{
+			CreateHandle();
+		}
 		System.Threading.ThreadPool.QueueUserWorkItem
 			(new System.Threading.WaitCallback(DelayedSignIn), null);
 	}
