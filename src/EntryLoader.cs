@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -16,7 +17,7 @@ internal sealed class EntryLoader {
     /// <returns></returns>
     internal static List<FilePair> ReadFormatOneEntries( string datFile ) {
         byte[] rnData = { ( byte )'s', ( byte )'c', ( byte )'r', ( byte )'i', ( byte )'p', ( byte )'C', ( byte )'o', ( byte )'d', ( byte )'e' };
-        FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
+        using ( FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite ) ) {
         Int32 b;
         Int32 i;
         Int32 lenBLock;
@@ -287,6 +288,7 @@ internal sealed class EntryLoader {
             }
         }
         return files;
+        }
     }
 
     /// <summary>
@@ -296,7 +298,7 @@ internal sealed class EntryLoader {
     /// <returns></returns>
     internal static List<FilePair> ReadFormatTwoEntries( string datFile ) {
         byte[] rnData = { ( byte )'s', ( byte )'c', ( byte )'r', ( byte )'i', ( byte )'p', ( byte )'C', ( byte )'o', ( byte )'d', ( byte )'e' };
-        FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
+        using ( FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite ) ) {
         Int32 b;
         Int32 i;
         Int32 lenBLock;
@@ -562,6 +564,7 @@ internal sealed class EntryLoader {
         }
 
         return files;
+        }
     }
 
     /// <summary>
@@ -571,7 +574,7 @@ internal sealed class EntryLoader {
     /// <returns></returns>
     internal static List<FilePair> ReadFormatThreeEntries( string datFile ) {
         byte[] rnData = { ( byte )'s', ( byte )'c', ( byte )'r', ( byte )'i', ( byte )'p', ( byte )'C', ( byte )'o', ( byte )'d', ( byte )'e' };
-        FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
+        using ( FileStream fileStream = new FileStream( datFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite ) ) {
         Int32 b;
         Int32 i;
         Int32 lenBLock;
@@ -695,6 +698,7 @@ internal sealed class EntryLoader {
         }
 
         return files;
+        }
     }
 
     /// <summary>
@@ -762,6 +766,8 @@ internal sealed class EntryLoader {
                 }
             }
         }
+        // Closes the data file when no block was copied; a second Close does nothing.
+        fileStream.Close();
 
         return cSFilePath;
     }
@@ -978,23 +984,23 @@ internal sealed class EntryLoader {
                                 mFcEnt.SetMillisecond( ( UInt16 )0 );
                                 mFcEnt.SetSequence( ( UInt16 )0 );
                             } else if ( string.Compare( xmlNode3.Name, StringTable.LookupString( 130618847 ), true ) == 0 ) {
-                                float volume = float.Parse( xmlNode3.InnerText );
+                                float volume = float.Parse( xmlNode3.InnerText, CultureInfo.InvariantCulture );
 
                                 mFcEnt.SetVolume( volume );
                             } else if ( string.Compare( xmlNode3.Name, StringTable.LookupString( 130618817 ), true ) == 0 ) {
-                                float open = float.Parse( xmlNode3.InnerText );
+                                float open = float.Parse( xmlNode3.InnerText, CultureInfo.InvariantCulture );
 
                                 mFcEnt.SetOpen( open );
                             } else if ( string.Compare( xmlNode3.Name, StringTable.LookupString( 130618826 ), true ) == 0 ) {
-                                float high = float.Parse( xmlNode3.InnerText );
+                                float high = float.Parse( xmlNode3.InnerText, CultureInfo.InvariantCulture );
 
                                 mFcEnt.SetHigh( high );
                             } else if ( string.Compare( xmlNode3.Name, StringTable.LookupString( 130618879 ), true ) == 0 ) {
-                                float low = float.Parse( xmlNode3.InnerText );
+                                float low = float.Parse( xmlNode3.InnerText, CultureInfo.InvariantCulture );
 
                                 mFcEnt.SetLow( low );
                             } else if ( string.Compare( xmlNode3.Name, StringTable.LookupString( 130618849 ), true ) == 0 ) {
-                                float close = float.Parse( xmlNode3.InnerText );
+                                float close = float.Parse( xmlNode3.InnerText, CultureInfo.InvariantCulture );
 
                                 mFcEnt.SetClose( close );
                             }
