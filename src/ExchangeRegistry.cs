@@ -77,7 +77,17 @@ internal sealed class ExchangeRegistry : ConfigStore2
             }
             else
             {
-                File.WriteAllText(fileName, content);
+                // A failed save of the local copy does not stop the downloaded content being parsed.
+                try
+                {
+                    File.WriteAllText(fileName, content);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
 
             XmlDocument myDoc = new XmlDocument();
