@@ -168,9 +168,10 @@ internal sealed class ExpiryCalendar
             // Sorted ascending so the nearest expiry gets number 1. For example, three upcoming
             // expiries become 1, 2 and 3.
             edtlist.Sort();
+            int number = 0;
             for (int i = 0; i < edtlist.Count; i++)
             {
-                string symbol = inst + StringTable.LookupString(130639956) + (i + 1);
+                string symbol = inst + StringTable.LookupString(130639956) + (number + 1);
 
                 if (hashTableNSEnCode == null)
                 {
@@ -183,6 +184,7 @@ internal sealed class ExpiryCalendar
                 // A date listed twice for the same instrument keeps only its first entry.
                 if (!hashTableNSEnCode.ContainsKey(key))
                 {
+                    number++;
                     hashTableNSEnCode.Add(key, symbol);
                 }
             }
