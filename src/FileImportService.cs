@@ -104,7 +104,6 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 			Logger.LogExceptionWithMessage(StringTable.LookupString(130620062), ex);
 		}
 		
-		thr = null;
 		Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130620095), new object[0]);
 	}
 
@@ -122,6 +121,14 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 			Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130619983), new object[0]);
 		} else if(oldPath == null || oldPath.Length == 0 || !System.IO.Directory.Exists(oldPath)) {
 			Logger.Info(StringTable.LookupString(130619935), new object[0]);
+
+			// Stops a worker still polling the previous folder, and AutoImport's use of it.
+			while(thr != null) {
+				state.Set();
+				currentState = WatchState.Stopped;
+				Thread.Sleep(300);
+			}
+			publisher = null;
 
 			currentState = WatchState.Idle;
 		} else {
@@ -289,7 +296,7 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 					// A name matches if it is equal ignoring case, or if the parsed name begins
 					// with it (case-sensitive). The first registry name that matches wins and
 					// replaces the parsed spelling.
-					if(String.Compare(name, parkName, true) == 0 || parkName.StartsWith(name)) {
+					if(parkName != null && (String.Compare(name, parkName, true) == 0 || parkName.StartsWith(name))) {
 						parkFound = true;
 						parkName = name;
 						break;
@@ -462,19 +469,18 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 			strRdr.ReadLine();
 
 			while ((line = strRdr.ReadLine()) != null) {
-				// Empty fields are dropped before indexing, so the header indexes only line up
-				// when no earlier field on the row is empty.
-				items = line.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-
-				string rawdate = items[dateIdx];
-				string rawuse = items[useIdx];
-				string rawrate = items[rateidx];
-				string rawcomp = items[compIdx];
-				string rawsub = items[subIdx];
-				string rawgroup = items[groupIdx];
-				string rawchild = items[childIdx];
+				// Empty fields are kept, so the header indexes line up with each row.
+				items = line.Split(',');
 
 				try {
+					string rawdate = items[dateIdx];
+					string rawuse = items[useIdx];
+					string rawrate = items[rateidx];
+					string rawcomp = items[compIdx];
+					string rawsub = items[subIdx];
+					string rawgroup = items[groupIdx];
+					string rawchild = items[childIdx];
+
 					rawdate = rawdate.Trim();
 					rawuse = rawuse.Trim();
 					rawrate = rawrate.Trim();
@@ -661,13 +667,13 @@ internal sealed class FileImportService : DataProviderBase, IDisposable {
 			strRdr.ReadLine();
 
 			while ((line = strRdr.ReadLine()) != null) {
-				items = line.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-
-				tempDate = items[dateIndex];
-				tempCat = items[catIndex];
-				tempPax = items[paxIndex];
+				items = line.Split(',');
 
 				try {
+					tempDate = items[dateIndex];
+					tempCat = items[catIndex];
+					tempPax = items[paxIndex];
+
 					tempDate = tempDate.Trim();
 					tempCat = tempCat.Trim();
 					tempPax = tempPax.Trim();
