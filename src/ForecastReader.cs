@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 internal sealed class ForecastReader
@@ -227,7 +228,7 @@ internal sealed class ForecastReader
                                             case 1:
                                                 // A failed parse logs and leaves the value 0; the
                                                 // row is still processed.
-                                                if (!float.TryParse(parts[i], out angValue))
+                                                if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out angValue))
                                                 {
                                                     Logger.WriteMessage(LogLevel.Error,
                                                         "Unexpected value within line cannot be interpreted. Will Exit.",
@@ -236,7 +237,7 @@ internal sealed class ForecastReader
                                                 continue;
 
                                             case 2:
-                                                if (!float.TryParse(parts[i], out canValue))
+                                                if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out canValue))
                                                 {
                                                     Logger.WriteMessage(LogLevel.Error,
                                                         "Unexpected value within line cannot be interpreted. Will Exit.",
@@ -245,7 +246,7 @@ internal sealed class ForecastReader
                                                 continue;
 
                                             case 3:
-                                                if (!float.TryParse(parts[i], out timeValue))
+                                                if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out timeValue))
                                                 {
                                                     Logger.WriteMessage(LogLevel.Error,
                                                         "Unexpected value within line cannot be interpreted. Will Exit.",
@@ -254,7 +255,7 @@ internal sealed class ForecastReader
                                                 continue;
 
                                             case 4:
-                                                if (!float.TryParse(parts[i], out zenithValue))
+                                                if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out zenithValue))
                                                 {
                                                     Logger.WriteMessage(LogLevel.Error,
                                                         "Unexpected value within line cannot be interpreted. Will Exit.",
@@ -271,7 +272,7 @@ internal sealed class ForecastReader
                                             default:
                                                 continue;
                                         }
-                                        if (!float.TryParse(parts[i], out presValue))
+                                        if (!float.TryParse(parts[i], NumberStyles.Float, CultureInfo.InvariantCulture, out presValue))
                                         {
                                             Logger.WriteMessage(LogLevel.Error,
                                                 "Unexpected value within line cannot be interpreted. Will Exit.",
@@ -279,24 +280,25 @@ internal sealed class ForecastReader
                                         }
                                     }
                                 }
-                                // If step * period / 60 minutes passes the trace span, the step is
-                                // pinned to the span. Example: period 300, start 0, end 60: step
+                                // If step * period / 60 minutes passes the trace span, that offset
+                                // is pinned to the span. Example: period 300, start 0, end 60: step
                                 // 13 gives 65 > 60, so it becomes 60. Once set, adjusted stays
                                 // true for the rest of the file.
-                                if (((stepIndex * period) / 0x3cL) > (traceEnd - traceStart))
+                                long stepMinutes = (stepIndex * period) / 0x3cL;
+                                if (stepMinutes > (traceEnd - traceStart))
                                 {
                                     Logger.WriteMessage(LogLevel.Warning,
                                         "Adjusting update time to not exceed last trace time during processing",
                                         new object[0]);
-                                    stepIndex = traceEnd - traceStart;
+                                    stepMinutes = traceEnd - traceStart;
                                     adjusted = true;
                                 }
                                 // Only the date of minimumTimestampDate is kept; the time of day
-                                // is traceStart + stepIndex minutes after midnight. Example: start
+                                // is traceStart + stepMinutes minutes after midnight. Example: start
                                 // 360, step 0 gives 06:00.
                                 var timestamp = new DateTime(minimumTimestampDate.Year, minimumTimestampDate.Month,
                                     minimumTimestampDate.Day, 0, 0, 0);
-                                timestamp = timestamp.AddSeconds((traceStart + stepIndex) * 60);
+                                timestamp = timestamp.AddSeconds((traceStart + stepMinutes) * 60);
                                 var mapData = new HistoryRecord();
                                 bool isNew = true;
                                 // After a clamp, a row on the same second as the last record is
