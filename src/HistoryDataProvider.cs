@@ -298,11 +298,15 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
             // Tables are cached by lower-cased title, but lastSamples uses the title as given.
             // Titles that differ only in case share a table but not their repeat state.
-            Table table = (Table)this.tables[ct.Title().ToLower()];
-            if (table == null)
+            Table table;
+            lock (this.tables)
             {
-                table = OpenTable(ct.Title(), 60);
-                this.tables[ct.Title().ToLower()] = table;
+                table = (Table)this.tables[ct.Title().ToLower()];
+                if (table == null)
+                {
+                    table = OpenTable(ct.Title(), 60);
+                    this.tables[ct.Title().ToLower()] = table;
+                }
             }
 
             #region Add to table
@@ -356,7 +360,10 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
                     Logger.LogException(zt);
                     try
                     {
-                        this.tables.Remove(ct.Title().ToLower());
+                        lock (this.tables)
+                        {
+                            this.tables.Remove(ct.Title().ToLower());
+                        }
                         table.Dispose();
                     }
                     catch (Exception e1)
@@ -490,7 +497,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
                                 monthIndex++;
                                 if (monthIndex >= 12)
                                 {
-                                    monthIndex = 0;
+                                    monthIndex -= 12;
                                 }
 
                                 expiryDate = expiries[monthIndex];
@@ -994,7 +1001,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
                                 monthIndex++;
                                 if (monthIndex >= 12)
                                 {
-                                    monthIndex = 0;
+                                    monthIndex -= 12;
                                 }
 
                                 expiryDate = expiries[monthIndex];
@@ -1372,11 +1379,15 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
             DateTime time2 = DateTime.Now.AddDays(100);
             long num1 = time1.Ticks;
             long num2 = time2.Ticks;
-            Table table1 = (Table)this.tables[symbol.ToLower()];
-            if (table1 == null)
+            Table table1;
+            lock (this.tables)
             {
-                table1 = OpenTable(symbol, interval);
-                this.tables[symbol.ToLower()] = table1;
+                table1 = (Table)this.tables[symbol.ToLower()];
+                if (table1 == null)
+                {
+                    table1 = OpenTable(symbol, interval);
+                    this.tables[symbol.ToLower()] = table1;
+                }
             }
 
             try
@@ -1452,8 +1463,11 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
                 string fileName = GetTableFileName(symbol, interval);
                 File.Delete(fileName);
                 table1 = OpenTable(symbol, interval);
-                this.tables.Remove(symbol.ToLower());
-                this.tables.Add(symbol.ToLower(), table1);
+                lock (this.tables)
+                {
+                    this.tables.Remove(symbol.ToLower());
+                    this.tables.Add(symbol.ToLower(), table1);
+                }
             }
         }
         catch (Exception ex)
@@ -1475,11 +1489,15 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
         List<HistoryRecord> retVal = null;
 
-        Table table1 = (Table)this.tables[symbol.ToLower()];
-        if (table1 == null)
+        Table table1;
+        lock (this.tables)
         {
-            table1 = OpenTable(symbol, interval);
-            this.tables[symbol.ToLower()] = table1;
+            table1 = (Table)this.tables[symbol.ToLower()];
+            if (table1 == null)
+            {
+                table1 = OpenTable(symbol, interval);
+                this.tables[symbol.ToLower()] = table1;
+            }
         }
 
         try
@@ -1536,7 +1554,10 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
             // null, and becomes an empty list if backfill runs.
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130658442));
             Logger.LogExceptionWithMessage(StringTable.LookupString(130658461), e2);
-            this.tables.Remove(symbol.ToLower());
+            lock (this.tables)
+            {
+                this.tables.Remove(symbol.ToLower());
+            }
             string text1 = table1.File;
             table1.Dispose();
             try
@@ -1794,12 +1815,15 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
     /// </summary>
     private void CloseAllTables()
     {
-        foreach (Table table1 in this.tables.Values)
+        lock (this.tables)
         {
-            table1.Dispose();
-        }
+            foreach (Table table1 in this.tables.Values)
+            {
+                table1.Dispose();
+            }
 
-        this.tables.Clear();
+            this.tables.Clear();
+        }
     }
 
     public void Dispose()
