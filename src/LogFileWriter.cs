@@ -46,11 +46,11 @@ internal sealed class LogFileWriter
             // The file is opened or closed only when the accepted flag changes. The flag starts
             // false, so a first call that reads false does nothing.
             Boolean prev = isLogging;
-            isLogging = AccountProvider.ReadAcceptedFlag();
-            if (isLogging != prev)
+            Boolean next = AccountProvider.ReadAcceptedFlag();
+            if (next != prev)
             {
                 // disabling or disabled
-                if (isLogging == false)
+                if (next == false)
                 {
                     if (writer != null)
                     {
@@ -69,11 +69,18 @@ internal sealed class LogFileWriter
                     // writer, and Write returns silently.
                     if (nameString != null && nameString.Length >= 4)
                     {
+                        // A writer left open by an earlier call whose header line failed is
+                        // closed first, so the file is not opened twice.
+                        if (writer != null)
+                        {
+                            writer.Close();
+                        }
                         writer = File.AppendText(nameString);
                         writer.WriteLine(string.Empty);
                         writer.WriteLine(StringTable.LookupString(130648706), DateTime.Now.ToString());
                     }
                 }
+                isLogging = next;
             }
         }
         finally
