@@ -503,7 +503,6 @@ sealed internal class LoginService : Authenticator , IAccountRegistrar
         // written.
         req.ContentLength = postDat.Length;
         req.ContentType = "application/x-www-form-urlencoded";
-        req.CookieContainer = new CookieContainer();
 
         // is a proxy set in the config file?
         if (proxySettings.IsEnabled())
