@@ -289,6 +289,11 @@ internal sealed class NamedPipeServer : IDisposable
             SetState(ConnectionPhase.Error);
             return result;
         }
+        if (result == ErrorPipeConnected)
+        {
+            SetState(ConnectionPhase.Connected);
+            return 0u;
+        }
         while (true)
         {
             lock (this)
@@ -312,12 +317,18 @@ internal sealed class NamedPipeServer : IDisposable
             }
             if (signaled)
             {
-                result = 0u;
+                uint transferred;
+                result = NativePipeApi.GetOverlappedResult(pipeHandle, overlappedPtr, out transferred, false) ? 0u : NativePipeApi.GetLastError();
                 lock (this)
                 {
                     if (state == ConnectionPhase.ShuttingDown || state == ConnectionPhase.Closed)
                     {
                         result = ShutdownErrorCode;
+                    }
+                    else if (result != 0u)
+                    {
+                        NativePipeApi.CancelIo(pipeHandle);
+                        state = ConnectionPhase.Error;
                     }
                     else
                     {
@@ -461,7 +472,12 @@ internal sealed class NamedPipeServer : IDisposable
         {
             if (state == ConnectionPhase.ShuttingDown)
             {
+                // Shutdown set the event, so it is reset to wait for the cancelled operation
+                // before its buffer is freed.
+                overlappedEvent.Reset();
                 NativePipeApi.CancelIo(pipeHandle);
+                uint transferred;
+                NativePipeApi.GetOverlappedResult(pipeHandle, overlappedPtr, out transferred, true);
                 lastError = ShutdownErrorCode;
                 Marshal.FreeHGlobal(buffer);
                 return true;
@@ -515,6 +531,14 @@ internal sealed class NamedPipeServer : IDisposable
         }
         else
         {
+            lastError = NativePipeApi.GetLastError();
+            if (lastError != ErrorIoPending && lastError != ErrorMoreData)
+            {
+                SetState(ConnectionPhase.Error);
+                Marshal.FreeHGlobal(buffer);
+                return CompleteRead(null, out errorCode);
+            }
+            lastError = 0u;
             bool headerReceived = false;
             while (!headerReceived)
             {
@@ -559,6 +583,8 @@ internal sealed class NamedPipeServer : IDisposable
                     {
                         SetState(ConnectionPhase.Timeout);
                         lastError = TimeoutErrorCode;
+                        NativePipeApi.CancelIo(pipeHandle);
+                        NativePipeApi.GetOverlappedResult(pipeHandle, overlappedPtr, out bytesRead, true);
                         Marshal.FreeHGlobal(buffer);
                         return CompleteRead(null, out errorCode);
                     }
@@ -589,6 +615,14 @@ internal sealed class NamedPipeServer : IDisposable
         }
         else
         {
+            lastError = NativePipeApi.GetLastError();
+            if (lastError != ErrorIoPending)
+            {
+                SetState(ConnectionPhase.Error);
+                Marshal.FreeHGlobal(buffer);
+                return CompleteRead(null, out errorCode);
+            }
+            lastError = 0u;
             while (message == null)
             {
                 if (AbortIfShuttingDown(buffer))
@@ -629,6 +663,8 @@ internal sealed class NamedPipeServer : IDisposable
                     {
                         SetState(ConnectionPhase.Timeout);
                         lastError = TimeoutErrorCode;
+                        NativePipeApi.CancelIo(pipeHandle);
+                        NativePipeApi.GetOverlappedResult(pipeHandle, overlappedPtr, out bytesRead, true);
                         Marshal.FreeHGlobal(buffer);
                         return CompleteRead(null, out errorCode);
                     }
@@ -767,15 +803,29 @@ internal sealed class NamedPipeServer : IDisposable
         buffer = Marshal.AllocHGlobal((int)length);
         Marshal.Copy(frame, 0, buffer, frame.Length);
         bool result = NativePipeApi.WriteFile(pipeHandle, buffer, length, out bytesWritten, overlappedPtr);
+        if (!result)
+        {
+            lastError = NativePipeApi.GetLastError();
+            if (lastError != ErrorIoPending)
+            {
+                SetState(ConnectionPhase.Error);
+                Marshal.FreeHGlobal(buffer);
+                errorCode = lastError;
+                return 0u;
+            }
+            lastError = 0u;
+        }
         while (true)
         {
             if (AbortIfShuttingDown(buffer))
             {
+                length = 0u;
                 break;
             }
             bool signaled = overlappedEvent.WaitOne(PollInterval, false);
             if (AbortIfShuttingDown(buffer))
             {
+                length = 0u;
                 break;
             }
             if (signaled)
@@ -809,7 +859,10 @@ internal sealed class NamedPipeServer : IDisposable
             {
                 SetState(ConnectionPhase.Timeout);
                 lastError = TimeoutErrorCode;
+                NativePipeApi.CancelIo(pipeHandle);
+                NativePipeApi.GetOverlappedResult(pipeHandle, overlappedPtr, out bytesWritten, true);
                 Marshal.FreeHGlobal(buffer);
+                length = 0u;
                 break;
             }
         }
