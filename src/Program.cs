@@ -69,8 +69,9 @@ internal sealed class ExportWriter
                     FileWriter.AppendToFile(MarketVendor, dataString);
                 }
             }
-            catch
+            catch (Exception err)
             {
+                Logger.LogException(err);
             }
         }
         dataString = dataStringBuilder.ToString();
