@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 /// <summary>
@@ -228,23 +229,23 @@ public sealed class Quote
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130618731), new object[] { strData });
                 }
-                else if (!float.TryParse(dataArray[2], out lastBidPrice))
+                else if (!float.TryParse(dataArray[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastBidPrice))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130618731), new object[] { strData });
                 }
-                else if (!float.TryParse(dataArray[3], out lastBidQty))
+                else if (!float.TryParse(dataArray[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastBidQty))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130618632), new object[] { strData });
                 }
-                else if (!float.TryParse(dataArray[4], out lastAskPrice))
+                else if (!float.TryParse(dataArray[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastAskPrice))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130618665), new object[] { strData });
                 }
-                else if (!float.TryParse(dataArray[5], out lastAskQty))
+                else if (!float.TryParse(dataArray[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastAskQty))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130619087), new object[] { strData });
                 }
-                else if (!float.TryParse(dataArray[6], out lastTradedPrice))
+                else if (!float.TryParse(dataArray[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastTradedPrice))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130619119), new object[] { strData });
                 }
@@ -254,7 +255,7 @@ public sealed class Quote
                     {
                         // The eighth field is optional; on a parse failure TryParse leaves 0 and
                         // the quote is still returned.
-                        if (!float.TryParse(dataArray[7], out lastTradedQty))
+                        if (!float.TryParse(dataArray[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lastTradedQty))
                         {
                             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130619022), new object[] { strData });
                         }
@@ -303,17 +304,17 @@ public sealed class Quote
         sb.Append(',');
         sb.Append(secs.ToString());
         sb.Append(',');
-        sb.Append(this.open.ToString());
+        sb.Append(this.open.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(this.high.ToString());
+        sb.Append(this.high.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(this.low.ToString());
+        sb.Append(this.low.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(this.close.ToString());
+        sb.Append(this.close.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(this.volume.ToString());
+        sb.Append(this.volume.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
-        sb.Append(this.openInterest.ToString());
+        sb.Append(this.openInterest.ToString(CultureInfo.InvariantCulture));
         sb.Append(',');
         return sb.ToString();
     }
