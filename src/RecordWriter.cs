@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 
 /// <summary>
@@ -252,10 +253,10 @@ sealed internal class RecordWriter : DataProviderBase
                             (int)data.GetHour(),    // hours
                             (int)data.GetMinute(),    // minutes
                             (int)data.GetSecond(),    // seconds
-                            data.GetOpen().ToString("0.0000"),     // O
-                            data.GetHigh().ToString("0.0000"),     // H
-                            data.GetLow().ToString("0.0000"),     // L
-                            data.GetClose().ToString("0.0000"),     // C
+                            data.GetOpen().ToString("0.0000", CultureInfo.InvariantCulture),     // O
+                            data.GetHigh().ToString("0.0000", CultureInfo.InvariantCulture),     // H
+                            data.GetLow().ToString("0.0000", CultureInfo.InvariantCulture),     // L
+                            data.GetClose().ToString("0.0000", CultureInfo.InvariantCulture),     // C
                             data.GetVolume().ToString("#") // V
                             );
 
@@ -291,6 +292,7 @@ sealed internal class RecordWriter : DataProviderBase
     private bool SetRunning(bool argStart)
     {
         bool wRetVal = true;
+        bool wStop = false;
         int wSec;
 
         lock (this)
@@ -323,9 +325,13 @@ sealed internal class RecordWriter : DataProviderBase
             else if (argStart == false)
             {
                 // Stopping always reports true.
-                Shutdown();
+                wStop = true;
                 wRetVal = true;
             }
+        }
+        if (wStop)
+        {
+            Shutdown();
         }
         return wRetVal;
     }
@@ -410,7 +416,7 @@ sealed internal class RecordWriter : DataProviderBase
 
                         lock (this)
                         {
-                            pendingTicks.RemoveAt(0);
+                            pendingTicks.Remove(wIntrnlList);
                         }
 
                     }
