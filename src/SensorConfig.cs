@@ -36,6 +36,7 @@ internal sealed class SensorConfig
 	internal SensorConfig Clone()
 	{
 		SensorConfig result = new SensorConfig();
+		result.title = title;
 		result.key = key;
 		result.startOffset = startOffset;
 		result.endOffset = endOffset;
