@@ -92,7 +92,12 @@ internal sealed class ServerConnection : IDataExportBridge
 				{
 					Application.DoEvents();
 					Thread.Sleep(10);
-					if (GetParameter(StringTable.LookupString(130562053)) != string.Empty)
+					string readyValue;
+					lock (commonParams)
+					{
+						readyValue = (string)commonParams[StringTable.LookupString(130562053)];
+					}
+					if (!string.IsNullOrEmpty(readyValue))
 					{
 						break;
 					}
