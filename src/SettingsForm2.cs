@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Collects the output folder, exchange, instrument and contract category. It closes with OK only
-/// when all three combo selections pass the checks in Button1_Click.
+/// when a folder is given and all three combo selections pass the checks in Button1_Click.
 /// </summary>
 internal sealed class SettingsForm2 : Form
 {
@@ -244,8 +244,8 @@ internal sealed class SettingsForm2 : Form
 
     private void Button1_Click(object sender, EventArgs e)
     {
-        // A missing selection shows a message and leaves the dialog open.
-        if (GetSymbolText() == null || exchangeComboBox.SelectedItem == null ||
+        // A missing folder or selection shows a message and leaves the dialog open.
+        if (string.IsNullOrEmpty(GetSymbolText()) || exchangeComboBox.SelectedItem == null ||
             instrumentComboBox.SelectedItem == null || contractComboBox.SelectedItem == null)
         {
             commentLabel.Text = MartketStrings.MissingInput;
