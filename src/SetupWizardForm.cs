@@ -65,8 +65,8 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
                 }
                 break;
 
-            // DialogResult is set to OK before the folder work, so the wizard reports OK even when
-            // that work fails.
+            // DialogResult is set to OK before the folder work and changed to Abort when that work
+            // fails.
             case ActionCode.Finish:
                 DialogResult = DialogResult.OK;
                 AccountProvider.SetFlagF(true);
@@ -102,7 +102,7 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
                 }
                 // For each step type present, its folders are created; for each absent one, the
                 // matching stored value is cleared instead. Any exception stops the remaining work
-                // and is swallowed.
+                // and is reported.
                 try
                 {
                     if (hasAppStep)
@@ -137,8 +137,10 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
                         AccountProvider.SetFlagL(false);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    DialogResult = DialogResult.Abort;
+                    MessageBox.Show(ex.Message, StringTable.LookupString(130620167));
                 }
                 break;
 
