@@ -175,9 +175,9 @@ internal sealed class TickExporter : DataProviderBase {
     }
 
     /// <summary>
-    /// Runs from the constructor and on every ConfigChange. The pump path and both command
-    /// templates are resolved only while pumpPath is empty, that is, on the first call. Later data
-    /// path changes do not reach the templates.
+    /// Runs from the constructor and on every ConfigChange. The pump path is resolved only while
+    /// pumpPath is empty, that is, on the first call. Both command templates are resolved on every
+    /// call, so later data path changes reach them.
     /// </summary>
     private void LoadSettings() {
         string dataPath = AccountProvider.GetStringE();
@@ -187,9 +187,9 @@ internal sealed class TickExporter : DataProviderBase {
         if (string.IsNullOrEmpty(this.pumpPath)) {
             this.pumpPath = IntegrityChecker.GetInstallDirectory();
             this.pumpPath = Path.Combine(this.pumpPath, StringTable.LookupString(130666762));
-            this.liveCommandTemplate = this.liveCommandTemplate.Replace(StringTable.LookupString(130666789), dataPath);
-            this.backfillCommandTemplate = this.backfillCommandTemplate.Replace(StringTable.LookupString(130666789), dataPath);
         }
+        this.liveCommandTemplate = StringTable.LookupString(130666543).Replace(StringTable.LookupString(130666789), dataPath);
+        this.backfillCommandTemplate = StringTable.LookupString(130667005).Replace(StringTable.LookupString(130666789), dataPath);
         // Without the writer executable the method returns early, leaving the state and any
         // running loop as they were.
         if (!File.Exists(this.pumpPath)) {
@@ -319,6 +319,9 @@ internal sealed class TickExporter : DataProviderBase {
             }
             catch (System.Exception exception) {
                 Logger.LogExceptionWithMessage(StringTable.LookupString(130667074), exception);
+            }
+            finally {
+                File.Delete(tempFileName);
             }
         }
 
