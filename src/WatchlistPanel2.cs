@@ -397,6 +397,7 @@ internal sealed class WatchlistPanel2 : FormBase
                     list[2] = td.Timestamp().ToString();
 
                     item = new ListViewItem(list);
+                    item.Tag = td.ShortTitle();
 
                     m_tickerListView.Items.Add(item);
                     // Add to hash table
