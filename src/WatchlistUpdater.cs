@@ -26,6 +26,8 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 
 	private List<ItemKey> entries = null;
 
+	private List<string> watchlistCodes = new List<string>();
+
 	private int lastRebuildMinute = -1;
 
 	private int pendingUpdates = 0;
@@ -212,11 +214,12 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 			{
 				this.watchlistMessage = new TickMessage();
 				this.watchlistMessage.SetItems(new List<TrackRecord>());
+				this.watchlistCodes = new List<string>();
 				int count = 0;
 				foreach (ItemKey entry in this.entries)
 				{
 					TrackRecord record = new TrackRecord();
-					bool marketOpen = (bool)this.marketOpenStates[entry.GetGroup()];
+					bool marketOpen = this.marketOpenStates[entry.GetGroup()] is bool && (bool)this.marketOpenStates[entry.GetGroup()];
 					if (this.includeClosedMarkets || marketOpen)
 					{
 						record.ShortTitle(entry.GetGroup());
@@ -269,6 +272,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 						symbolList += symbol;
 						record.Title(SymbolMap.GetDisplayName(record.Title().ToUpper()));
 						this.watchlistMessage.GetItems().Add(record);
+						this.watchlistCodes.Add(entry.GetCode());
 						count++;
 					}
 				}
@@ -384,6 +388,8 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 		{
 			Monitor.Exit(this);
 		}
+		try
+		{
 		DateTime now = DateTime.Now;
 		// Rebuild at most once per clock minute unless the entries were reloaded. Market open
 		// states are re-checked only at that point.
@@ -452,14 +458,18 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 				}
 			}
 		}
-		Monitor.Enter(this);
-		try
-		{
-			this.pendingUpdates--;
 		}
 		finally
 		{
-			Monitor.Exit(this);
+			Monitor.Enter(this);
+			try
+			{
+				this.pendingUpdates--;
+			}
+			finally
+			{
+				Monitor.Exit(this);
+			}
 		}
 		Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130561690), new object[]
 		{
@@ -675,7 +685,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 							{
 								'.'
 							})[0];
-							string code = this.entries[index].GetCode();
+							string code = this.watchlistCodes[index];
 							if (!code.StartsWith(symbolPrefix))
 							{
 								index++;
@@ -685,13 +695,13 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 					}
 					float price = 0f;
 					float change = 0f;
-					// These styles allow no sign or group separator. A text such as "-1.5" fails
+					// The price styles allow no sign or group separator. A price such as "-1.5" fails
 					// to parse, leaves 0, and that 0 is still stored below.
 					if (!float.TryParse(priceText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out price))
 					{
 						Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670443), new object[0]);
 					}
-					if (!float.TryParse(changeText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out change))
+					if (!float.TryParse(changeText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out change))
 					{
 						Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670348), new object[0]);
 					}
@@ -864,15 +874,15 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 					float open = 0f;
 					float high = 0f;
 					float low = 0f;
-					// Parsing here uses the current culture. A failure leaves 0 and that 0 is
+					// Parsing here uses the invariant culture. A failure leaves 0 and that 0 is
 					// stored.
-					float.TryParse(priceText, out price);
+					float.TryParse(priceText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out price);
 					// Drops the first and last character, for example the quotes around "x". A
 					// text shorter than two characters throws, which ends the whole parse.
 					dateText = dateText.Substring(1, dateText.Length - 2);
-					float.TryParse(openText, out open);
-					float.TryParse(highText, out high);
-					float.TryParse(lowText, out low);
+					float.TryParse(openText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out open);
+					float.TryParse(highText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out high);
+					float.TryParse(lowText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out low);
 					record.CurrentPrice(price);
 					record.OpenValue(open);
 					record.HighValue(high);
