@@ -199,7 +199,7 @@ using System.Collections.Generic;	//List<string>
 				if (!string.IsNullOrEmpty(responseValue) && cookies == null) {
 					responseValue = responseValue.Trim();
 					cookies = new CookieCollection();
-					var ck = new Cookie("JSESSIONID", responseValue);
+					var ck = new Cookie("JSESSIONID", responseValue, "/", _webRequest.RequestUri.Host);
 					cookies.Add(ck);
 				}
 			}
