@@ -693,11 +693,12 @@ internal sealed class ZenranixWriter : IDisposable
 						try
 						{
 							// All eight arrays have the same length and index order. A failed
-							// append is ignored and Sort still runs.
+							// append is logged and Sort still runs.
 							writer.AppendDataRecArrayEx(ref Date_Year, ref Date_Month, ref Data_1, ref Data_2, ref Data_3, ref Data_4, ref Data_5, ref Data_6);
 						}
-						catch
+						catch (Exception e3)
 						{
+							Logger.LogExceptionWithMessage("Zenranix", e3);
 						}
 						// Restores time order after the bulk append.
 						writer.Sort();
@@ -807,6 +808,10 @@ internal sealed class ZenranixWriter : IDisposable
 			{
 				// Closing here ends the delete phase; the append phase below reopens the folder
 				// and the security.
+				if (!datesValid)
+				{
+					WriteInProgress = false;
+				}
 				writer.CloseDirectory();
 			}
 
