@@ -607,10 +607,10 @@ internal sealed class ScheduleParser
 	internal static DateTime[] FindMonthlyThursdays(DateTime start)
 	{
 		DateTime[] dates = new DateTime[12];
-		// The scan stops before start plus eleven months, so the last month reached is only partly
-		// covered and keeps the latest Thursday before that bound. A month never reached stays at
-		// DateTime.MinValue; e.g. starting on 1 March, February is never reached.
-		for (DateTime day = start; day < start.AddMonths(11); day = day.AddDays(1.0))
+		// The scan runs from start up to the first day of the same month a year later, so every
+		// month after the start month is covered in full. If start is past its own month's last
+		// Thursday, that month's slot stays DateTime.MinValue.
+		for (DateTime day = start; day < start.AddDays(1 - start.Day).AddMonths(12); day = day.AddDays(1.0))
 		{
 			if (day.DayOfWeek == DayOfWeek.Thursday)
 			{
