@@ -571,6 +571,14 @@ internal sealed class TickRecorder : DataProviderBase
             Monitor.Enter(this);
             try
             {
+                if (this.outputDirectory != levelLog)
+                {
+                    foreach (LogBucket bucket in this.buckets.Values)
+                    {
+                        bucket.Writer.Dispose();
+                    }
+                    this.buckets.Clear();
+                }
                 this.outputDirectory = levelLog;
                 // Opening the writer deletes and recreates the header file, so every ConfigChange
                 // with a valid directory starts that file afresh.
