@@ -32,11 +32,10 @@ internal sealed class ScheduleDownloader
 
         /////get the dates for the thursdays of that month
         DateTime tmpStart = _start;
-        // Example: _start 2024-01-15 gives a window ending 2024-12-15. The January slot is Jan 25,
-        // and the December slot is Dec 12, the last Thursday before the 15th rather than the
-        // month's last. The window spans less than 12 months, so no month number repeats across
-        // years.
-        while (tmpStart < _start.AddMonths(11))
+        // Example: _start 2024-01-15 gives a window ending 2025-01-01. The January slot is Jan 25,
+        // and the December slot is Dec 26, the month's last Thursday. The window ends on the first
+        // day of _start's month a year later, so no month number repeats across years.
+        while (tmpStart < _start.AddDays(1 - _start.Day).AddMonths(12))
         {
             if (tmpStart.DayOfWeek == DayOfWeek.Thursday)
             {
