@@ -536,12 +536,13 @@ internal sealed class TickerWatchPanel : FormBase
         }
 
         QuoteSettings l = null;
-        do
+        // No request is made when the main form does not answer with a QuoteSettings.
+        apiresult = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
+        l = apiresult as QuoteSettings;
+        if (l == null)
         {
-            // Loops without limit until the main form returns a QuoteSettings.
-            apiresult = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
-            l = apiresult as QuoteSettings;
-        } while (l == null);
+            return;
+        }
 
         // Trial accounts are capped at 5: picking 15 shows the message and requests 5.
         if ((l.GetProvider() & EntryKind.Trial) == EntryKind.Trial && time > 5)

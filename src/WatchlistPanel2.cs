@@ -557,13 +557,13 @@ internal sealed class WatchlistPanel2 : FormBase
         TickMessage message = null;
         string strSymbol = null;
         QuoteSettings quoteSettings = null;
-        // Blocks the calling thread, with no delay or limit, until the main form returns
-        // QuoteSettings.
-        do
+        // Nothing is subscribed when the main form does not answer with QuoteSettings.
+        object response = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
+        quoteSettings = response as QuoteSettings;
+        if (quoteSettings == null)
         {
-            object response = EventRouter.CallMainForm(EventKind.GetRegistrationInfo, -1, this, null);
-            quoteSettings = response as QuoteSettings;
-        } while (quoteSettings == null);
+            return;
+        }
 
         for (int j = 0; j < allsymbols.Count; j++)
         {
