@@ -584,13 +584,13 @@ internal sealed class WatchlistService : DataProviderBase
                     }
                 }
                 // A fixed culture keeps the decimal separator independent of the machine settings.
-                // No leading-sign flag is set, so a value with a minus sign fails to parse.
+                // Only the change may carry a sign; a price with a minus sign fails to parse.
                 if (!float.TryParse(s, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num2))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670443), new object[0]);
                     index++;
                 }
-                else if (!float.TryParse(text5, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num3))
+                else if (!float.TryParse(text5, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num3))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670348), new object[0]);
                     index++;
@@ -778,7 +778,7 @@ internal sealed class WatchlistService : DataProviderBase
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670443), new object[0]);
                     index++;
                 }
-                else if (!float.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num4))
+                else if (!float.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.GetCultureInfo(StringTable.LookupString(130654669)), out num4))
                 {
                     Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130670348), new object[0]);
                     index++;
