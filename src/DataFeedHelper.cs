@@ -119,7 +119,17 @@ internal sealed class DataFeedHelper
             }
             else
             {
-                File.WriteAllText(configFile, res);
+                // A failed save of the local copy does not stop the downloaded text being parsed.
+                try
+                {
+                    File.WriteAllText(configFile, res);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
             // If neither the download nor the file gave text, res is null here. The exception that
             // follows is caught below, and an empty map is returned.

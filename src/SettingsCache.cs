@@ -64,7 +64,19 @@ internal sealed class SettingsCache : ConfigStore2
             if (String.IsNullOrEmpty(l_exchangesXmlString))
                 l_exchangesXmlString = File.ReadAllText(appStartupPath);
             else
-                File.WriteAllText(appStartupPath, l_exchangesXmlString);
+            {
+                // A failed save of the local copy does not stop the downloaded text being used.
+                try
+                {
+                    File.WriteAllText(appStartupPath, l_exchangesXmlString);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
+            }
         }
 
         XmlDocument xmlDoc = new XmlDocument();
