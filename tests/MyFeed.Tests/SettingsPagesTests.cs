@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -105,5 +106,36 @@ public class SettingsPagesTests
         {
             EventRouter.Register(null);
         }
+    }
+
+    [Fact]
+    public void DownloadSettingsDialogStaysOpenWithoutAFolder()
+    {
+        SettingsForm2 dialog = Bare<SettingsForm2>();
+        Set(dialog, "destPathTextBox", new TextBox());
+        Label comment = new Label();
+        Set(dialog, "commentLabel", comment);
+        string[] choices = { "exchangeComboBox", "COMBOTYPE1", "instrumentComboBox", "NIFTY", "contractComboBox", "FNO" };
+        for (int i = 0; i < choices.Length; i += 2)
+        {
+            ComboBox combo = new ComboBox();
+            combo.Items.Add(choices[i + 1]);
+            combo.SelectedIndex = 0;
+            Set(dialog, choices[i], combo);
+        }
+
+        Call(dialog, "Button1_Click", null, EventArgs.Empty);
+        Assert.Equal(DialogResult.None, dialog.DialogResult);
+        Assert.Equal(MartketStrings.MissingInput, comment.Text);
+    }
+
+    [Fact]
+    public void BackfillDialogReturnsWhenTheMainFormGivesNoRegistrationInfo()
+    {
+        AddTickerForm dialog = Bare<AddTickerForm>();
+        Set(dialog, "daysTextBox", new TextBox { Text = "3" });
+        EventRouter.Register(null);
+        Task click = Task.Run(() => Call(dialog, "OnOkClick", null, EventArgs.Empty));
+        Assert.True(click.Wait(5000));
     }
 }
