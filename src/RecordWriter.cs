@@ -374,12 +374,12 @@ sealed internal class RecordWriter : DataProviderBase
 
                         foreach (TradeSignal wTickData in wIntrnlList)
                         {
-                            // Ticks with an empty fmq go through CloseOrder; the rest go through
-                            // CloseOrderWithTag with fmq added.
-                            if (string.IsNullOrEmpty(wTickData.fmq()))
+                            // Ticks with an empty tag go through CloseOrder; the rest go through
+                            // CloseOrderWithTag with the tag added.
+                            if (string.IsNullOrEmpty(wTickData.GetTag()))
                             {
                                 Logger.WriteMessage(LogLevel.Info, "Send Back OF Quote Tick For Write: ", wTickData);
-                                if (connection.CloseOrder(wTickData.fmo(), wTickData.fmp(), (int)wTickData.dkr()) == -1)
+                                if (connection.CloseOrder(wTickData.GetSymbol(), wTickData.GetPrice(), (int)wTickData.GetAmount()) == -1)
                                 {
                                     // A -1 result stops the writer. The mode string is
                                     // overwritten, so a new RecordWriter does not start
@@ -394,7 +394,7 @@ sealed internal class RecordWriter : DataProviderBase
                             else
                             {
                                 Logger.WriteMessage(LogLevel.Info, "Sending Realtime Quote Tick For Write: ", wTickData);
-                                if (connection.CloseOrderWithTag(wTickData.fmo(), wTickData.fmp(), (int)wTickData.dkr(), wTickData.fmq()) == -1)
+                                if (connection.CloseOrderWithTag(wTickData.GetSymbol(), wTickData.GetPrice(), (int)wTickData.GetAmount(), wTickData.GetTag()) == -1)
                                 {
                                     state = ServerState.UnInitialized;
                                     AccountProvider.SetStringH("Error Occured While Writing Tick");

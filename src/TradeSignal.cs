@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// One quote RecordWriter passes to the trading platform: symbol (fmo), last price (fmp) and
-/// quantity (dkr). The time is kept for bars built from history.
+/// One quote RecordWriter passes to the trading platform: symbol, last price and quantity. The time
+/// is kept for bars built from history.
 /// </summary>
 internal sealed class TradeSignal
 {
@@ -31,17 +31,17 @@ internal sealed class TradeSignal
         this.amount = value;
     }
 
-    internal string fmo()
+    internal string GetSymbol()
     {
         return this.symbol;
     }
 
-    internal float fmp()
+    internal float GetPrice()
     {
         return this.price;
     }
 
-    internal float dkr()
+    internal float GetAmount()
     {
         return this.amount;
     }
@@ -50,7 +50,7 @@ internal sealed class TradeSignal
     /// The tag that would route the quote through CloseOrderWithTag. No caller gives a quote a
     /// tag, so this is always null and every quote goes through CloseOrder.
     /// </summary>
-    internal string fmq()
+    internal string GetTag()
     {
         return null;
     }

@@ -115,9 +115,9 @@ public class LiveFeedTests
 
         List<TradeSignal> signals = RecordConverter.BuildPositionItems(message, false);
 
-        Assert.Equal(new[] { "MOVED", "TRADED", "LOCKED" }, signals.ConvertAll(s => s.fmo()).ToArray());
-        Assert.Equal(11f, signals[0].fmp());
-        Assert.Equal(5f, signals[1].dkr());
+        Assert.Equal(new[] { "MOVED", "TRADED", "LOCKED" }, signals.ConvertAll(s => s.GetSymbol()).ToArray());
+        Assert.Equal(11f, signals[0].GetPrice());
+        Assert.Equal(5f, signals[1].GetAmount());
     }
 
     [Fact]
