@@ -1687,7 +1687,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     // Only the Session kind is handled. The host is unsubscribed from the
                     // dispatcher before it is disposed, and the field is then cleared so later
                     // commands skip it through their null checks.
-                    if ((bx)index == bx.Session)
+                    if ((DisableTarget)index == DisableTarget.Session)
                     {
                         this.feedDispatcher.HandleFeedCommand(EventKind.UnsubscribeWatch, -1, null, new ItemBinding(this.sessionHost, TickDataKind.Tick));
                         this.sessionHost.HandleFeedCommand(EventKind.Dispose, -1, null, null);

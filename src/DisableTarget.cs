@@ -1,7 +1,7 @@
 /// <summary>
 /// The service a Disable command sent to the main form switches off, given as its index.
 /// </summary>
-internal enum bx
+internal enum DisableTarget
 {
     Session = 0,
 }
