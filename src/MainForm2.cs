@@ -388,7 +388,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         et.SetLastUpdated(this.expiryDate);
         et.SetEnabled(this.licenseStatus == LicenseStatus.Allow);
 
-        rh frm = new rh(et);
+        RegistrationForm frm = new RegistrationForm(et);
         frm.StartPosition = FormStartPosition.CenterParent;
         frm.ShowDialog();
     }

@@ -7,12 +7,12 @@ using System.Windows.Forms;
 /// id, token and feature flags, and closes with OK. As in ReportViewForm, the panel posts to the
 /// section-seven address and loads its logo from the section-twelve address.
 /// </summary>
-internal sealed class rh : Form
+internal sealed class RegistrationForm : Form
 {
     private RegistrationPanel registrationPanel;
     private Button btnOk;
 
-    internal rh(QuoteSettings licence)
+    internal RegistrationForm(QuoteSettings licence)
     {
         this.InitializeComponent();
         this.registrationPanel = new RegistrationPanel(licence.GetTicker(), licence.GetMarket(), licence.GetProvider(), ResourceLookup.ReadSectionSeven().Url, ResourceLookup.ReadSectionTwelve().Url);
