@@ -17,14 +17,14 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
     private int serverPort = SymbolCodes.PrimarySymbolCode;
 
     private string symbolList;
-    private ma state;
+    private RunState state;
     private string loginRequest;
-    private mb receiveState;
+    private ReceiveState receiveState;
 
     /// <summary>
     /// Whether the receive and monitor loops keep running; Dispose sets Inactive.
     /// </summary>
-    private enum ma
+    private enum RunState
     {
         Active = 0,
         Inactive = 1,
@@ -34,7 +34,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
     /// Where the receive loop is: Blocked inside Receive, which the monitor cuts off after 90
     /// seconds, Ready after it, Newly while a reconnect replaces the socket.
     /// </summary>
-    private enum mb
+    private enum ReceiveState
     {
         Ready = 0,
         Blocked = 1,
@@ -115,7 +115,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
     /// </summary>
     public void Dispose()
     {
-        this.state = ma.Inactive;
+        this.state = RunState.Inactive;
 
         try
         {
@@ -180,7 +180,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
         long _ln = 0;
         while (true)
         {
-            if (state == ma.Inactive)
+            if (state == RunState.Inactive)
             {
                 break;
             }
@@ -192,7 +192,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
             #region Verify if the receive function is blocked
             if (_ln % 10 == 0)
             {
-                if (receiveState == mb.Blocked)
+                if (receiveState == ReceiveState.Blocked)
                 {
                     // Check for timeout
                     try
@@ -226,11 +226,11 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
         RefreshConfig();
         this.reconnectRequested = false;
 
-        this.state = ma.Active;
+        this.state = RunState.Active;
         int intZeroBufferCounts = 0;
         while (true)
         {
-            if (state == ma.Inactive)
+            if (state == RunState.Inactive)
             {
                 break;
             }
@@ -245,7 +245,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
             // next pass sign in with the rebuilt request.
             if (reconnectRequested)
             {
-                receiveState = mb.Newly;
+                receiveState = ReceiveState.Newly;
                 System.Threading.Thread.Sleep(2000);
                 if (tcpClient != null)
                 {
@@ -268,9 +268,9 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
                 {
                     // lastReceiveStart is set before receiveState becomes Blocked, so the monitor
                     // never pairs Blocked with the start time of an earlier read.
-                    lastReceiveStart = DateTime.Now; receiveState = mb.Blocked;
+                    lastReceiveStart = DateTime.Now; receiveState = ReceiveState.Blocked;
                     btReceived = tcpClient.Client.Receive(btData);
-                    receiveState = mb.Ready;
+                    receiveState = ReceiveState.Ready;
                     // Receive returns 0 once the peer has closed; two such reads in a row drop the
                     // connection.
                     if (btReceived == 0)
