@@ -82,7 +82,7 @@ internal static class IntegrityChecker
     /// Whether the program was started by its installer to finish an update, with the update
     /// switch on its command line. The setup wizard then hands over to the data installer.
     /// </summary>
-    internal static bool byi()
+    internal static bool IsUpdateStart()
     {
         return IsFlagged("update");
     }

@@ -210,7 +210,7 @@ public sealed partial class SetupWizardForm : Form, IWatchlistHost
     {
         string str;
         str = IntegrityChecker.GetInstallDirectory();
-        bool isUpdate = IntegrityChecker.byi();
+        bool isUpdate = IntegrityChecker.IsUpdateStart();
         if (isUpdate)
         {
             string caption = "Main Execution Complete ...";
