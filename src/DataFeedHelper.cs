@@ -20,43 +20,43 @@ internal sealed class DataFeedHelper
         switch (marketType)
         {
             case EntryKind.MCXDirect:
-                exchDesc = SettingsCache.GetPrimaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetPrimaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "MCXInstrumentSymbols.lst"; 
                 break;
             case EntryKind.FnODirect:
-                exchDesc = SettingsCache.GetSecondaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetSecondaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "FnOInstrumentSymbols.lst"; break;
             case EntryKind.NCDEXDirect:
-                exchDesc = SettingsCache.GetTertiaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetTertiaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "NCDEXInstrumentSymbols.lst"; break;
             case EntryKind.CurrencyDer:
-                exchDesc = SettingsCache.GetQuaternaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetQuaternaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "CurrencyDerInstrumentSymbols.lst"; break;
             case EntryKind.Equity:
-                exchDesc = SettingsCache.GetQuinaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetQuinaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "EquityInstrumentSymbols.lst"; break;
             case EntryKind.Forex:
-                exchDesc = SettingsCache.GetSenaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetSenaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "ForexInstrumentSymbols.lst"; break;
             case EntryKind.Yahoo:
-                exchDesc = SettingsCache.GetSeptenaryKey() + MartketStrings.SymbolListSuffix;
+                exchDesc = SettingsCache.GetSeptenaryKey() + MarketStrings.SymbolListSuffix;
                 configFile = "YahooInstrumentSymbols.lst"; break;
         }
         if (exchDesc == null) 
             return null;
 
-        Logger.WriteMessage(LogLevel.Debug, MartketStrings.SymbolRequestLog, new object[] { exchDesc });
+        Logger.WriteMessage(LogLevel.Debug, MarketStrings.SymbolRequestLog, new object[] { exchDesc });
 
         WebFeedClient exM = WebFeedClient.GetClient(marketType);
-        List<string> res = exM.FetchLines(exchDesc, MartketStrings.AddInstrumentSymbolRequestStr, false);
+        List<string> res = exM.FetchLines(exchDesc, MarketStrings.AddInstrumentSymbolRequestStr, false);
         // A single NoContractRes line means the server sent nothing. The code waits a second,
         // authenticates again and asks once more.
-        if (res.Count == 1 && string.Compare(res[0], MartketStrings.NoContractRes, true) == 0)
+        if (res.Count == 1 && string.Compare(res[0], MarketStrings.NoContractRes, true) == 0)
         {
-            Logger.WriteMessage(LogLevel.Info, MartketStrings.NoContractRes, new object[0]);
+            Logger.WriteMessage(LogLevel.Info, MarketStrings.NoContractRes, new object[0]);
             Thread.Sleep(1000);
             exM.Authenticate();
-            res = exM.FetchLines(exchDesc, MartketStrings.AddInstrumentSymbolRequestStr, false);
+            res = exM.FetchLines(exchDesc, MarketStrings.AddInstrumentSymbolRequestStr, false);
         }
 
         // The shared folder sits under the application base directory and is created on first use.
@@ -70,7 +70,7 @@ internal sealed class DataFeedHelper
 
         // If the second attempt also gave NoContractRes, the last cached list is returned instead.
         // This throws if that file has never been written. Any other reply overwrites the cache.
-        if (res.Count == 1 && string.Compare(res[0], MartketStrings.NoContractRes, true) == 0)
+        if (res.Count == 1 && string.Compare(res[0], MarketStrings.NoContractRes, true) == 0)
         {
             res = File.ReadAllLines(configFile).ToList<string>();
         }
@@ -158,7 +158,7 @@ internal sealed class DataFeedHelper
         {
             // A network, file or parsing failure is logged, and the entries added so far are still
             // returned.
-            Logger.LogExceptionWithMessage(MartketStrings.ServerNotUnreachable, exc);
+            Logger.LogExceptionWithMessage(MarketStrings.ServerUnreachable, exc);
         }
         return map;
     }
@@ -174,27 +174,27 @@ internal sealed class DataFeedHelper
         string exch = null;
         switch (searchKey.ToUpper())
         {
-            case MartketStrings.ES:
-                exch = MartketStrings.EquityCash;
+            case MarketStrings.ES:
+                exch = MarketStrings.EquityCash;
                 break;
-            case MartketStrings.CS:
-                exch = MartketStrings.CurrDer;
+            case MarketStrings.CS:
+                exch = MarketStrings.CurrDer;
                 break;
-            case MartketStrings.FS:
-            case MartketStrings.IS:
-            case MartketStrings.OS:
-            case MartketStrings.SS:
-                exch = MartketStrings.FnODir;
+            case MarketStrings.FS:
+            case MarketStrings.IS:
+            case MarketStrings.OS:
+            case MarketStrings.SS:
+                exch = MarketStrings.FnODir;
                 break;
-            case MartketStrings.M:
-                exch = MartketStrings.MCXdir;
+            case MarketStrings.M:
+                exch = MarketStrings.MCXdir;
                 break;
-            case MartketStrings.IND:
-            case MartketStrings.EQ:
-            case MartketStrings.OptionIndexType:
-            case MartketStrings.OptionMiniIndexType:
-            case MartketStrings.OptionStockType:
-                exch = MartketStrings.EQ;
+            case MarketStrings.IND:
+            case MarketStrings.EQ:
+            case MarketStrings.OptionIndexType:
+            case MarketStrings.OptionMiniIndexType:
+            case MarketStrings.OptionStockType:
+                exch = MarketStrings.EQ;
                 break;
             default:
                 break;
@@ -213,17 +213,17 @@ internal sealed class DataFeedHelper
         string exch = null;
         switch (searchKey.ToUpper())
         {
-            case MartketStrings.EquityCash:
-                exch = MartketStrings.ES;
+            case MarketStrings.EquityCash:
+                exch = MarketStrings.ES;
                 break;
-            case MartketStrings.CurrDer:
-                exch = MartketStrings.CS;
+            case MarketStrings.CurrDer:
+                exch = MarketStrings.CS;
                 break;
-            case MartketStrings.FnODir:
-                exch = MartketStrings.FS;
+            case MarketStrings.FnODir:
+                exch = MarketStrings.FS;
                 break;
-            case MartketStrings.MCXdir:
-                exch = MartketStrings.M;
+            case MarketStrings.MCXdir:
+                exch = MarketStrings.M;
                 break;
             default:
                 break;
@@ -254,14 +254,14 @@ internal sealed class DataFeedHelper
         bool expriring = false;
         if (!string.IsNullOrEmpty(expiry))
         {
-            // Drops the first five characters of any value that starts with MartketStrings.EQ.
-            if (expiry.StartsWith(MartketStrings.EQ))
+            // Drops the first five characters of any value that starts with MarketStrings.EQ.
+            if (expiry.StartsWith(MarketStrings.EQ))
                 expiry = expiry.Substring(5);
 
             // Returns true only when the ComboType2 map gives OptionStockType, ignoring case. Each
             // call reloads that map.
             string eType = LookupCode (EntryKind.ComboType2, expiry);
-            if (string.Compare(eType, MartketStrings.OptionStockType, true) == 0)
+            if (string.Compare(eType, MarketStrings.OptionStockType, true) == 0)
             {
                 expriring = true;
             }

@@ -248,7 +248,7 @@ internal sealed class SettingsForm2 : Form
         if (string.IsNullOrEmpty(GetSymbolText()) || exchangeComboBox.SelectedItem == null ||
             instrumentComboBox.SelectedItem == null || contractComboBox.SelectedItem == null)
         {
-            commentLabel.Text = MartketStrings.MissingInput;
+            commentLabel.Text = MarketStrings.MissingInput;
             return;
         }
         bool inputOK = true;
@@ -258,41 +258,41 @@ internal sealed class SettingsForm2 : Form
         switch (instrumentComboBox.SelectedItem.ToString().ToUpper())
         {
             // NIFTY accepts the Index, FnO or CDS categories.
-            case MartketStrings.NIFTY:
-                if (!(string.Compare(MartketStrings.Index, contractComboBox.SelectedItem.ToString(), true) == 0 ||
-                  string.Compare(MartketStrings.FnO, contractComboBox.SelectedItem.ToString(), true) == 0 ||
-                  string.Compare(MartketStrings.CDS, contractComboBox.SelectedItem.ToString(), true) == 0))
+            case MarketStrings.NIFTY:
+                if (!(string.Compare(MarketStrings.Index, contractComboBox.SelectedItem.ToString(), true) == 0 ||
+                  string.Compare(MarketStrings.FnO, contractComboBox.SelectedItem.ToString(), true) == 0 ||
+                  string.Compare(MarketStrings.CDS, contractComboBox.SelectedItem.ToString(), true) == 0))
                 {
-                    commentLabel.Text = MartketStrings.InvalidInput;
+                    commentLabel.Text = MarketStrings.InvalidInput;
                     inputOK = false;
                 }
                 break;
 
             // BANKNIFTY accepts only Comm or FnO100K.
-            case MartketStrings.BANKNIFTY:
-                if (!(string.Compare(MartketStrings.Comm, contractComboBox.SelectedItem.ToString(), true) == 0 ||
-                    string.Compare(MartketStrings.FnO100K, contractComboBox.SelectedItem.ToString(), true) == 0))
+            case MarketStrings.BANKNIFTY:
+                if (!(string.Compare(MarketStrings.Comm, contractComboBox.SelectedItem.ToString(), true) == 0 ||
+                    string.Compare(MarketStrings.FnO100K, contractComboBox.SelectedItem.ToString(), true) == 0))
                 {
-                    commentLabel.Text = MartketStrings.InvalidInput;
+                    commentLabel.Text = MarketStrings.InvalidInput;
                     inputOK = false;
                 }
                 break;
 
             // These instruments accept only FnO.
-            case MartketStrings.M_NIFTY:
-            case MartketStrings.C_USDINR:
-            case MartketStrings.C_EURINR:
-            case MartketStrings.C_JPYINR:
-                if (!(string.Compare(MartketStrings.FnO, contractComboBox.SelectedItem.ToString(), true) == 0))
+            case MarketStrings.M_NIFTY:
+            case MarketStrings.C_USDINR:
+            case MarketStrings.C_EURINR:
+            case MarketStrings.C_JPYINR:
+                if (!(string.Compare(MarketStrings.FnO, contractComboBox.SelectedItem.ToString(), true) == 0))
                 {
-                    commentLabel.Text = MartketStrings.InvalidInput;
+                    commentLabel.Text = MarketStrings.InvalidInput;
                     inputOK = false;
                 }
                 break;
             // An instrument with no case above is rejected by name.
             default:
                 inputOK = false;
-                commentLabel.Text =(instrumentComboBox.SelectedItem.ToString()+ MartketStrings.NotRegistered);
+                commentLabel.Text =(instrumentComboBox.SelectedItem.ToString()+ MarketStrings.NotRegistered);
                 break;
         }
 
@@ -304,15 +304,15 @@ internal sealed class SettingsForm2 : Form
         string contr = contractComboBox.SelectedItem.ToString().ToUpper();
         switch (contr)
         {
-            case MartketStrings.CDS:
-            case MartketStrings.Comm:
-            case MartketStrings.Index:
-            case MartketStrings.FnO:
-            case MartketStrings.FnO100K:
+            case MarketStrings.CDS:
+            case MarketStrings.Comm:
+            case MarketStrings.Index:
+            case MarketStrings.FnO:
+            case MarketStrings.FnO100K:
                 break;
             default:
                 inputOK = false;
-                commentLabel.Text =contractComboBox.SelectedItem.ToString() + MartketStrings.IsWrong;
+                commentLabel.Text =contractComboBox.SelectedItem.ToString() + MarketStrings.IsWrong;
                 break;
         }
         if (!inputOK)
@@ -322,13 +322,13 @@ internal sealed class SettingsForm2 : Form
         string exch = exchangeComboBox.SelectedItem.ToString().ToUpper();
         switch (exch)
         {
-            case MartketStrings.ComboType1:
-            case MartketStrings.ComboType2:
-            case MartketStrings.ComboType3:
+            case MarketStrings.ComboType1:
+            case MarketStrings.ComboType2:
+            case MarketStrings.ComboType3:
                 break;
             default:
                 inputOK = false;
-                commentLabel.Text = exchangeComboBox.SelectedItem.ToString() + MartketStrings.IsWrong;
+                commentLabel.Text = exchangeComboBox.SelectedItem.ToString() + MarketStrings.IsWrong;
                 break;
         }
 

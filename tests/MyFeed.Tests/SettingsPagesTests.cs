@@ -126,7 +126,7 @@ public class SettingsPagesTests
 
         Call(dialog, "Button1_Click", null, EventArgs.Empty);
         Assert.Equal(DialogResult.None, dialog.DialogResult);
-        Assert.Equal(MartketStrings.MissingInput, comment.Text);
+        Assert.Equal(MarketStrings.MissingInput, comment.Text);
     }
 
     [Fact]

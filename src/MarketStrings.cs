@@ -4,13 +4,13 @@
 /// constants because the code switches on them; the segment codes and the download-config choices are
 /// upper case because they are matched against upper-cased text (the choices are SettingsForm2's combo items).
 /// </summary>
-internal static class MartketStrings
+internal static class MarketStrings
 {
     internal const string SymbolListSuffix = "&REQUEST=SYMBOLLIST";
     internal const string SymbolRequestLog = "Requesting the symbol list: {0}";
     internal const string AddInstrumentSymbolRequestStr = "ADDINSTRUMENTSYMBOL";
     internal const string NoContractRes = "RESULT=NOCONTRACT";
-    internal const string ServerNotUnreachable = "The symbol code server is not reachable.";
+    internal const string ServerUnreachable = "The symbol code server is not reachable.";
 
     internal const string ES = "ES";
     internal const string CS = "CS";
