@@ -30,11 +30,11 @@ internal sealed class ConfigStore : ConfigStore2
     internal static ConfigEntry2 FindEntry(string strName)
     {
         ConfigEntry2 ret = null;
-        List<ConfigEntry2> xds = LoadEntries();
+        List<ConfigEntry2> entries = LoadEntries();
 
-        if (xds != null && xds.Count != 0)
+        if (entries != null && entries.Count != 0)
         {
-            foreach (ConfigEntry2 xd in xds)
+            foreach (ConfigEntry2 xd in entries)
             {
                 if (string.Compare(xd.GetKey(), strName, true) == 0)
                 {
@@ -95,9 +95,9 @@ internal sealed class ConfigStore : ConfigStore2
                     xnAll = lstAll[0];
                 }
 
-                XmlNode xno = null;
-                // The break exits only the attribute loop. The outer loop keeps going, so xno ends
-                // on the last child whose name matches.
+                XmlNode matchingNode = null;
+                // The break exits only the attribute loop. The outer loop keeps going, so
+                // matchingNode ends on the last child whose name matches.
                 foreach (XmlNode xn in xnAll.ChildNodes)
                 {
                     foreach (XmlAttribute xa in xn.Attributes)
@@ -105,17 +105,17 @@ internal sealed class ConfigStore : ConfigStore2
                         if (string.Compare(xa.Name, StringTable.LookupString(130629184), true) == 0 &&
                             string.Compare(xa.Value, strName, true) == 0)
                         {
-                            xno = xn;
+                            matchingNode = xn;
                             break;
                         }
                     }
                 }
 
-                if (xno != null)
+                if (matchingNode != null)
                 {
                     // Removal happens after enumeration, because changing ChildNodes while
                     // iterating over it would break the loop.
-                    xnAll.RemoveChild(xno);
+                    xnAll.RemoveChild(matchingNode);
                 }
 
                 myDoc.Save(ConfigStore2.FilePath);

@@ -236,12 +236,12 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         }
 
         EventRouter.CallMainForm(EventKind.StatusBarUpdate, -1, null, StringTable.LookupString(130666373));
-        List<ItemKey> lxz = (List<ItemKey>)EventRouter.CallMainForm(EventKind.GetTickerList, -1, this, false);
+        List<ItemKey> tickers = (List<ItemKey>)EventRouter.CallMainForm(EventKind.GetTickerList, -1, this, false);
         // Each ticker from the dashboard is sent synchronously as Backfill_Int. An empty or
         // missing list, or the dialog entry, opens the dialog asynchronously instead.
-        if (lxz != null && lxz.Count > 0 && logf == false)
+        if (tickers != null && tickers.Count > 0 && logf == false)
         {
-            foreach (var tkr in lxz)
+            foreach (var tkr in tickers)
             {
                 object[] rvalue = new object[3];
                 rvalue[0] = tkr;
@@ -555,8 +555,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
     /// </summary>
     private void LoadButtonImages()
     {
-        string exz = IntegrityChecker.GetInstallDirectory();
-        exz = Path.Combine(exz, StringTable.LookupString(130617322));
+        string pluginFolder = IntegrityChecker.GetInstallDirectory();
+        pluginFolder = Path.Combine(pluginFolder, StringTable.LookupString(130617322));
 
         Button[] blst = new Button[] { this.btnEquity, this.btnFnoDirect, this.btnWorldMarket, this.btnMcxDirect, this.btnNcdexDirect,
             this.btnCurrencyDirect, this.btnForex, this.btnAmibrokerTickDb, this.btnZenranix, this.btnMetaTrader, this.btnNinjaTrader, this.btnDroidTrader,
@@ -580,7 +580,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
         }
         // With no image folder the buttons keep their text captions. The renames above have
         // already been applied.
-        if (!Directory.Exists(exz))
+        if (!Directory.Exists(pluginFolder))
         {
             return;
         }
@@ -597,7 +597,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                     string nm = btn.Tag.ToString();
                     nm = nm.Replace(StringTable.LookupString(130638743), string.Empty);
                     nm = nm.Replace(StringTable.LookupString(130631139), string.Empty);
-                    var fl = Path.Combine(exz, nm);
+                    var fl = Path.Combine(pluginFolder, nm);
                     string fl1 = null;
                     foreach (var s in suff)
                     {

@@ -361,18 +361,18 @@ sealed internal class RecordWriter : DataProviderBase
                 {
                     try
                     {
-                        List<TradeSignal> wIntrnlList = null;
+                        List<TradeSignal> batch = null;
 
                         lock (this)
                         {
                             // The batch is read but left at the head until all its ticks are sent.
                             // An exception leaves it there to be sent again in the next pass.
-                            wIntrnlList = pendingTicks[0];
+                            batch = pendingTicks[0];
                         }
 
                         bool wFailed = false;
 
-                        foreach (TradeSignal wTickData in wIntrnlList)
+                        foreach (TradeSignal wTickData in batch)
                         {
                             // Ticks with an empty tag go through CloseOrder; the rest go through
                             // CloseOrderWithTag with the tag added.
@@ -412,11 +412,11 @@ sealed internal class RecordWriter : DataProviderBase
 
                         bool wProcessed = true;
 
-                        Logger.WriteMessage(LogLevel.Info, "Sent Data for Write: ", wIntrnlList.Count, wProcessed);
+                        Logger.WriteMessage(LogLevel.Info, "Sent Data for Write: ", batch.Count, wProcessed);
 
                         lock (this)
                         {
-                            pendingTicks.Remove(wIntrnlList);
+                            pendingTicks.Remove(batch);
                         }
 
                     }

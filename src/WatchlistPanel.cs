@@ -22,7 +22,7 @@ sealed class WatchlistPanel : FormBase
         InitializeComponent();
         InitializeCols();
         // Clears any change flag raised while the initial list was selected and loaded.
-        toen = false;
+        hasUnsavedChanges = false;
         // Handlers are attached only after the initial rows are loaded, so loading does not mark
         // the panel changed.
         cedit_wls.CellEndEdit += new DataGridViewCellEventHandler(wls_CellValueChanged);
@@ -91,13 +91,13 @@ sealed class WatchlistPanel : FormBase
 
     private void wls_RowRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
     {
-        toen = true;
+        hasUnsavedChanges = true;
         parent.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.ContentChanged, this, null);
     }
 
     private void wls_CellValueChanged(object sender, DataGridViewCellEventArgs e)
     {
-        toen = true;
+        hasUnsavedChanges = true;
         parent.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.ContentChanged, this, null);
     }
 
@@ -244,7 +244,7 @@ sealed class WatchlistPanel : FormBase
     private bool Save()
     {
 
-        if (toen)
+        if (hasUnsavedChanges)
         {
             if (cedit_wlb.SelectedItem != null)
             {
@@ -284,7 +284,7 @@ sealed class WatchlistPanel : FormBase
                     NameStore.SetCurrentName(list);
                     // The flag is cleared only when a named list was written. The method returns
                     // true either way.
-                    toen = false;
+                    hasUnsavedChanges = false;
                 }
             }
             return true;
@@ -299,7 +299,7 @@ sealed class WatchlistPanel : FormBase
     private void AddListb()
     {
 
-        if (toen)
+        if (hasUnsavedChanges)
         {
             if (MessageBox.Show("There is unsaved changes, will submit changes and create new watchlist?", "Add list", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
             {
@@ -360,7 +360,7 @@ sealed class WatchlistPanel : FormBase
                         ret = NameStore.RemoveSection(list);
                         cedit_wlb.Items.Remove(cedit_wlb.SelectedItem);
                         // Pending edits of the removed list are dropped with it.
-                        toen = false;
+                        hasUnsavedChanges = false;
                     }
                 }
             }
@@ -384,15 +384,15 @@ sealed class WatchlistPanel : FormBase
         {
             AddListb();
             // Marks the panel changed once AddListb returns, so the parent is notified below.
-            toen = true;
+            hasUnsavedChanges = true;
         }
         if (button == cedit_wlr)
         {
             // With no pending edits, the flag follows the removal result, so the parent is
             // notified only when the section was removed.
-            if (!toen)
+            if (!hasUnsavedChanges)
             {
-                toen = RemoveListb();
+                hasUnsavedChanges = RemoveListb();
             }
             else
             {
@@ -400,7 +400,7 @@ sealed class WatchlistPanel : FormBase
             }
         }
 
-        if (toen)
+        if (hasUnsavedChanges)
         {
             parent.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.ContentChanged, this, sender);
         }
@@ -409,7 +409,7 @@ sealed class WatchlistPanel : FormBase
 
     private void cedit_wlb_SelectedIndexChanged(object sender, EventArgs e)
     {
-        if ((toen) && (DialogResult.Cancel == MessageBox.Show("There is unsaved changes, switch will discard your changes, continue?", "SAVE", MessageBoxButtons.OKCancel)))
+        if ((hasUnsavedChanges) && (DialogResult.Cancel == MessageBox.Show("There is unsaved changes, switch will discard your changes, continue?", "SAVE", MessageBoxButtons.OKCancel)))
         {
             // wltitle still holds the name of the list in the grid, so this puts the box back on
             // it.
@@ -417,7 +417,7 @@ sealed class WatchlistPanel : FormBase
             return;
         }
 
-        toen = false;
+        hasUnsavedChanges = false;
         string lst = null;
         if (cedit_wlb.SelectedItem == null)
         {
@@ -437,7 +437,7 @@ sealed class WatchlistPanel : FormBase
         }
         // Switching counts as a change because Save records the current list name only while this
         // flag is set, so the newly shown list becomes the stored current one on the next save.
-        toen = true;
+        hasUnsavedChanges = true;
         this.wltitle = lst;
 
         List<ItemKey> wlist = NameStore.LoadEntries(lst);
@@ -508,7 +508,7 @@ sealed class WatchlistPanel : FormBase
 
     private void btn_upwl_Click(object sender, EventArgs e)
     {
-        MappingEditorDialog iwl = new MappingEditorDialog();
+        MappingEditorDialog dialog = new MappingEditorDialog();
         List<string[]> wlst = new List<string[]>();
         foreach (DataGridViewRow row in cedit_wls.Rows)
         {
@@ -527,15 +527,15 @@ sealed class WatchlistPanel : FormBase
             }
         }
 
-        iwl.SetMappings(wlst);
-        iwl.Location = new System.Drawing.Point(this.Location.X, this.Location.Y);
+        dialog.SetMappings(wlst);
+        dialog.Location = new System.Drawing.Point(this.Location.X, this.Location.Y);
         // Cancelling leaves the grid untouched.
-        if (iwl.ShowDialog() == DialogResult.Cancel)
+        if (dialog.ShowDialog() == DialogResult.Cancel)
         {
             return;
         }
 
-        wlst = iwl.GetMappings();
+        wlst = dialog.GetMappings();
         cedit_wls.Rows.Clear();
 
         List<string> allcols = ExchangeRegistry.GetFeedNames();
@@ -563,7 +563,7 @@ sealed class WatchlistPanel : FormBase
         }
 
         // A bulk edit always counts as a change and notifies the parent.
-        toen = true;
+        hasUnsavedChanges = true;
         parent.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.ContentChanged, this, sender);
     }
 
@@ -582,7 +582,7 @@ sealed class WatchlistPanel : FormBase
     /// <summary>
     /// Set while the grid holds edits not yet written to the store.
     /// </summary>
-    private bool toen;
+    private bool hasUnsavedChanges;
     private bool iLoaded;
     /// <summary>
     /// Name of the list currently shown in the grid.
