@@ -495,11 +495,9 @@ internal sealed class RateFeedLoader //EOD data
         if (_bse_init_complete)
             return;
         _bse_init_complete = true;
-        string __tq;
-        bool __a = DownloadPageFrom(StringTable.LookupString(130633548), null, StringTable.LookupString(130633100));
+        DownloadPageFrom(StringTable.LookupString(130633548), null, StringTable.LookupString(130633100));
 
-        __tq = StringTable.LookupString(130633522);
-        bool __b = PostPage(__tq, null, StringTable.LookupString(130633548), null);
+        PostPage(StringTable.LookupString(130633522), null, StringTable.LookupString(130633548), null);
         return;
     }
     /// <summary>

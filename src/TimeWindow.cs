@@ -8,14 +8,13 @@ internal sealed class TimeWindow
 	private System.DateTime end;
 	internal TimeWindow(System.DateTime baseTime, int startOffset, int endOffset, int leadMinutes)
 	{
-		start = baseTime.AddMinutes((double)startOffset);
-		end = baseTime.AddMinutes((double)endOffset);
-		start = start.AddMinutes((double)(-1 * leadMinutes));
-		end = end.AddMinutes((double)(-1 * leadMinutes));
+		start = baseTime.AddMinutes(startOffset);
+		end = baseTime.AddMinutes(endOffset);
+		start = start.AddMinutes(-leadMinutes);
+		end = end.AddMinutes(-leadMinutes);
 	}
 	public bool IsInWindow(System.DateTime time)
 	{
-		bool inWindow = time >= start && time <= end;
-		return inWindow;
+		return time >= start && time <= end;
 	}
 }
