@@ -226,7 +226,7 @@ internal sealed class FolderPickerControl : FormBase
 		// Runs on every edit, including typed characters and Browse results, notifying the parent
 		// with message 3, this page as input and the text box as state.
 		this.directoryChanged = true;
-		this.parentPage.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		this.parentPage.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 	//Event handler called when the destination Browse button is clicked
 	private void BrowseButton_Click(object sender, System.EventArgs e)

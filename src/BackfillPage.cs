@@ -997,7 +997,7 @@ internal sealed class BackfillPage : FormBase
 	private void txtHKPath_TextChanged(object sender, EventArgs e)
 	{
 		this.mChanged = true;
-		this.mParent.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		this.mParent.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 
 	/// <summary>

@@ -292,7 +292,7 @@ internal sealed class ConnectionSettingsPage : FormBase
     {
         this.changed = true;
         // Every edit also notifies the host with code 3, passing the host text box as data.
-        this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, this.hostTextBox);
+        this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, this.hostTextBox);
     }
 
     private void OnShowPasswordChanged(object sender, EventArgs e)

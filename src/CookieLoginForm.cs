@@ -148,7 +148,7 @@ internal sealed class CookieLoginForm : FormBase
 	private void OnChanged(object sender, EventArgs e)
 	{
 		_signInPending = true;
-		_host.HandleFeedCommand(EventKind.UIInternal, 3, this,
+		_host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this,
 			sender);
 	}
 

@@ -217,7 +217,7 @@ internal sealed class ItemListEditor : FormBase
 	{
 		_dirty = true;
 		// Action 3 tells the host that this editor's content has changed.
-		_host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		_host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 
 	private void OnDeleteClick(object sender, EventArgs e)
@@ -346,7 +346,7 @@ internal sealed class ItemListEditor : FormBase
 		// telling the host about a change.
 		if (_loaded)
 		{
-			_host.HandleFeedCommand(EventKind.UIInternal, 3, this, null);
+			_host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, null);
 		}
 	}
 
@@ -389,7 +389,7 @@ internal sealed class ItemListEditor : FormBase
 			itemGrid.Rows.Add(row);
 		}
 		_dirty = true;
-		_host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		_host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 
 	protected override void Dispose(bool disposing)

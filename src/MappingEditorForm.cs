@@ -266,7 +266,7 @@ internal sealed class MappingEditorForm : FormBase
         this.isDirty = true;
         // Message 3 tells the host the grid changed. Both callers pass the form itself as the
         // sender.
-        this.mainFormInstance.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+        this.mainFormInstance.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
     }
 
     /// <summary>

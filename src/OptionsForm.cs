@@ -369,7 +369,7 @@ internal sealed class OptionsForm : FormBase
 		if (isLoaded)
 		{
 			isDirty = true;
-			host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+			host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 		}
 	}
 

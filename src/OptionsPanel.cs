@@ -153,7 +153,7 @@ internal sealed class OptionsPanel : FormBase {
     private void ew_checkedChanged(object sender, EventArgs e) {
         eq_is_updted = true;
         // Tells the host with module id 3 and passes the checkbox that changed.
-        mtCmSettings.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+        mtCmSettings.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
     }
 
     #endregion

@@ -132,7 +132,7 @@ internal sealed class SymbolTab : FormBase
      // Sets the flag before notifying the host, so anything the host does in response sees the
      // page as dirty.
      isDirty = true;
-     host.HandleFeedCommand(EventKind.UIInternal, 3, (object) this, sender);
+     host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.DataChanged, this, sender);
   }
 
   protected override void Dispose(bool disposing)
@@ -273,7 +273,7 @@ internal sealed class QuoteTab : FormBase
   private void OnDataChanged(object sender, EventArgs e)
   {
      isDirty = true;
-     host.HandleFeedCommand(EventKind.UIInternal, 3, (object) this, sender);
+     host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.DataChanged, this, sender);
   }
 
   protected override void Dispose(bool disposing)
@@ -928,7 +928,7 @@ internal sealed class MainView : FormBase
     object obj = null;
     switch ((ActionKind)action)
     {
-      case ActionKind.DataChanged: host.HandleFeedCommand(EventKind.UIInternal, 3, (object) this, data); break;
+      case ActionKind.DataChanged: host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.DataChanged, this, data); break;
       case ActionKind.Enable: obj = ApplyPages(); break;
       case ActionKind.SaveSettings: obj = true; break;
       case ActionKind.Apply: obj = ApplyPages(); break;

@@ -180,14 +180,14 @@ internal sealed class WatchlistEditor : FormBase
 			this.selectedList.Items.Add(listViewItem);
 			listViewItem.EnsureVisible();
 			this.isDirty = true;
-			this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+			this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 		}
 	}
 	else if (e.NewValue == CheckState.Unchecked && listViewItem != null)
 	{
 		this.selectedList.Items.Remove(listViewItem);
 		this.isDirty = true;
-		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 	}
 	private void LoadWatchlists()
@@ -542,7 +542,7 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	if (this.isDirty)
 	{
-		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 	}
 	private void WatchlistCombo_SelectedIndexChanged(object sender, EventArgs e)
@@ -624,7 +624,7 @@ internal sealed class WatchlistEditor : FormBase
 	this.isLoaded = true;
 	if (this.isLoaded)
 	{
-		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, null);
+		this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, null);
 	}
 	}
 	private void MappingButton_Click(object sender, EventArgs e)
@@ -694,7 +694,7 @@ internal sealed class WatchlistEditor : FormBase
 			}
 		}
 		this.isDirty = true;
-		this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+		this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 	}
 	private string GetSymbolFilePath()
@@ -800,7 +800,7 @@ internal sealed class WatchlistEditor : FormBase
 		}
 	}
 	this.isDirty = true;
-	this.host.HandleFeedCommand(EventKind.UIInternal, 3, this, sender);
+	this.host.HandleFeedCommand(EventKind.UIInternal, (int)ActionKind.Modified, this, sender);
 	}
 	private void SymbolList_SelectedIndexChanged(object sender, EventArgs e)
 	{

@@ -117,7 +117,7 @@ internal sealed class SymbolPickerForm2 : Form
         // finish until the main form answers with one.
         while (regInfo == null)
             regInfo = EventRouter.CallMainForm(
-             EventKind.GetRegistrationInfo, -1, this, (object)null) as QuoteSettings;
+             EventKind.GetRegistrationInfo, -1, this, null) as QuoteSettings;
 
         if (regInfo != null)
         {
