@@ -119,17 +119,7 @@ internal sealed class DataFeedHelper
             }
             else
             {
-                // A failed save of the local copy does not stop the downloaded text being parsed.
-                try
-                {
-                    File.WriteAllText(configFile, res);
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
+                WebDownloader.SaveLocalCopy(configFile, res);
             }
             // If neither the download nor the file gave text, res is null here. The exception that
             // follows is caught below, and an empty map is returned.

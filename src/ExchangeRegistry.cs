@@ -77,17 +77,7 @@ internal sealed class ExchangeRegistry : ConfigStore2
             }
             else
             {
-                // A failed save of the local copy does not stop the downloaded content being parsed.
-                try
-                {
-                    File.WriteAllText(fileName, content);
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
+                WebDownloader.SaveLocalCopy(fileName, content);
             }
 
             XmlDocument myDoc = new XmlDocument();

@@ -64,19 +64,7 @@ internal sealed class SettingsCache : ConfigStore2
             if (String.IsNullOrEmpty(l_exchangesXmlString))
                 l_exchangesXmlString = File.ReadAllText(appStartupPath);
             else
-            {
-                // A failed save of the local copy does not stop the downloaded text being used.
-                try
-                {
-                    File.WriteAllText(appStartupPath, l_exchangesXmlString);
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
-            }
+                WebDownloader.SaveLocalCopy(appStartupPath, l_exchangesXmlString);
         }
 
         XmlDocument xmlDoc = new XmlDocument();

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Threading;
 
 /// <summary>
@@ -44,5 +46,23 @@ internal static class WebDownloader
             }
         }
         return false;
+    }
+
+    /// <summary>
+    /// Saves downloaded text as its local copy. A save that fails for want of access is ignored, so
+    /// the caller still uses the text it downloaded.
+    /// </summary>
+    internal static void SaveLocalCopy(string path, string text)
+    {
+        try
+        {
+            File.WriteAllText(path, text);
+        }
+        catch (IOException)
+        {
+        }
+        catch (UnauthorizedAccessException)
+        {
+        }
     }
 }
