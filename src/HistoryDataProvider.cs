@@ -298,16 +298,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
             // Tables are cached by lower-cased title, but lastSamples uses the title as given.
             // Titles that differ only in case share a table but not their repeat state.
-            Table table;
-            lock (this.tables)
-            {
-                table = (Table)this.tables[ct.Title().ToLower()];
-                if (table == null)
-                {
-                    table = OpenTable(ct.Title(), 60);
-                    this.tables[ct.Title().ToLower()] = table;
-                }
-            }
+            Table table = GetTable(ct.Title(), 60);
 
             #region Add to table
             // Ticks with a negative average are never stored.
@@ -1379,16 +1370,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
             DateTime time2 = DateTime.Now.AddDays(100);
             long num1 = time1.Ticks;
             long num2 = time2.Ticks;
-            Table table1;
-            lock (this.tables)
-            {
-                table1 = (Table)this.tables[symbol.ToLower()];
-                if (table1 == null)
-                {
-                    table1 = OpenTable(symbol, interval);
-                    this.tables[symbol.ToLower()] = table1;
-                }
-            }
+            Table table1 = GetTable(symbol, interval);
 
             try
             {
@@ -1489,16 +1471,7 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
         List<HistoryRecord> retVal = null;
 
-        Table table1;
-        lock (this.tables)
-        {
-            table1 = (Table)this.tables[symbol.ToLower()];
-            if (table1 == null)
-            {
-                table1 = OpenTable(symbol, interval);
-                this.tables[symbol.ToLower()] = table1;
-            }
-        }
+        Table table1 = GetTable(symbol, interval);
 
         try
         {
@@ -1775,6 +1748,24 @@ internal sealed class HistoryDataProvider : DataProviderBase, IDisposable
 
         text2 = Path.Combine(text2, symbol);
         return text2;
+    }
+
+    /// <summary>
+    /// Returns the cached table of a symbol, opening and caching it on first use. The cache is
+    /// locked, because save workers, history requests and tick storage share it.
+    /// </summary>
+    private Table GetTable(string symbol, uint interval)
+    {
+        lock (this.tables)
+        {
+            Table table = (Table)this.tables[symbol.ToLower()];
+            if (table == null)
+            {
+                table = OpenTable(symbol, interval);
+                this.tables[symbol.ToLower()] = table;
+            }
+            return table;
+        }
     }
 
     /// <summary>
