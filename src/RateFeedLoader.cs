@@ -949,9 +949,8 @@ internal sealed class RateFeedLoader //EOD data
         }
         __a = TextScanner.ExtractValue(StringTable.LookupString(130630377), __b);
         __a = __a.Trim();
-        __b = __a.Length < 6 ? string.Empty : __a.Substring(0, 5);
         // Only the first five characters are checked against the expected prefix.
-        if (__a.Length < 6 || string.Compare(__b, StringTable.LookupString(130630289), true) != 0)
+        if (__a.Length < 6 || string.Compare(__a.Substring(0, 5), StringTable.LookupString(130630289), true) != 0)
         {
             _context.HandleFeedCommand(EventKind.ConsoleLog, -1, this, StringTable.LookupString(130630277) + __a);
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130630313), __a);

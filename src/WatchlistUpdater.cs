@@ -219,7 +219,7 @@ internal sealed class WatchlistUpdater : DataProviderBase, IDisposable
 				foreach (ItemKey entry in this.entries)
 				{
 					TrackRecord record = new TrackRecord();
-					bool marketOpen = this.marketOpenStates[entry.GetGroup()] is bool && (bool)this.marketOpenStates[entry.GetGroup()];
+					bool marketOpen = this.marketOpenStates[entry.GetGroup()] as bool? ?? false;
 					if (this.includeClosedMarkets || marketOpen)
 					{
 						record.ShortTitle(entry.GetGroup());
