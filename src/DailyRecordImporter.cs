@@ -1087,10 +1087,10 @@ internal sealed class DailyRecordImporter
             {
                 Logger.LogExceptionWithMessage(StringTable.LookupString(130639279), exception);
             }
-            // The next page starts the day after the newest record collected so far. If this page
-            // added nothing, 15 more days are skipped so the loop still moves forward. Last record
-            // on day 10 with an empty page gives a next start on day 26.
-            if (records.Count > 0)
+            // The next page starts the day after the newest record this page added. If it added
+            // nothing, the start moves 15 days on so the loop still moves forward. A page from
+            // day 11 with no records gives a next start on day 26.
+            if (addedCount > 0)
             {
                 startDate = records[records.Count - 1].GetTimestamp();
                 startDate = startDate.AddDays(1);
