@@ -243,8 +243,8 @@ internal sealed class RecordExporter
 					{
 						','
 					});
-					// A line needs seven fields: name, seconds, four prices and quantity. An
-					// optional eighth field holds open interest.
+					// A line needs seven fields: name, seconds, open, high, low, close and
+					// quantity. An optional eighth field holds open interest.
 					if (fields.Length < 7)
 					{
 						Logger.WriteMessage(LogLevel.Info, "SPOT MCXFNOMasterCollector : Skipping Line as Invalid FileLine Parsing:{0}", new object[]
@@ -256,7 +256,7 @@ internal sealed class RecordExporter
 					{
 						string name = fields[0];
 						long seconds = 0L;
-						float last = -1f;
+						float open = -1f;
 						float high = -1f;
 						float low = -1f;
 						float close = -1f;
@@ -271,7 +271,7 @@ internal sealed class RecordExporter
 								line
 							});
 						}
-						else if (!float.TryParse(fields[2], out last))
+						else if (!float.TryParse(fields[2], out open))
 						{
 							LogFileWriter.WriteFormat("SPOT MCXFNOMasterCollector : Failed To Parse Time From FileLine:{0}", new object[]
 							{
@@ -325,9 +325,9 @@ internal sealed class RecordExporter
 							record.SetSymbol(name);
 							record.SetName(name);
 							record.SetClose(close);
-							record.SetOpen(high);
-							record.SetHigh(low);
-							record.SetLow(last);
+							record.SetOpen(open);
+							record.SetHigh(high);
+							record.SetLow(low);
 							// The cast truncates: a quantity of 12.9 becomes a volume of 12.
 							record.SetVolume((int)quantity);
 							record.SetDayCount((int)openInterest);
