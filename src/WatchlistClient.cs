@@ -221,8 +221,10 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
     private void ReceiveLoop()
     {
         // One Receive may carry several records. DeserializeAll stops at a record running past
-        // btReceived, and no bytes are kept for the next read.
+        // the bytes read so far; that record's bytes are kept at the start of btData and the next
+        // read is appended to them.
         byte[] btData = new byte[51200];
+        int btKept = 0;
         RefreshConfig();
         this.reconnectRequested = false;
 
@@ -260,6 +262,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
                 System.Threading.Thread.Sleep(2000);
                 this.tcpClient = OpenConnection(serverAddress, serverPort);
                 intZeroBufferCounts = 0;
+                btKept = 0;
             }
             else
             {
@@ -269,7 +272,7 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
                     // lastReceiveStart is set before receiveState becomes Blocked, so the monitor
                     // never pairs Blocked with the start time of an earlier read.
                     lastReceiveStart = DateTime.Now; receiveState = ReceiveState.Blocked;
-                    btReceived = tcpClient.Client.Receive(btData);
+                    btReceived = tcpClient.Client.Receive(btData, btKept, btData.Length - btKept, SocketFlags.None);
                     receiveState = ReceiveState.Ready;
                     // Receive returns 0 once the peer has closed; two such reads in a row drop the
                     // connection.
@@ -314,7 +317,18 @@ internal sealed class WatchlistClient : DataProviderBase, IDisposable
                     // New data received
                     try
                     {
-                        List<Quote> _rtData = Quote.DeserializeAll(btData, btReceived);
+                        int btTotal = btKept + btReceived;
+                        List<Quote> _rtData = Quote.DeserializeAll(btData, btTotal);
+                        // Whole records are used up; a record cut off by the end of the read is
+                        // moved to the front for the next read, while bytes after a zero length
+                        // byte are dropped as before.
+                        int btUsed = 0;
+                        while (btUsed < btTotal && btData[btUsed] > 0 && btUsed + btData[btUsed] <= btTotal)
+                        {
+                            btUsed += btData[btUsed];
+                        }
+                        btKept = btUsed < btTotal && btData[btUsed] > 0 ? btTotal - btUsed : 0;
+                        Buffer.BlockCopy(btData, btUsed, btData, 0, btKept);
                         Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130619303), new object[] { btReceived, _rtData.Count });
 
                         // Insert into Watchlist cache
