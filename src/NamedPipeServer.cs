@@ -30,6 +30,7 @@ internal sealed class NamedPipeServer : IDisposable
     private CallMode mode;
     private ManualResetEvent overlappedEvent;
     private NativeBufferInfo overlapped;
+    private uint inBufferSize;
 
     /// <summary>
     /// Código retornado quando a operação é interrompida pelo encerramento da pipe
@@ -65,6 +66,7 @@ internal sealed class NamedPipeServer : IDisposable
         this.receiveCallback = receiveCallback;
         this.sendCallback = sendCallback;
         this.connectCallback = connectCallback;
+        this.inBufferSize = inBufferSize;
         overlappedEvent = new ManualResetEvent(true);
         overlapped.reserved = overlappedEvent.SafeWaitHandle.DangerousGetHandle();
         overlappedPtr = Marshal.AllocHGlobal(Marshal.SizeOf(overlapped));
@@ -142,7 +144,9 @@ internal sealed class NamedPipeServer : IDisposable
     public void CreatePipe(string name, uint outBufferSize, uint inBufferSize)
     {
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130556374), new object[0]);
-        CreatePipe(name, outBufferSize, inBufferSize, false);
+        // The pipe takes the default security descriptor, which gives full access only to the
+        // creator owner, LocalSystem and administrators; a null DACL would let every local user in.
+        CreatePipe(name, outBufferSize, inBufferSize, true);
         Logger.WriteMessage(LogLevel.Info, StringTable.LookupString(130556358), new object[0]);
     }
 
@@ -439,6 +443,12 @@ internal sealed class NamedPipeServer : IDisposable
             }
         }
         messageLength = BitConverter.ToUInt32(header, 0);
+        // A length beyond the input datagram size is refused before anything is allocated for it.
+        if (messageLength > inBufferSize)
+        {
+            SetState(ConnectionPhase.Error);
+            throw new StoreException(StringTable.LookupString(130556779) + messageLength.ToString());
+        }
         message = new byte[messageLength];
         result = NativePipeApi.ReadFile(pipeHandle, message, messageLength, out bytesRead, IntPtr.Zero);
         if (!result)
@@ -597,6 +607,12 @@ internal sealed class NamedPipeServer : IDisposable
 
         // Conteúdo da mensagem
         Marshal.FreeHGlobal(buffer);
+        // A length beyond the input datagram size is refused before anything is allocated for it.
+        if (messageLength > inBufferSize)
+        {
+            SetState(ConnectionPhase.Error);
+            return CompleteRead(null, out errorCode);
+        }
         overlappedEvent.Reset();
         buffer = Marshal.AllocHGlobal((int)messageLength);
         result = NativePipeApi.ReadFile(pipeHandle, buffer, messageLength, out bytesRead, overlappedPtr);
