@@ -117,15 +117,16 @@ internal sealed class FeedHost : DataProviderBase
                         AceWCFFeed.FeedTickData data3 = new AceWCFFeed.FeedTickData(file.GetName(), file.GetSymbol(), time, file.GetOpen(), file.GetHigh(), file.GetLow(), file.GetClose(), file.GetVolume(), file.GetAverage());
                         fileList.Add(data3);
                     }
-                    AceWCFFeed.FeedData feedData = new AceWCFFeed.FeedData();
-                    feedData.DataList = fileList;
-                    feedData.Command = AceWCFFeed.FeedCommandType.SatisfyBackfillRequest;
-                    feedData.Periodicity = 60u;
-                    feedData.Status = AceWCFFeed.OpStatusType.Success;
                     lock (this.syncRoot)
                     {
+                        // Each subscriber gets its own copy, as GetFeedData drains the list it reads.
                         foreach (FeedSnapshot snapshot in this.subscribers)
                         {
+                            AceWCFFeed.FeedData feedData = new AceWCFFeed.FeedData();
+                            feedData.DataList = new System.Collections.Generic.List<AceWCFFeed.FeedTickData>(fileList);
+                            feedData.Command = AceWCFFeed.FeedCommandType.SatisfyBackfillRequest;
+                            feedData.Periodicity = 60u;
+                            feedData.Status = AceWCFFeed.OpStatusType.Success;
                             snapshot.GetItems().Add(feedData);
                         }
                     }

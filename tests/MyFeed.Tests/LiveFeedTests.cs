@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 
 [Collection("EventRouter")]
@@ -142,5 +144,27 @@ public class LiveFeedTests
         Assert.Equal(1200f, bar.GetVolume());
         Assert.Equal(0f, bar.GetAverage());
         Assert.Equal(31, bar.GetMinute());
+    }
+
+    [Fact]
+    public void FeedServerHandsEachSubscriberTheWholeBackfill()
+    {
+        // The constructor reads the service address, a hidden string, so the host is made without it.
+        FeedHost host = (FeedHost)FormatterServices.GetUninitializedObject(typeof(FeedHost));
+        List<FeedSnapshot> subscribers = new List<FeedSnapshot> { new FeedSnapshot(), new FeedSnapshot() };
+        subscribers[0].SetSource("100001");
+        subscribers[1].SetSource("100002");
+        foreach (KeyValuePair<string, object> field in new Dictionary<string, object> { { "subscribers", subscribers }, { "syncRoot", new object() }, { "serviceState", ServiceState2.Open } })
+        {
+            typeof(FeedHost).GetField(field.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(host, field.Value);
+        }
+
+        host.HandleFeedCommand(EventKind.Backfill, 1, null, new List<HistoryRecord> { Minute(31, 10f, 12f, 9f, 11f), Minute(32, 11f, 13f, 10f, 12f) });
+
+        foreach (FeedSnapshot subscriber in subscribers)
+        {
+            AceWCFFeed.FeedData data = host.GetFeedData(subscriber.GetSource());
+            Assert.Equal(new[] { 11f, 12f }, data.DataList.ConvertAll(tick => tick.Close).ToArray());
+        }
     }
 }
