@@ -1357,14 +1357,16 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         path = AccountProvider.GetStringE();
                         Logger.WriteMessage(LogLevel.Debug, StringTable.LookupString(130662897), new object[] { path });
                         // Recorders whose settings have been switched on since startup are created
-                        // here, before the consumers are notified.
+                        // and subscribed to the ticks here, before the consumers are notified.
                         if (!string.IsNullOrEmpty(path) && Directory.Exists(path) && this.dataRecorder == null)
                         {
                             this.dataRecorder = new TickExporter();
+                            this.feedDispatcher.HandleFeedCommand(EventKind.SubscribeWatch, -1, null, new ItemBinding(this.dataRecorder, TickDataKind.Tick));
                         }
                         if (AccountProvider.GetFlagQ() && this.recordWriter == null)
                         {
                             this.recordWriter = new RecordWriter();
+                            this.feedDispatcher.HandleFeedCommand(EventKind.SubscribeWatch, -1, null, new ItemBinding(this.recordWriter, TickDataKind.Tick));
                         }
                         SymbolMap.LoadSymbols();
                         FeatureGate.Refresh();
