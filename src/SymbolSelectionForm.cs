@@ -222,12 +222,13 @@ internal sealed class SymbolSelectionForm : FormBase
             cursec = l_secsections[0];
         }
         sectionscombo.SelectedItem = cursec;
-        // Called directly because the handlers are only attached on the next lines. Check changes
-        // made up to here reach no handler, so they set no change flag and send no reload.
+        // The check handler is attached first, so the section's ticks below fill the current list;
+        // enableItemCheckEvents is still false, so they set no change flag and send no reload. The
+        // combo handler is attached after the direct call.
+        availablesymlist.ItemCheck += new ItemCheckEventHandler(availablesymlist_ItemCheck);
         combo_SelectedIndexChanged(this, new EventArgs());
 
         sectionscombo.SelectedIndexChanged +=new EventHandler(combo_SelectedIndexChanged);
-        availablesymlist.ItemCheck += new ItemCheckEventHandler(availablesymlist_ItemCheck);
 	}
 
     /// <summary>
@@ -374,9 +375,6 @@ internal sealed class SymbolSelectionForm : FormBase
     }
     private void newsec_Click(object sender, EventArgs e)
     {
-        // Any unsaved ticks in the section being left are dropped.
-        mchanges = false;
-
         NameInputDialog input = new NameInputDialog("Add section", "Section name:", false);
         input.ShowDialog();
         if ( input.IsCancelled())
@@ -393,6 +391,9 @@ internal sealed class SymbolSelectionForm : FormBase
                 return;
             }
         }
+
+        // Any unsaved ticks in the section being left are dropped.
+        mchanges = false;
 
         // The new section is stored empty and made the default before it is shown.
         SymbolStore.WriteSymbolsTo(m_productType, section, new List<string>());
