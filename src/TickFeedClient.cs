@@ -200,8 +200,8 @@ internal abstract class TickFeedClient : DataProviderBase, IDisposable {
 	}
 
 	/// <summary>
-	/// Clears the database path and starts the worker if none is running. It returns once the
-	/// worker has signalled that it started, not once a peer has connected.
+	/// If no worker is running, clears the state and database path and starts one. It returns once
+	/// the worker has signalled that it started, not once a peer has connected.
 	/// </summary>
 	void Reconnect() {
 		LogLevel level = LogLevel.Info;
@@ -211,12 +211,8 @@ internal abstract class TickFeedClient : DataProviderBase, IDisposable {
 		args[0] = pipe;
 
 		Logger.WriteMessage(level, format, args); 
-		dbPath = null;
-		dbFullPath = null;
 
 		try {
-			connectionState = DataLinkState.Uninialized;
-
 			lock(GetSyncRoot()) {
 				// A running worker already serves the pipe; returning keeps one thread per pipe.
 				if(worker != null) {
@@ -224,12 +220,15 @@ internal abstract class TickFeedClient : DataProviderBase, IDisposable {
 					return;
 				} 
 
+				dbPath = null;
+				dbFullPath = null;
+				connectionState = DataLinkState.Uninialized;
 				shutdownRequested = false;
 
+				// Reset before the worker starts, so its ready signal can't be lost.
+				ReadySignal.Reset();
 				worker = ThreadHost.Start(new ThreadHost.WorkerCallback(RunPipeLoop));
 			}
-
-			ReadySignal.Reset();
 
 			// Timeout used here so that the thread doesn't run free if something goes wrong
 			ReadySignal.WaitOne(millisecondsTimeout:60000);
