@@ -8,8 +8,8 @@ internal sealed class SettingsCache : ConfigStore2
 {
 
     /// <summary>
-    /// Each cached string stays empty until a download returns text, so every call retries the
-    /// download until it succeeds.
+    /// Each cached string stays empty until a download returns text that parses, so every call
+    /// retries the download until it succeeds.
     /// </summary>
     static string l_configXmlString;
     static string l_configResponseXmlString;
@@ -42,7 +42,18 @@ internal sealed class SettingsCache : ConfigStore2
         // When the download returned nothing, an empty document with no root is returned. Callers
         // then find no elements and fall back to stored values.
         if (!String.IsNullOrEmpty(l_configXmlString))
-            xmlDoc.LoadXml(l_configXmlString);
+        {
+            try
+            {
+                xmlDoc.LoadXml(l_configXmlString);
+            }
+            catch (XmlException)
+            {
+                // Text that does not parse is not kept, so the next call downloads it again.
+                l_configXmlString = null;
+                throw;
+            }
+        }
 
         return xmlDoc;
     }
@@ -69,23 +80,35 @@ internal sealed class SettingsCache : ConfigStore2
 
         XmlDocument xmlDoc = new XmlDocument();
         if (!String.IsNullOrEmpty(l_exchangesXmlString))
-            xmlDoc.LoadXml(l_exchangesXmlString);
+        {
+            try
+            {
+                xmlDoc.LoadXml(l_exchangesXmlString);
+            }
+            catch (XmlException)
+            {
+                // Text that does not parse is not kept, so the next call reads it again.
+                l_exchangesXmlString = null;
+                throw;
+            }
+        }
 
         return xmlDoc;
     }
 
     public static void LoadProviders()
     {
-        // The dictionary is assigned before it is filled, so a second caller that takes the lock
-        // later returns at once and loading happens only once per process.
+        // The dictionary is assigned once the config is read and before it is filled, so a second
+        // caller that takes the lock later returns at once and loading happens only once per
+        // process. A config that fails to load leaves it unassigned for the next call.
         lock (typeof(SettingsCache))
         {
             if (m_realTimeFeeds != null)
                 return;
 
-            m_realTimeFeeds = new Dictionary<ProviderKey, IndexRange>();
-
             XmlDocument configXML = GetConfigXml();
+
+            m_realTimeFeeds = new Dictionary<ProviderKey, IndexRange>();
 
             // Subscription is tested before special, so a product with both flags gets only Combo.
             // Only products with neither flag get the seven separate providers.
@@ -383,13 +406,14 @@ internal sealed class SettingsCache : ConfigStore2
 
         lock (typeof(SettingsCache))
         {
-            // The dictionary is assigned before parsing. If the document has no exchange list, it
-            // stays empty and later calls neither reload nor find any name.
+            // The dictionary is assigned once the document is read, before parsing. If the
+            // document has no exchange list, it stays empty and later calls neither reload nor
+            // find any name. A document that fails to load leaves it unassigned for the next call.
             if (m_exchanges == null)
             {
-                m_exchanges = new Dictionary<string, MarketSessionFilter>();
-
                 XmlDocument exchangesXML = GetExchangesConfigXml();
+
+                m_exchanges = new Dictionary<string, MarketSessionFilter>();
 
                 XmlNodeList nodes = exchangesXML.GetElementsByTagName(StringTable.LookupString(130616777));
 

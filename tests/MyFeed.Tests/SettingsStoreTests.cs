@@ -1,8 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using Xunit;
 
 public class SettingsStoreTests
@@ -41,6 +43,24 @@ public class SettingsStoreTests
         finally
         {
             server.Close();
+        }
+    }
+
+    [Fact]
+    public void ProviderSettingsThatFailToParseAreReadAgainOnTheNextCall()
+    {
+        FieldInfo config = typeof(SettingsCache).GetField("l_configXmlString", BindingFlags.Static | BindingFlags.NonPublic);
+        config.SetValue(null, "<feeds><equity");
+        try
+        {
+            Assert.Throws<XmlException>(() => SettingsCache.LoadProviders());
+            // The next call downloads the settings again, from an address that is a hidden string.
+            Assert.ThrowsAny<Exception>(() => SettingsCache.GetProviderByKey(ProviderKey.Equity));
+            Assert.Null(config.GetValue(null));
+        }
+        finally
+        {
+            config.SetValue(null, null);
         }
     }
 }
