@@ -304,8 +304,11 @@ internal sealed class ItemListEditor : FormBase
 			System.Windows.Forms.DialogResult.Cancel)
 		{
 			// If the user cancels the switch, the previous list is selected again. This raises
-			// OnNameChanged once more, which returns early because the name matches _currentName.
+			// OnNameChanged once more, which, with _dirty off meanwhile, asks nothing and returns
+			// early because the name matches _currentName.
+			_dirty = false;
 			nameCombo.SelectedItem = _currentName;
+			_dirty = true;
 			return;
 		}
 

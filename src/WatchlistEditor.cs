@@ -296,9 +296,9 @@ internal sealed class WatchlistEditor : FormBase
 		List<ItemKey> list = NameStore.LoadEntries(NameStore.GetCurrentName());
 		object obj = EventRouter.CallMainForm(EventKind.GetWatchlist, -1, this, null);
 		List<ItemKey> list2 = (List<ItemKey>)obj;
-		bool flag = false;
 		foreach (ListViewItem listViewItem in this.selectedList.Items)
 		{
+			bool flag = false;
 			string text3 = listViewItem.Text;
 			string[] array = text3.Split(new char[]
 			{
@@ -556,9 +556,11 @@ internal sealed class WatchlistEditor : FormBase
 		DialogResult dialogResult = MessageBox.Show(StringTable.LookupString(130564824), StringTable.LookupString(130564758), MessageBoxButtons.OKCancel);
 		if (dialogResult == DialogResult.Cancel)
 		{
-			// Cancelling restores the previous selection; this re-enters the handler, which then
-			// returns early because the name equals currentName.
+			// Cancelling restores the previous selection; this re-enters the handler, which
+			// returns at once while isLoaded is false.
+			this.isLoaded = false;
 			this.watchlistCombo.SelectedItem = this.currentName;
+			this.isLoaded = true;
 			return;
 		}
 	}

@@ -190,10 +190,10 @@ sealed class WatchlistPanel : FormBase
         // Rows are checked against this list's stored entries and against the entries the main
         // form returns for GetWatchlist. Codes are compared case-insensitively.
         List<ItemKey> exist = (List<ItemKey>)EventRouter.CallMainForm(EventKind.GetWatchlist, -1, this, null);
-        bool ip = false;
         bool ex;
         foreach (DataGridViewRow row in cedit_wls.Rows)
         {
+            bool ip = false;
             if (row.Cells[0] != null && row.Cells[0].Value != null && row.Cells[1] != null && row.Cells[1].Value != null)
             {
                 string symbol = row.Cells[0].Value.ToString().Trim();
@@ -412,8 +412,10 @@ sealed class WatchlistPanel : FormBase
         if ((hasUnsavedChanges) && (DialogResult.Cancel == MessageBox.Show("There is unsaved changes, switch will discard your changes, continue?", "SAVE", MessageBoxButtons.OKCancel)))
         {
             // wltitle still holds the name of the list in the grid, so this puts the box back on
-            // it.
+            // it. The flag is off meanwhile, so the re-entered handler asks nothing and returns.
+            hasUnsavedChanges = false;
             cedit_wlb.SelectedItem = this.wltitle;
+            hasUnsavedChanges = true;
             return;
         }
 
