@@ -255,15 +255,17 @@ internal sealed class FeedHost : DataProviderBase
         Uri[] baseAddresses = new Uri[] { this.serviceUri };
         this.host = new System.ServiceModel.ServiceHost(instance, baseAddresses);
         System.ServiceModel.NetTcpBinding binding = new System.ServiceModel.NetTcpBinding(System.ServiceModel.SecurityMode.None);
-        binding.MaxReceivedMessageSize = 1067108864L;
+        // Clients send only short requests (ids, tickers and a folder), so what the service reads
+        // is held to WCF's default limits. The answers it sends are not bound by them.
+        binding.MaxReceivedMessageSize = 65536L;
         binding.Security.Message.ClientCredentialType = System.ServiceModel.MessageCredentialType.None;
         binding.Security.Transport.ClientCredentialType = System.ServiceModel.TcpClientCredentialType.None;
         System.Xml.XmlDictionaryReaderQuotas quotas = new System.Xml.XmlDictionaryReaderQuotas();
-        quotas.MaxDepth = 0x7fffffff;
-        quotas.MaxStringContentLength = 0x7fffffff;
-        quotas.MaxArrayLength = 0x7fffffff;
-        quotas.MaxBytesPerRead = 0x7fffffff;
-        quotas.MaxNameTableCharCount = 0x7fffffff;
+        quotas.MaxDepth = 32;
+        quotas.MaxStringContentLength = 8192;
+        quotas.MaxArrayLength = 16384;
+        quotas.MaxBytesPerRead = 4096;
+        quotas.MaxNameTableCharCount = 16384;
         binding.ReaderQuotas = quotas;
         System.ServiceModel.Description.ServiceMetadataBehavior behavior = new System.ServiceModel.Description.ServiceMetadataBehavior();
         behavior.HttpGetEnabled = true;
