@@ -74,10 +74,10 @@ internal sealed class ProxySettings {
             return null;
         }
         if (this.proxy == null) {
-            this.proxy = new System.Net.WebProxy();
             // A host or port that does not form a valid address makes the Uri constructor throw
-            // UriFormatException.
+            // UriFormatException before anything is cached, so every such call throws.
             Uri address = new Uri(StringTable.LookupString(130629171) + this.host + StringTable.LookupString(130615524) + this.port);
+            this.proxy = new System.Net.WebProxy();
             this.proxy.Address = address;
             if ((((this.userName != null) && (this.userName.Length > 0)) && (this.password != null)) && (this.password.Length > 0)) {
                 this.proxy.Credentials = new System.Net.NetworkCredential(this.userName, this.password);

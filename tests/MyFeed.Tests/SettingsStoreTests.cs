@@ -63,4 +63,15 @@ public class SettingsStoreTests
             config.SetValue(null, null);
         }
     }
+
+    [Fact]
+    public void ProxyThatFailedToBuildIsNotHandedOutLater()
+    {
+        ProxySettings settings = new ProxySettings(true, "proxy.local", "8080", "user", "secret");
+
+        // The address starts with a hidden string, so building it throws here as it does for a
+        // host that forms no address.
+        Assert.ThrowsAny<Exception>(() => settings.CreateProxy());
+        Assert.ThrowsAny<Exception>(() => settings.CreateProxy());
+    }
 }
