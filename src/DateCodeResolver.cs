@@ -74,8 +74,17 @@ internal sealed class DateCodeResolver
 		// Uses a clock 330 minutes (5 h 30 min) ahead of UTC, so month rollover follows that
 		// offset and not the machine's local clock.
 		DateTime now = DateTime.UtcNow.AddMinutes(330);
-		// An impossible date throws ArgumentOutOfRangeException, which this method does not catch.
-		DateTime date = new DateTime(year, month, day);
+		// An impossible date, such as 31-02-2026, is logged like the other bad input and gives null.
+		DateTime date;
+		try
+		{
+			date = new DateTime(year, month, day);
+		}
+		catch (ArgumentOutOfRangeException)
+		{
+			Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130642716), new Object[]{ dateText });
+			return null;
+		}
 		DateTime[] expiries = ScheduleParser.FindMonthlyThursdays(now);
 		ContractCode code = ContractCode.None;
 		month = now.Month - 1;
