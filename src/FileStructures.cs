@@ -262,6 +262,7 @@ internal sealed class SymbolSeries : IDisposable
             stream.WriteTo(fs);
             fs.Flush();
             lastWritePos = fs.Position - Bar.RecordSize();  
+            lastWriteTime = messages[messages.Count - 1].Time();
         }
     }
 

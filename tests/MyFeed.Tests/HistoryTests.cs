@@ -121,10 +121,13 @@ public class HistoryTests
             // 09:16-09:17 into 09:14-09:18, then a bar older than the first record.
             series.ReplaceTail(new List<Bar> { NewBar(time.AddMinutes(2)), NewBar(time.AddMinutes(3)) });
             series.ReplaceTail(new List<Bar> { NewBar(time.AddMinutes(-1)) });
+            // Bars past the last record, then the last bar again: it overwrites that record.
+            series.ReplaceTail(new List<Bar> { NewBar(time.AddMinutes(5)), NewBar(time.AddMinutes(6)) });
+            series.AppendRecord(NewBar(time.AddMinutes(6)));
         }
 
         FileHeader read;
         List<Bar> bars = SymbolSeries.ReadRecords(folder, "INFY2024.hst", out read);
-        Assert.Equal(new[] { -1, 0, 1, 2, 3, 4 }, bars.ConvertAll(b => (int)(b.Time() - time).TotalMinutes));
+        Assert.Equal(new[] { -1, 0, 1, 2, 3, 4, 5, 6 }, bars.ConvertAll(b => (int)(b.Time() - time).TotalMinutes));
     }
 }
