@@ -955,8 +955,8 @@ internal sealed class DailyRecordImporter
                             {
                                 string cell = null;
                                 string rest = null;
-                                // Only five cells are read, so volumeText keeps its initial
-                                // looked-up value. Any later cell is never reached.
+                                // Six cells are read: date, low, open, high, close and volume.
+                                // Any later cell is never reached.
                                 if (cellCount > 5) break;
                                 index = TextScanner.FindTag(StringTable.LookupString(130641196),
                                     row);
@@ -998,6 +998,7 @@ internal sealed class DailyRecordImporter
                                         closeText = cell.Trim();
                                         break;
                                     case 6:
+                                        volumeText = cell.Trim();
                                         break;
                                 }
                             }
@@ -1141,7 +1142,6 @@ internal sealed class DailyRecordImporter
         {
             querySymbol += StringTable.LookupString(130638743);
         }
-        // Records below carry this padded form as symbol and name, not the caller's symbol.
         querySymbol = querySymbol.Replace(StringTable.LookupString(130638743), StringTable.LookupString(130639377));
         url = url.Replace(StringTable.LookupString(130639387), startText);
         url = url.Replace(StringTable.LookupString(130639370), endText);
@@ -1201,8 +1201,8 @@ internal sealed class DailyRecordImporter
                 // catch and ends the parse, not just this line.
                 DateTime recordDate = new DateTime(year, month, day);
                 DataRecord record = new DataRecord();
-                record.SetSymbol(querySymbol);
-                record.SetName(querySymbol);
+                record.SetSymbol(symbol);
+                record.SetName(symbol);
                 record.SetClose(close);
                 record.SetOpen(open);
                 record.SetHigh(high);
