@@ -94,12 +94,15 @@ internal sealed class FeedHost : DataProviderBase
                 else
                 {
                     bool flag = false;
-                    foreach (FeedSnapshot snapshot in this.subscribers)
+                    lock (this.syncRoot)
                     {
-                        if (string.Compare(snapshot.GetPayload(), this.dataFolder, true) == 0)
+                        foreach (FeedSnapshot snapshot in this.subscribers)
                         {
-                            flag = true;
-                            break;
+                            if (string.Compare(snapshot.GetPayload(), this.dataFolder, true) == 0)
+                            {
+                                flag = true;
+                                break;
+                            }
                         }
                     }
                     if (!flag && !string.IsNullOrEmpty(this.dataFolder))
@@ -187,13 +190,16 @@ internal sealed class FeedHost : DataProviderBase
                 if ((this.serviceState == ServiceState2.Open) && (this.subscribers.Count > 0))
                 {
                     bool b = false;
-                    foreach (FeedSnapshot data3 in this.subscribers)
+                    lock (this.syncRoot)
                     {
-                        if (string.Compare(data3.GetPayload(), this.dataFolder, true) == 0)
+                        foreach (FeedSnapshot data3 in this.subscribers)
                         {
-                            timeout = 0x7d0;
-                            b = true;
-                            break;
+                            if (string.Compare(data3.GetPayload(), this.dataFolder, true) == 0)
+                            {
+                                timeout = 0x7d0;
+                                b = true;
+                                break;
+                            }
                         }
                     }
                     if (b)
@@ -351,17 +357,20 @@ internal sealed class FeedHost : DataProviderBase
     private void PurgeStaleSubscribers()
     {
         System.Collections.Generic.List<FeedSnapshot> list = null;
-        foreach (FeedSnapshot data in this.subscribers)
+        lock (this.syncRoot)
         {
-            if (data.GetTimestamp().AddMinutes((double) this.staleMinutes) >= System.DateTime.Now)
+            foreach (FeedSnapshot data in this.subscribers)
             {
-                continue;
+                if (data.GetTimestamp().AddMinutes((double) this.staleMinutes) >= System.DateTime.Now)
+                {
+                    continue;
+                }
+                if (list == null)
+                {
+                    list = new System.Collections.Generic.List<FeedSnapshot>();
+                }
+                list.Add(data);
             }
-            if (list == null)
-            {
-                list = new System.Collections.Generic.List<FeedSnapshot>();
-            }
-            list.Add(data);
         }
         if (list != null)
         {
@@ -383,14 +392,17 @@ internal sealed class FeedHost : DataProviderBase
     {
         AceWCFFeed.FeedData data = null;
         FeedSnapshot data2 = null;
-        foreach (FeedSnapshot data3 in this.subscribers)
+        lock (this.syncRoot)
         {
-            if (0 != string.Compare(key, data3.GetSource()))
+            foreach (FeedSnapshot data3 in this.subscribers)
             {
-                continue;
+                if (0 != string.Compare(key, data3.GetSource()))
+                {
+                    continue;
+                }
+                data2 = data3;
+                break;
             }
-            data2 = data3;
-            break;
         }
         if (data2 == null)
         {
@@ -459,15 +471,18 @@ internal sealed class FeedHost : DataProviderBase
         bool flag = false;
         FeedSnapshot data = null;
         FeedSnapshot data2 = null;
-        foreach (FeedSnapshot data3 in this.subscribers)
+        lock (this.syncRoot)
         {
-            if (0 == string.Compare(connectionId, data3.GetSource()))
+            foreach (FeedSnapshot data3 in this.subscribers)
             {
-                data = data3;
-            }
-            else if (data3.GetTimestamp().AddMinutes((double) this.staleMinutes) < System.DateTime.Now)
-            {
-                data2 = data3;
+                if (0 == string.Compare(connectionId, data3.GetSource()))
+                {
+                    data = data3;
+                }
+                else if (data3.GetTimestamp().AddMinutes((double) this.staleMinutes) < System.DateTime.Now)
+                {
+                    data2 = data3;
+                }
             }
         }
         if (data2 != null)
@@ -479,7 +494,10 @@ internal sealed class FeedHost : DataProviderBase
         }
         if (data != null)
         {
-            this.subscribers.Remove(data);
+            lock (this.syncRoot)
+            {
+                this.subscribers.Remove(data);
+            }
             flag = true;
         }
         if (this.subscribers.Count <= 0)
