@@ -1435,8 +1435,8 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         this.NotifyDashboard();
                         this.auxiliaryService.HandleFeedCommand(kind, -1, this, null);
                         // The data feed follows the settings in both directions. It is created and
-                        // subscribed when flag L is set and its folder exists, and it is disposed
-                        // and dropped otherwise.
+                        // subscribed when flag L is set and its folder exists, and it is
+                        // unsubscribed, disposed and dropped otherwise.
                         if (AccountProvider.GetFlagL() && Directory.Exists(AccountProvider.GetStringC()))
                         {
                             if (this.dataFeed == null)
@@ -1447,6 +1447,7 @@ sealed internal partial class MainForm2 : Form, IWatchlistHost, ICommandRouter
                         }
                         else if (this.dataFeed != null)
                         {
+                            this.feedDispatcher.HandleFeedCommand(EventKind.UnsubscribeWatch, -1, null, new ItemBinding(this.dataFeed, TickDataKind.Tick));
                             this.dataFeed.StartDataJob(null, null, EventKind.Dispose, -1, null, null);
                             this.dataFeed = null;
                         }
