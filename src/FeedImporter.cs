@@ -196,6 +196,7 @@ internal sealed class FeedImporter
         {
             Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130643648), date.ToString());
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -213,6 +214,7 @@ internal sealed class FeedImporter
             Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130637976), date);
             Logger.LogExceptionWithMessage(StringTable.LookupString(130637909), ex);
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -220,6 +222,7 @@ internal sealed class FeedImporter
         {
             _host.HandleFeedCommand(EventKind.ConsoleLog, -1, this, StringTable.LookupString(130637891));
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130637891));
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -230,6 +233,7 @@ internal sealed class FeedImporter
             _host.HandleFeedCommand(EventKind.ConsoleLog, -1, this, StringTable.LookupString(130637928));
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130637928));
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -406,6 +410,7 @@ internal sealed class FeedImporter
             }
         }
 
+        DeleteDayFiles(zipFile, extractDir);
         return records;
 
 
@@ -428,6 +433,7 @@ internal sealed class FeedImporter
         {
             Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130643648), date.ToString());
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -445,6 +451,7 @@ internal sealed class FeedImporter
             Logger.WriteMessage(LogLevel.Warning, StringTable.LookupString(130637976), date);
             Logger.LogExceptionWithMessage(StringTable.LookupString(130637909), ex);
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -452,6 +459,7 @@ internal sealed class FeedImporter
         {
             _host.HandleFeedCommand(EventKind.ConsoleLog, -1, this, StringTable.LookupString(130637891));
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130637891));
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -461,6 +469,7 @@ internal sealed class FeedImporter
             _host.HandleFeedCommand(EventKind.ConsoleLog, -1, this, StringTable.LookupString(130637928));
             Logger.WriteMessage(LogLevel.Error, StringTable.LookupString(130637928));
 
+            DeleteDayFiles(zipFile, extractDir);
             return records;
         }
 
@@ -650,9 +659,28 @@ internal sealed class FeedImporter
             {
 
             }
+            reader.Close();
         }
 
+        DeleteDayFiles(zipFile, extractDir);
         return records;
+    }
+
+    /// <summary>
+    /// Deletes a day's downloaded archive and its extraction folder, or the reserved file that
+    /// stands at the folder's path when nothing was extracted.
+    /// </summary>
+    private static void DeleteDayFiles(string zipFile, string extractDir)
+    {
+        File.Delete(zipFile);
+        if (Directory.Exists(extractDir))
+        {
+            Directory.Delete(extractDir, true);
+        }
+        else
+        {
+            File.Delete(extractDir);
+        }
     }
 
     private bool DownloadDayArchive(DateTime date, string targetFile)
