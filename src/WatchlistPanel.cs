@@ -179,7 +179,7 @@ sealed class WatchlistPanel : FormBase
     {
         bool valid = true;
         string msg = string.Empty;
-        string lst = this.cedit_wlb.SelectedItem.ToString();
+        string lst = Convert.ToString(this.cedit_wlb.SelectedItem);
 
         if (string.IsNullOrEmpty(lst))
         {
@@ -196,7 +196,7 @@ sealed class WatchlistPanel : FormBase
             bool ip = false;
             if (row.Cells[0] != null && row.Cells[0].Value != null && row.Cells[1] != null && row.Cells[1].Value != null)
             {
-                string symbol = row.Cells[0].Value.ToString().Trim();
+                string symbol = row.Cells[1].Value.ToString().Trim();
                 foreach (ItemKey c in slist)
                 {
                     if (String.Compare(c.GetCode(), symbol, true) == 0)
@@ -328,6 +328,7 @@ sealed class WatchlistPanel : FormBase
         }
 
 
+        Save();
         NameStore.CreateSection(list);
         this.cedit_wlb.Items.Add(list);
         this.cedit_wlb.SelectedItem = list;
