@@ -180,6 +180,7 @@ internal sealed class QuoteTab : FormBase
     InitGrid();
     isDirty = false;
     grid.CellEndEdit += new DataGridViewCellEventHandler(OnCellEndEdit);
+    grid.RowsRemoved += new DataGridViewRowsRemovedEventHandler(OnRowsRemoved);
   }
 
   public override object HandleFeedCommand(EventKind kind, int action, object sender, object data)
@@ -209,6 +210,11 @@ internal sealed class QuoteTab : FormBase
       case ActionKind.CancelSettings: obj = ValidateSettings(); break;
     }
     return obj;
+  }
+
+  private void OnRowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)
+  {
+     OnDataChanged(this, new EventArgs());
   }
 
   private void OnCellEndEdit(object sender, DataGridViewCellEventArgs e)
@@ -246,7 +252,7 @@ internal sealed class QuoteTab : FormBase
   
   private bool SaveEntries()
   {
-    // Only this page's cell edits set isDirty.
+    // Only this page's cell edits and row removals set isDirty.
     if (isDirty)
     {
       List<ProfileNames> areaList = new List<ProfileNames>();
