@@ -163,7 +163,7 @@ internal sealed class ItemListEditor : FormBase
 		bool valid = true;
 		string message = string.Empty;
 
-		string name = nameCombo.SelectedItem.ToString();
+		string name = Convert.ToString(nameCombo.SelectedItem);
 		if (string.IsNullOrEmpty(name))
 		{
 			message += StringTable.LookupString(130564408);
@@ -289,11 +289,13 @@ internal sealed class ItemListEditor : FormBase
 
 		NameStore.AddName(name);
 		nameCombo.Items.Add(name);
+		// The user has agreed to discard the edits, so the selection change does not ask again. It
+		// loads the new, empty list and marks the editor changed.
+		_dirty = false;
 		nameCombo.SelectedItem = name;
 		_currentName = name;
 
-		// A new list starts with an empty grid. _currentName is set before the grid is cleared, so
-		// the selection change above does not load any items.
+		// A new list starts with an empty grid.
 		itemGrid.Rows.Clear();
 	}
 

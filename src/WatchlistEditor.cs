@@ -483,6 +483,8 @@ internal sealed class WatchlistEditor : FormBase
 	}
 	NameStore.CreateSection(text);
 	this.watchlistCombo.Items.Add(text);
+	// The user has agreed to discard the edits, so the selection change does not ask again.
+	this.isDirty = false;
 	this.watchlistCombo.SelectedItem = text;
 	this.currentName = text;
 	this.selectedList.Items.Clear();
