@@ -668,18 +668,26 @@ internal sealed class FeedImporter
 
     /// <summary>
     /// Deletes a day's downloaded archive and its extraction folder, or the reserved file that
-    /// stands at the folder's path when nothing was extracted.
+    /// stands at the folder's path when nothing was extracted. Failures are only logged, so the
+    /// day's records are still returned.
     /// </summary>
     private static void DeleteDayFiles(string zipFile, string extractDir)
     {
-        File.Delete(zipFile);
-        if (Directory.Exists(extractDir))
+        try
         {
-            Directory.Delete(extractDir, true);
+            File.Delete(zipFile);
+            if (Directory.Exists(extractDir))
+            {
+                Directory.Delete(extractDir, true);
+            }
+            else
+            {
+                File.Delete(extractDir);
+            }
         }
-        else
+        catch (Exception exception)
         {
-            File.Delete(extractDir);
+            Logger.LogExceptionWithMessage(StringTable.LookupString(130637909), exception);
         }
     }
 
